@@ -1,0 +1,42 @@
+namespace Service.CreditHandler.HeartlandPortico
+{
+    using System.Xml.Serialization;
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.9032.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://Hps.Exchange.PosGateway")]
+    public partial class PosCreditIncrementalAuthReqType : object, System.ComponentModel.INotifyPropertyChanged
+    {
+
+        private CreditIncrementalAuthReqBlock1Type block1Field;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(Order = 0)]
+        public CreditIncrementalAuthReqBlock1Type Block1
+        {
+            get
+            {
+                return this.block1Field;
+            }
+            set
+            {
+                this.block1Field = value;
+                this.RaisePropertyChanged("Block1");
+            }
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        protected void RaisePropertyChanged(string propertyName)
+        {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null))
+            {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}

@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Service.Device;
+using Service.Session;
+
+namespace Service.CreditHandler
+{
+    public class MockCreditHandlerClient : ICreditHandlerClient
+	{
+        public string StoredValueName { get; private set; }
+        private CreditHandlerTransactionStatus outputStatus;
+        /// <summary>
+        /// Kept from the constructor but not read by any member here.
+        /// </summary>
+        private IMagneticStripeReader msr;
+        private ICreditHandlerService creditHandlerService;
+        public MockCreditHandlerClient(IMagneticStripeReader msr, ICreditHandlerService creditHandlerService)
+		{
+            StoredValueName = "Mock Stored Value";
+            outputStatus = CreditHandlerTransactionStatus.SUCCESS;
+            this.msr = msr;
+            this.creditHandlerService = creditHandlerService;
+        }
+        /// <summary>
+        /// Applies to every later ProcessTransaction call until changed again; it starts as
+        /// SUCCESS.
+        /// </summary>
+        public void SetTransactionOutputStatus(CreditHandlerTransactionStatus outputStatus)
+        {
+            this.outputStatus = outputStatus;
+        }
+
+        #region ICreditHandlerClient
+        public void ProcessTransaction(TransactionData transaction)
+        {
+            // The record is saved while still PROCESSING and the final status is set only in
+            // memory afterwards, so the stored copy never shows the outcome unless the caller
+            // saves again.
+            transaction.Status = CreditHandlerTransactionStatus.PROCESSING;
+            creditHandlerService.SaveToDB(transaction);
+            // Blocks the calling thread for 500 ms to mimic processor latency; there is no async
+            // path, so callers on a UI thread freeze for that time.
+            Task.Delay(500).Wait();
+            transaction.Status = outputStatus;
+        }
+
+        /// <summary>
+        /// Every card is reported as CREDIT whatever its data, so debit or stored-value branches in
+        /// callers are never reached through this client.
+        /// </summary>
+        public void GetCardDataType(CardData cardData)
+        {
+            cardData.CardType = CardType.CREDIT;
+        }
+
+        public bool IsBarcodePayment(string barcode)
+        {
+            return false;
+        }
+
+        public void BatchTransactions(List<TransactionData> transactions)
+        {
+
+        }
+        public void CreditReversal(TransactionData transaction)
+        {
+
+        }
+        public void CreditSale(TransactionData transaction)
+        {
+
+        }
+        #endregion
+        #region old code
+        public bool HasBarcodePayment()
+        {
+            return false;
+        }
+
+        public bool HasPromotionCodes()
+        {
+            return false;
+        }
+
+        public bool HasFingerprint()
+        {
+            return false;
+        }
+
+        public bool HasOfflineCC()
+        {
+            return false;
+        }
+
+        public bool HasNFC()
+        {
+            return false;
+        }
+
+        public bool DeviceDriven()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// The only capability reported as present, so account-management flows stay reachable
+        /// against this client.
+        /// </summary>
+        public bool HasAccountManagement()
+        {
+            return true;
+        }
+
+        public bool HasAuth()
+        {
+            return false;
+        }
+
+        public void CreditAuth(TransactionData transaction)
+        {
+            
+        }
+
+        public void StoredAuth(TransactionData transaction, decimal AmountRefund)
+        {
+            
+        }
+
+
+
+        #endregion
+
+    }
+}

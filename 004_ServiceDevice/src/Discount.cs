@@ -1,0 +1,54 @@
+using NLog;
+using System;
+
+namespace Service.Device
+{
+    public class Discount : Helpers.SerialCommand, Helpers.iSerialCommand
+    {
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+
+        public UcbResponse result { get; set; }
+
+        public Discount()
+        {
+            timeout = 1000;
+            //"0x02discount?0x0D0x0A"
+            command = new byte[] { 0x02, 0x64, 0x69, 0x73, 0x63, 0x6F, 0x75, 0x6E, 0x74, 0x3F, 0x0D, 0x0A };
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            result = new UcbResponse();
+        }
+
+        public override void SetResponse(byte[] response)
+        {
+            if (response != null)
+            {
+                try
+                {
+                    // Drops 10 leading bytes, the length of the command up to '?', and 2 trailing
+                    // bytes. A 12-byte reply gives an empty string. A shorter one throws, and the
+                    // command completes as failed.
+                    byte[] newData = new byte[response.Length - 12];
+                    Buffer.BlockCopy(response, 10, newData, 0, response.Length - 12);
+                    string returnData = System.Text.Encoding.ASCII.GetString(newData);
+                    result = new UcbResponse() { Response = returnData };
+                    Complete(true);
+                }
+                catch (Exception ex)
+                {
+                    logger.Error(ex, $"An unhandled exception has occurred while running UCB Discount Command");
+                    Complete(false);
+                }
+            }
+            else
+            {
+                // A null reply counts as a timeout. It is logged, and Complete is not called here.
+                this.response = response;
+                logger.Error("Discount Command Timed Out - return null");
+            }
+        }
+    }
+}

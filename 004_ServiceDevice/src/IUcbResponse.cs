@@ -1,0 +1,7 @@
+namespace Service.Device
+{
+    public interface IUcbResponse
+    {
+        string Response { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Service.Device
+{
+    public  class UcbResponse: IUcbResponse
+    {
+        public string Response { get; set; }
+    }
+}
