@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using DataModel.Logging;
 using NLog;
 using System.ComponentModel.DataAnnotations;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DataModel.Logging;
 using Newtonsoft.Json;
 using DataModel;
 using System.Xml.Serialization;
@@ -43,7 +42,7 @@ namespace DataModel.Repositories
             throw new NotImplementedException();
         }
 
-        public DataModel.PARInventoryStatus CheckInventory(PlanogramSlot pogItem, bool preSale = false)
+        public PARInventoryStatus CheckInventory(PlanogramSlot pogItem, bool preSale = false)
         {
             throw new NotImplementedException();
         }

@@ -1458,7 +1458,7 @@ namespace DataModel.Repositories
                 try
                 {
                     // Get all images that are not in the current product list
-                    var existingImages = (from images in db.ProductImages.ToList()
+                    var existingImages = (from images in db.ProductImages.Include(i => i.DataFile).ToList()
                                           join newImage in productImages
                                           on new { images.ProductCode, images.ImageType } equals new { newImage.ProductCode, newImage.ImageType } into joinedTable
                                           from x in joinedTable.DefaultIfEmpty()
@@ -1467,9 +1467,8 @@ namespace DataModel.Repositories
 
                     if (existingImages.Any())
                     {
-                        // Each stale image's data file is attached so it can be removed without
-                        // another read. Only non-null data files are passed to RemoveRange.
-                        existingImages.ForEach(x => db.DataFiles.Attach(x.DataFile));
+                        // Each stale image's data file is loaded with it. Only non-null data
+                        // files are passed to RemoveRange.
                         db.DataFiles.RemoveRange(existingImages.Where(x => x.DataFile != null).Select(x => x.DataFile).ToList());
                         existingImages.ForEach(x => db.ProductImages.Attach(x));
                         db.ProductImages.RemoveRange(existingImages);
@@ -1480,8 +1479,8 @@ namespace DataModel.Repositories
 
                     foreach (var importProduct in productImages)
                     {
-                        // An image is identified by the ProductCode and ImageType pair. DataFileId
-                        // is set only when the row is created and is not changed on later upserts.
+                        // An image is identified by the ProductCode and ImageType pair. A refreshed
+                        // image brings its new DataFileId.
                         var productImage = db.ProductImages.Where(p => p.ProductCode == importProduct.ProductCode && p.ImageType == importProduct.ImageType).FirstOrDefault();
                         if (productImage == null)
                         {
@@ -1498,6 +1497,9 @@ namespace DataModel.Repositories
 
                         if (productImage.MimeType != importProduct.MimeType)
                             productImage.MimeType = importProduct.MimeType;
+
+                        if (productImage.DataFileId != importProduct.DataFileId)
+                            productImage.DataFileId = importProduct.DataFileId;
                     }
 
                     db.SaveChanges();
@@ -1672,9 +1674,8 @@ namespace DataModel.Repositories
                         if (saleItemDto == null)
                         {
                             saleItemDto = new SaleItem { ProductCode = saleItem.ProductCode };
-                            // A new item is added to the incoming sale's collection, which is the
-                            // same object as saleDto when the sale is new.
-                            sale.SaleItems.Add(saleItemDto);
+                            // A new item is added to the stored sale's collection.
+                            saleDto.SaleItems.Add(saleItemDto);
                         }
 
                         saleItemDto.Deposit = saleItem.Deposit;
@@ -2448,10 +2449,11 @@ namespace DataModel.Repositories
                         "DELETE FROM PlanogramSlots ;  " +
                         "DELETE FROM Promotions ; " +
                         "DELETE FROM PromotionProducts ;  " +
-                        "DELETE FROM Middlewares  " +
+                        "DELETE FROM Middlewares; " +
                         "VACUUM;";
 
-                    context.Database.ExecuteSqlCommand(sql);
+                    // VACUUM cannot run inside a transaction, so EF must not open one.
+                    context.Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction, sql);
                 }
             }
             catch (Exception ex)
@@ -2719,7 +2721,7 @@ namespace DataModel.Repositories
                     }
                     if (timeframe.HasValue)
                     {
-                        result = result.Where(x => x.Timeframe == (int)timeframe.Value);
+                        result = result.Where(x => x.Timeframe == timeframe.Value);
                     }
                     networkUsageList = result.ToList();
                 }
@@ -2818,6 +2820,9 @@ namespace DataModel.Repositories
                         // The attempt count is the caller's count plus one, not the stored count
                         // plus one.
                         middleware.NumAttempts = middleware.NumAttempts + 1;
+                        middleware.Id = middlewareDTO.Id;
+                        middleware.Created = middlewareDTO.Created;
+                        context.Entry(middleware).State = EntityState.Modified;
                         context.SaveChanges();
                     }
                     else

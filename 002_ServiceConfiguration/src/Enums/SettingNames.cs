@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Runtime.Remoting.Contexts;
 
 namespace Service.Configuration.Enums
 {

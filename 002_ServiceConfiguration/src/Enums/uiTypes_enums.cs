@@ -145,7 +145,8 @@ namespace Service.Configuration.Enums
         Legacy = 8,
         Market24 = 9,
         BiteBucks = 10,
-        Epic = 11 
+        Epic = 11,
+        Egov = 12
     }
 
     public enum coffeeMachineTypes

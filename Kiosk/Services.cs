@@ -1,0 +1,91 @@
+using DataModel.Repositories;
+using NLog;
+using Service.Configuration;
+using Service.Configuration.Enums;
+using Service.Language;
+using System;
+using System.Data.SQLite;
+using System.IO;
+
+namespace Kiosk
+{
+    /// <summary>
+    /// The kiosk's services, created from the database and its settings and joined as the program
+    /// runs them.
+    /// </summary>
+    public class Services
+    {
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+
+        public EquipmentRepositorySqlite Repository { get; private set; }
+        public ServiceConfiguration Configuration { get; private set; }
+        public LanguageService Language { get; private set; }
+
+        /// <summary>
+        /// Opens (or creates) the database, loads the settings from it and, when a settings file
+        /// is given, stores that file's settings in it.
+        /// </summary>
+        public Services(string databaseFile, string settingsFile = null)
+        {
+            Repository = new EquipmentRepositorySqlite(CreateDatabase(databaseFile));
+            Configuration = new ServiceConfiguration(Repository);
+            Configuration.LoadFromDB();
+            if (settingsFile != null)
+            {
+                Configuration.LoadFromFile(settingsFile);
+                Configuration.SaveToDB(false);
+            }
+        }
+
+        /// <summary>
+        /// Creates the tables that the database file lacks, from the schema shipped with the
+        /// program, and returns the file's connection string.
+        /// </summary>
+        public static string CreateDatabase(string databaseFile)
+        {
+            string connectionString = $"Data Source={databaseFile};";
+            using (var connection = new SQLiteConnection(connectionString))
+            using (var command = connection.CreateCommand())
+            {
+                connection.Open();
+                command.CommandText = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Schema.sql"));
+                command.ExecuteNonQuery();
+            }
+            return connectionString;
+        }
+
+        /// <summary>
+        /// Starts the services.
+        /// </summary>
+        public void Start()
+        {
+            Language = new LanguageService(ToIso639(Configuration.GetValue<defaultLanguages>(SettingNames.MULTILANGUAGE_DEFAULT, defaultLanguages.Select)), Repository, Configuration);
+            Language.LoadFromFile(Directory.GetFiles(Path.Combine("Resources", "Language"), "*.xml"));
+            Language.LoadFromDB();
+            logger.Info($"Language service started in {Language.SelectedLanguage}, {Language.LanguageItems.Count} texts");
+        }
+
+        /// <summary>
+        /// Stops the services.
+        /// </summary>
+        public void Stop()
+        {
+        }
+
+        /// <summary>
+        /// The language of a defaultLanguages setting; Select means English.
+        /// </summary>
+        public static Iso639languages ToIso639(defaultLanguages language)
+        {
+            switch (language)
+            {
+                case defaultLanguages.French:
+                    return Iso639languages.fr_fr;
+                case defaultLanguages.Spanish:
+                    return Iso639languages.es_es;
+                default:
+                    return Iso639languages.en_us;
+            }
+        }
+    }
+}
