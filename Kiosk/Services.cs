@@ -2,6 +2,7 @@ using DataModel.Repositories;
 using NLog;
 using Service.Configuration;
 using Service.Configuration.Enums;
+using Service.Device;
 using Service.Language;
 using System;
 using System.Data.SQLite;
@@ -20,6 +21,7 @@ namespace Kiosk
         public EquipmentRepositorySqlite Repository { get; private set; }
         public ServiceConfiguration Configuration { get; private set; }
         public LanguageService Language { get; private set; }
+        public DeviceService Devices { get; private set; }
 
         /// <summary>
         /// Opens (or creates) the database, loads the settings from it and, when a settings file
@@ -63,6 +65,30 @@ namespace Kiosk
             Language.LoadFromFile(Directory.GetFiles(Path.Combine("Resources", "Language"), "*.xml"));
             Language.LoadFromDB();
             logger.Info($"Language service started in {Language.SelectedLanguage}, {Language.LanguageItems.Count} texts");
+
+            Devices = new DeviceService();
+            Devices.DeviceServiceAlert += (s, e) => logger.Warn($"Device alert from {s?.GetType().Name}: {e.Subject} {e.Body}");
+            Devices.AddDevice(BillValidator.Factory(Configuration, Devices));
+            Devices.AddDevice(MagneticStripeReader.Factory(Configuration, Devices, Language));
+            Devices.AddDevice(RfidReader.Factory(Configuration, Devices));
+            Devices.AddDevice(Scale.Factory(Configuration, Devices));
+            Devices.AddDevice(SensorBoard.Factory(Configuration, Devices));
+            Devices.AddDevice(NayaxTerminal.Factory(Configuration, Devices));
+            Devices.AddDevice(UCB.Factory(Configuration, Devices));
+            Devices.AddDevice(Camera.Factory(Configuration, Devices));
+            if (Configuration.GetValue(SettingNames.DEVICES_CASTLESTERMINAL, castlesTerminalTypes.None) == castlesTerminalTypes.UPT1000)
+            {
+                try
+                {
+                    Devices.AddDevice(new UPT1000(Configuration.GetValue(SettingNames.DEVICES_UPT1000PORT)));
+                }
+                catch (Exception ex)
+                {
+                    logger.Error(ex, Devices.CreateDeviceServiceAlert("DeviceAlert", "UPT1000 Failure - Failed to initialize"));
+                }
+            }
+            Devices.StartAll();
+            logger.Info("Device service started");
         }
 
         /// <summary>
@@ -70,6 +96,8 @@ namespace Kiosk
         /// </summary>
         public void Stop()
         {
+            Devices?.StopAll();
+            Devices?.RemoveAll();
         }
 
         /// <summary>

@@ -28,17 +28,17 @@ namespace Service.Device
 
             try
             {
-                // Mock is the default when the setting is absent; an unrecognized value goes to
+                // None (the mock) is the default when the setting is absent; an unrecognized value goes to
                 // the default branch and raises an alert.
-                switch (configurationService.GetValue(Configuration.Enums.SettingNames.DEVICES_BILLVALIDATORREADER, Configuration.Enums.billValidatorTypes.Mock))
+                switch (configurationService.GetValue(Configuration.Enums.SettingNames.DEVICES_BILLVALIDATORREADER, Configuration.Enums.billValidatorTypes.None))
                 {
-                    case Configuration.Enums.billValidatorTypes.MEI_AE281_U5M:
+                    case Configuration.Enums.billValidatorTypes.AE281U5M:
                         newBillValidogy = new AE281U5M(configurationService);
                         break;
                     case Configuration.Enums.billValidatorTypes.PTI:
                         newBillValidogy = new PTI(configurationService);
                         break;
-                    case Configuration.Enums.billValidatorTypes.Mock:
+                    case Configuration.Enums.billValidatorTypes.None:
                         newBillValidogy = new MockBillValidator();
                         break;
                     default:

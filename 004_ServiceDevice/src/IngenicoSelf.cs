@@ -1,5 +1,4 @@
 using Service.Configuration;
-using Service.Device.enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;

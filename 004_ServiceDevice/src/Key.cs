@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Service.Device.Extensions.UCBCommands;
 using Service.Device.Helpers;
-using static Service.Device.CommandFollower;
 
 namespace Service.Device
 {

@@ -38,24 +38,24 @@ namespace Service.Device
             logger.Info("MagneticStripeReader loading config, selecting device " + deviceName);
             try
             {
-                // MOCK is passed as the default when the setting is parsed into a reader type.
-                switch (configurationService.GetValue(SettingNames.DEVICES_MAGNETICSTRIPEREADER, magneticStripeReaderTypes.MOCK))
+                // None (the mock) is passed as the default when the setting is parsed into a reader type.
+                switch (configurationService.GetValue(SettingNames.DEVICES_MAGNETICSTRIPEREADER, magneticStripeReaderTypes.None))
                 {
-                    case magneticStripeReaderTypes.INGENICOUC285:
+                    case magneticStripeReaderTypes.IngenicoUC285:
                         // Only the UC285 gets prompt texts, and they are built from the loyalty
                         // client configuration below.
                         magneticStripeReaderDevice = new IngenicoUC285(string.Empty);
 
-                        loyaltyClientTypes loyalty = configurationService.GetValue(SettingNames.LOYALTYHANDLER_CLIENT, loyaltyClientTypes.DEMO);
+                        loyaltyClientTypes loyalty = configurationService.GetValue(SettingNames.LOYALTYHANDLER_CLIENT, loyaltyClientTypes.TradeShow);
                         string storedvalueName = "Loyalty";
                         // The chosen name fills {0} of the localized INGENICO_SWIPE_STOREDVALUE
                         // prompt. Client types not listed use their enum name.
                         switch (loyalty)
                         {
-                            case loyaltyClientTypes.DEMO:
+                            case loyaltyClientTypes.TradeShow:
                                 storedvalueName = "Demo Loyalty";
                                 break;
-                            case loyaltyClientTypes.USATECH:
+                            case loyaltyClientTypes.USATMoreCard:
                                 storedvalueName = configurationService.GetValue(SettingNames.CREDITHANDLER_USAT_STOREDVALUENAME);
                                 break;
                             default:
@@ -67,11 +67,11 @@ namespace Service.Device
                         ((IngenicoUC285)magneticStripeReaderDevice).CheckoutText = languageService.GetValue("INGENICO_CHECKOUT");
                         break;
 
-                    case magneticStripeReaderTypes.INGENICOSELF:
+                    case magneticStripeReaderTypes.IngenicoSelf:
                         magneticStripeReaderDevice = new IngenicoSelf(string.Empty);
                         break;
 
-                    case magneticStripeReaderTypes.MOCK:
+                    case magneticStripeReaderTypes.None:
                         magneticStripeReaderDevice = new MockMagneticStripeReader();
                         break;
 

@@ -4,7 +4,6 @@ using Service.Device.Helpers;
 using System;
 using System.Linq;
 using System.Text;
-using static Service.Device.CommandFollower;
 
 namespace Service.Device
 {

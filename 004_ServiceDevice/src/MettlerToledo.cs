@@ -44,7 +44,7 @@ namespace Service.Device
             // The configured name is upper-cased before it is matched against the system port
             // list, so "com3" matches "COM3". A missing port throws, and the Scale factory turns
             // that into a MockScale.
-            if (SerialPort.GetPortNames().Contains(scaleComPort.ToUpper()))
+            if (SerialPort.GetPortNames().Contains(scaleComPort.ToUpper()) || System.IO.File.Exists(scaleComPort))
             {
                 this.comPort = scaleComPort;
                 logger.Info($"{deviceName} configured on existing COM port {scaleComPort} - attempting to open");

@@ -140,5 +140,37 @@ namespace Service.Device
             // CardReadError.
             CardRead?.Invoke(this, cardData);
         }
+
+        /// <summary>
+        /// IMagneticStripeReader firmware version
+        /// </summary>
+        public string IngenicoVersion()
+        {
+            return "Mock";
+        }
+
+        /// <summary>
+        /// IMagneticStripeReader settings version
+        /// </summary>
+        public string IngenicoSettingVersion()
+        {
+            return "Mock";
+        }
+
+        /// <summary>
+        /// IMagneticStripeReader security (key) status
+        /// </summary>
+        public string IngenicoSecurity()
+        {
+            return "Mock";
+        }
+
+        /// <summary>
+        /// IMagneticStripeReader health data
+        /// </summary>
+        public UnitData IngenicoHealthData()
+        {
+            return new UnitData { MANUFACTURE = GetManufacturer(), UNIT_SERIAL_NUMBER = GetSerialNumber() };
+        }
     }
 }

@@ -36,8 +36,8 @@ namespace Service.Device
             logger.Info("NayaxTerminal loading config, selecting device " + deviceName);
             try
             {
-                // MOCK is passed as the default. Only the VPOS branch touches hardware.
-                switch (configurationService.GetValue(SettingNames.DEVICES_NAYAXTERMINAL, nayaxTerminalTypes.MOCK))
+                // None (the mock) is passed as the default. Only the VPOS branch touches hardware.
+                switch (configurationService.GetValue(SettingNames.DEVICES_NAYAXTERMINAL, nayaxTerminalTypes.None))
                 {
                     // VPOS
                     case nayaxTerminalTypes.VPOS:
@@ -57,7 +57,7 @@ namespace Service.Device
                         }
                         break;
 
-                    case nayaxTerminalTypes.MOCK:
+                    case nayaxTerminalTypes.None:
                         nayaxTerminalDevice = new MockNayaxTerminal();
                         break;
 

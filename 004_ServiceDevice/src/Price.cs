@@ -3,7 +3,6 @@ using Service.Device.Extensions.UCBCommands;
 using Service.Device.Helpers;
 using System;
 using System.Linq;
-using static Service.Device.CommandFollower;
 
 namespace Service.Device
 {

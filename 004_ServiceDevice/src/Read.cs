@@ -2,7 +2,6 @@ using NLog;
 using Service.Device.Extensions.UCBCommands;
 using Service.Device.Helpers;
 using System;
-using static Service.Device.CommandFollower;
 
 namespace Service.Device
 {

@@ -4,7 +4,6 @@ using Service.Device.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Service.Device.CommandFollower;
 
 namespace Service.Device
 {
@@ -62,7 +61,7 @@ namespace Service.Device
                         result = new RevisionResult()
                         {
                             Response = receivedresult,
-                            MachineId = string.Join(" ", revSplitted.SkipLast(1).Select(c => c.ToString())),
+                            MachineId = string.Join(" ", Extensions.UCBCommands.Extensions.SkipLast(revSplitted, 1).Select(c => c.ToString())),
                             FirmwareRelease = revSplitted.Last()
                         };
                         Complete(true);

@@ -30,7 +30,7 @@ namespace Service.Device
             try
             {
 
-                var rfidReaderType = configurationService.GetValue<rfidReaderTypes>(SettingNames.DEVICES_RFIDREADER, rfidReaderTypes.MockRfidReader);
+                var rfidReaderType = configurationService.GetValue<rfidReaderTypes>(SettingNames.DEVICES_RFIDREADER, rfidReaderTypes.None);
 
                 switch (rfidReaderType)
                 {
@@ -40,7 +40,7 @@ namespace Service.Device
                         int CardBits = configurationService.GetValue(SettingNames.DEVICES_RFIDREADER_CARDBITS, 0);
                         ((PcProxPlus)rfidReader).CartBits = CardBits;
                         break;
-                    case rfidReaderTypes.MockRfidReader:
+                    case rfidReaderTypes.None:
                         rfidReader = new MockRfidReader();
                         break;
                     default:

@@ -38,10 +38,10 @@ namespace Service.Device
             logger.Info($"Scale loading config, selecting device {configValue}");
             try
             {
-                var scaleType = configurationService.GetValue<scaleTypes>(SettingNames.DEVICES_SCALE, scaleTypes.MockScale);
+                var scaleType = configurationService.GetValue<scaleTypes>(SettingNames.DEVICES_SCALE, scaleTypes.None);
                 switch (scaleType)
                 {
-                    case scaleTypes.MockScale:
+                    case scaleTypes.None:
                         scale = new MockScale();
                         break;
                     case scaleTypes.MettlerToledo:

@@ -4,7 +4,6 @@ using Service.Device.Helpers;
 using System;
 using System.Linq;
 using System.Text;
-using static Service.Device.CommandFollower;
 
 namespace Service.Device
 {
@@ -27,8 +26,7 @@ namespace Service.Device
         public SellResult result { get; set; }
 
         /// <summary>
-        /// Raised for every parsed reply, including intermediate ones, with the status taken from
-        /// the first two characters.
+        /// Raised for every parsed reply, including intermediate ones, with the reply's status.
         /// </summary>
         public event EventHandler<UcbMachineStatus> SellStatusChanged;
 
@@ -109,9 +107,8 @@ namespace Service.Device
                     {
                         result.SecondaryStatus = VEUcb.ParseMachineStatus(responses[2]?.Substring(1, 1));
                     }
-                    // Parsed from the first two characters, whereas Status uses only the second
-                    // character of the first field.
-                    var mainStatus = VEUcb.ParseMachineStatus(result1.Substring(0, 2));
+                    // The status digit is the second character of the first field, as for Status.
+                    var mainStatus = result.Status;
                     string dispENQ = objParams.Length == 2 ? $"Selection:{objParams[0]} Price:{objParams[1]}" : $"Selection: {objParams[0]} Price: Default";
                     logger.Info(string.Join(";", responses) + " - " + dispENQ);
                     SellStatusChanged?.Invoke(this, mainStatus);

@@ -23,10 +23,10 @@ namespace Service.Device
             logger.Info($"SensorBoard loading config, selecting device {configValue}");
             try
             {
-                var sensorBoardType = configurationService.GetValue<sensorBoardTypes>(SettingNames.DEVICES_SENSORBOARD, sensorBoardTypes.MockSensorBoard);
+                var sensorBoardType = configurationService.GetValue<sensorBoardTypes>(SettingNames.DEVICES_SENSORBOARD, sensorBoardTypes.None);
                 switch(sensorBoardType)
                 {
-                    case sensorBoardTypes.MockSensorBoard:
+                    case sensorBoardTypes.None:
                         sensorBoard = new MockSensorBoard();
                         break;
                     case sensorBoardTypes.VE1015234:

@@ -2,7 +2,6 @@ using NLog;
 using Service.Device.Helpers;
 using System;
 using Service.Device.Extensions.UCBCommands;
-using static Service.Device.CommandFollower;
 
 namespace Service.Device
 {

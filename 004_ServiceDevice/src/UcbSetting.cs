@@ -4,7 +4,6 @@ using Service.Device.Helpers;
 using System;
 using System.Linq;
 using System.Text;
-using static Service.Device.CommandFollower;
 
 namespace Service.Device
 {
@@ -50,12 +49,13 @@ namespace Service.Device
                 Buffer.BlockCopy(response, 8, result0, 0, response.Length - 10);
                 var result1 = System.Text.Encoding.ASCII.GetString(result0);
                 result = new UcbResponse { Response = result1 };
-                // The result is only logged here. This method never calls Complete.
                 logger.Info($"{result}----- ");
+                Complete(true);
             }
             catch (Exception ex)
             {
                 logger.Error(ex, "An unhandled exception has occurred while running UCB Name Command");
+                Complete(false);
             }
         }
     }

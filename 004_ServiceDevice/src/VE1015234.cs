@@ -214,14 +214,14 @@ namespace Service.Device
                 return (sp != null && sp.IsOpen);
         }
         /// <summary>
-        /// SerialPort raises this event on a secondary thread. It reads one 13-byte chunk only when
-        /// more than 13 bytes are waiting. Any remaining bytes are left for the next event.
+        /// SerialPort raises this event on a secondary thread. It reads one 13-byte chunk once a whole
+        /// frame of 13 bytes is waiting. Any remaining bytes are left for the next event.
         /// </summary>
         private void SerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             try
             {
-                if (sp.BytesToRead > 13)
+                if (sp.BytesToRead >= 13)
                 {
                     byte[] received = new byte[13];
                     sp.Read(received, 0, 13);

@@ -146,7 +146,7 @@ namespace Service.Device
             cts = new CancellationTokenSource();
             commandTimeout = new AutoResetEvent(false);
 
-            if (SerialPort.GetPortNames().Contains(serialPort.ToUpper()))
+            if (SerialPort.GetPortNames().Contains(serialPort.ToUpper()) || System.IO.File.Exists(serialPort))
             {
                 comPort = serialPort;
                 this.serialPort = serialPort;
@@ -187,6 +187,7 @@ namespace Service.Device
                 try
                 {
                     cts.Cancel();
+                    serialCommandRunner.Stop();
                     sp.Close();
                     ucbLogger.Info("The VE Universal Control Board was successfully stopped");
                 }

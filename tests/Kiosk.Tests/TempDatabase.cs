@@ -1,3 +1,4 @@
+using NLog;
 using System;
 using System.IO;
 
@@ -9,6 +10,12 @@ namespace Kiosk.Tests
     /// </summary>
     public sealed class TempDatabase : IDisposable
     {
+        static TempDatabase()
+        {
+            // The program's logging; the serial command runner needs a configuration.
+            LogManager.Setup().LoadConfigurationFromFile(Path.Combine(AppContext.BaseDirectory, "NLog.config"));
+        }
+
         public string File { get; } = Path.Combine(Path.GetTempPath(), "kiosk-test-" + Guid.NewGuid().ToString("N") + ".db");
         public Services Services { get; }
 

@@ -49,7 +49,7 @@ namespace Service.Device.Extensions.MettlerToledo
                 if (this.response[1] != 0x2e) // 46 == '.' -- invalid command error response from MTX
                 {
                     decimal weight;
-                    if (decimal.TryParse(Encoding.ASCII.GetString(this.response.Skip(1).Take(response.Length - 2).ToArray<byte>()), out weight))
+                    if (decimal.TryParse(Encoding.ASCII.GetString(this.response.Skip(1).Take(this.response.Length - 2).ToArray<byte>()), out weight))
                     {
                         Weight = weight;
                         Complete(true);
@@ -68,8 +68,9 @@ namespace Service.Device.Extensions.MettlerToledo
             }
             else
             {
-                logger.Error("ReadWeight Command - response complete failure");
-                Complete(false);
+                // A reply split across reads waits for its next chunk; the timeout ends a reply
+                // that never completes.
+                logger.Debug("ReadWeight Command - waiting for the rest of the response");
             }
         }
     }

@@ -1,0 +1,9 @@
+namespace Service.Device
+{
+    /// <summary>
+    /// A fingerprint read by the fingerprint scanner.
+    /// </summary>
+    public class FingerprintData
+    {
+    }
+}
