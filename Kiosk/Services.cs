@@ -2,6 +2,7 @@ using DataModel.Repositories;
 using NLog;
 using Service.Configuration;
 using Service.Configuration.Enums;
+using Service.CreditHandler;
 using Service.Device;
 using Service.Language;
 using System;
@@ -22,6 +23,7 @@ namespace Kiosk
         public ServiceConfiguration Configuration { get; private set; }
         public LanguageService Language { get; private set; }
         public DeviceService Devices { get; private set; }
+        public CreditHandlerService CreditHandler { get; private set; }
 
         /// <summary>
         /// Opens (or creates) the database, loads the settings from it and, when a settings file
@@ -89,6 +91,37 @@ namespace Kiosk
             }
             Devices.StartAll();
             logger.Info("Device service started");
+
+            CreditHandler = new CreditHandlerService(Devices, Configuration, Repository);
+            CreditHandler.ClientFailure += (s, e) => logger.Error($"Credit handler client failure: {e}");
+            CreditHandler.TransactionFailure += (s, e) => logger.Warn($"Transaction failed: {e}");
+            CreditHandler.TransactionReversed += (s, e) => logger.Info($"Transaction reversed: {e}");
+            CreditHandler.PendingOfflineTransactions += (s, e) => logger.Warn($"Pending offline transactions: {e}");
+            CreditHandler.AuthorizationFailure += (s, e) => logger.Error($"Authorization failure: {e}");
+            CreditHandler.SetCreditHandlerClient(CreateCreditHandlerClient());
+            CreditHandler.Start();
+            logger.Info($"Credit handler service started with {CreditHandler.Client.GetType().Name}");
+        }
+
+        /// <summary>
+        /// The credit client that CreditHandler.Client selects; the mock where none is selected or
+        /// the selected one has no class.
+        /// </summary>
+        private ICreditHandlerClient CreateCreditHandlerClient()
+        {
+            var client = Configuration.GetValue(SettingNames.CREDITHANDLER_CLIENT, creditHandlerClientTypes.None);
+            switch (client)
+            {
+                case creditHandlerClientTypes.Apriva:
+                    return new Apriva(Configuration, CreditHandler);
+                case creditHandlerClientTypes.None:
+                case creditHandlerClientTypes.TradeShow:
+                    break;
+                default:
+                    logger.Error($"Credit handler client {client} has no class in this program; taking the mock");
+                    break;
+            }
+            return new MockCreditHandlerClient(Devices.GetDevice<IMagneticStripeReader>(), CreditHandler);
         }
 
         /// <summary>
@@ -96,6 +129,7 @@ namespace Kiosk
         /// </summary>
         public void Stop()
         {
+            CreditHandler?.Stop();
             Devices?.StopAll();
             Devices?.RemoveAll();
         }

@@ -35,6 +35,11 @@ namespace Service.CreditHandler
         private DateTime tokenExpiration;
         private string TokenError;
 
+        /// <summary>
+        /// Apriva takes cards only; it has no stored value.
+        /// </summary>
+        public string StoredValueName { get; private set; } = string.Empty;
+
         public Apriva(
             IConfigurationService configurationService,
             ICreditHandlerService creditHandlerService
@@ -255,6 +260,71 @@ namespace Service.CreditHandler
             this.aprivaProductId = configurationService.GetValue(SettingNames.CREDITHANDLER_APRIVA_PRODUCTID);
         }
 
+        /// <summary>
+        /// Routes a queued transaction: SALE to CreditSale, AUTH to CreditAuth, REVERSAL to
+        /// CreditReversal. A sale or auth of zero succeeds without a call. A transaction left
+        /// PROCESSING, for example when no token could be had, goes back to SUBMITTED for a retry.
+        /// </summary>
+        public void ProcessTransaction(TransactionData transaction)
+        {
+            this.creditHandlerService.NewAttempt(transaction);
+
+            switch (transaction.TransactionType)
+            {
+                case TransactionType.SALE:
+                case TransactionType.AUTH:
+                    // Card types must be set first: the sale and the auth take the CREDIT swipe.
+                    transaction.CardSwipes.ForEach(x => GetCardDataType(x));
+                    if (transaction.GetGrandTotal() > 0)
+                    {
+                        if (transaction.TransactionType == TransactionType.SALE)
+                        {
+                            CreditSale(transaction);
+                        }
+                        else
+                        {
+                            CreditAuth(transaction);
+                        }
+                    }
+                    else
+                    {
+                        // Zero amount transactions do not need to be processed
+                        transaction.TransactionId = transaction.GenerateTimestamp().ToString();
+                        transaction.TransactionResult = "SUCCESS - Zero amount transaction " + transaction.TransactionId;
+                        transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
+                        if (transaction.ReloadAmount == 0)
+                        {
+                            this.creditHandlerService.SaveSalesToDB(transaction);
+                        }
+
+                        this.creditHandlerService.SaveToDB(transaction);
+                    }
+                    break;
+                case TransactionType.REVERSAL:
+                    CreditReversal(transaction);
+                    break;
+                default:
+                    logger.Error("Apriva - TransactionType: " + transaction.TransactionType.ToString() + " is unsupported");
+                    transaction.Status = CreditHandlerTransactionStatus.FAILURE;
+                    this.creditHandlerService.SaveToDB(transaction);
+                    break;
+            }
+
+            if (transaction.Status == CreditHandlerTransactionStatus.PROCESSING)
+            {
+                transaction.Status = CreditHandlerTransactionStatus.SUBMITTED;
+                this.creditHandlerService.SaveToDB(transaction);
+            }
+        }
+
+        /// <summary>
+        /// Every card Apriva takes is a credit card.
+        /// </summary>
+        public void GetCardDataType(CardData cardData)
+        {
+            cardData.CardType = CardType.CREDIT;
+        }
+
         public void CreditReversal(TransactionData transaction)
         {
             // A reversal identifies the original payment by TransactionId, sent as the unique
@@ -359,7 +429,7 @@ namespace Service.CreditHandler
                     // The first swipe marked Credit supplies the card data. If there is none,
                     // cardData is null, the dereference below throws, and the outer catch logs it
                     // without saving.
-                    var cardData = transaction.CardSwipes.Where(x => x.CardType == CardType.Credit).FirstOrDefault();
+                    var cardData = transaction.CardSwipes.Where(x => x.CardType == CardType.CREDIT).FirstOrDefault();
 
                     var chargePayload = new ChargeRequestDto
                     {
@@ -408,7 +478,7 @@ namespace Service.CreditHandler
                         {
                             EncryptedCombinedTrackData = cardData.Track1 + cardData.Track2,
                             EncryptedTrackDataKsn = cardData.KeySerialNumber,
-                            EmvFallback = cardData.Fallback.Equals(FallBackStatus.FallWithNoReason)
+                            EmvFallback = !cardData.Fallback.Equals(FallBackStatus.NONE)
                         };
                     }
                     string json = JsonConvert.SerializeObject(chargePayload, Newtonsoft.Json.Formatting.None, new JsonSerializerSettings
@@ -509,7 +579,7 @@ namespace Service.CreditHandler
                         Amount = (int)(transaction.Sale.GrandTotal * 100),
                         MagstripeCardData = new MagstripeCardDataDto
                         {
-                            Track2Data = transaction.CardSwipes.Where(x => x.CardType == CardType.Credit).FirstOrDefault().Track2Masked
+                            Track2Data = transaction.CardSwipes.Where(x => x.CardType == CardType.CREDIT).FirstOrDefault().Track2Masked
                         },
                         CardReaderInfo = new CardReaderInfoDto
                         {
@@ -672,6 +742,39 @@ namespace Service.CreditHandler
         public bool HasOfflineCC()
         {
             return true;
+        }
+
+        public bool IsBarcodePayment(string barcode)
+        {
+            return false;
+        }
+
+        public bool HasBarcodePayment()
+        {
+            return false;
+        }
+
+        public bool HasPromotionCodes()
+        {
+            return false;
+        }
+
+        public bool HasFingerprint()
+        {
+            return false;
+        }
+
+        public bool HasAccountManagement()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Stored-value reversal is not supported: it only logs.
+        /// </summary>
+        public void StoredAuth(TransactionData transaction, decimal AmountRefund)
+        {
+            logger.Error("Apriva-Reverse StoredValue- TransactionId: " + transaction.TransactionId + " is unsupported");
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
-using System.ServiceModel.PeerResolvers;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -158,12 +157,15 @@ namespace Service.CreditHandler
                 if (balance != null)
                 {
                     // The reload amount is added to the local balance and also copied into the
-                    // transaction's StoredValueInfo, so both stay in step. If no local balance
-                    // exists, nothing changes and false is returned.
+                    // transaction's StoredValueInfo (made from the local balance when the
+                    // transaction has none), so both stay in step. If no local balance exists,
+                    // nothing changes and false is returned.
                     decimal newAmount = balance.Amount + transaction.ReloadAmount;
                     logger.Info("Local Account Balance - Incrementing Existing - " +
                                 balance.Amount.ToString("c") + " + " + transaction.ReloadAmount.ToString("c") + " = " + newAmount.ToString("c"));
-                    balance.Amount = transaction.StoredValueInfo.Balance = newAmount;
+                    balance.Amount = newAmount;
+                    transaction.StoredValueInfo ??= balance.ToAccountInfo();
+                    transaction.StoredValueInfo.Balance = newAmount;
                     repository.UpsertBalance(balance);
                     result = true;
                 }
@@ -495,6 +497,15 @@ namespace Service.CreditHandler
 
 
 
+        /// <summary>
+        /// Sends a reload through the client again, as a client's retry under a new transaction
+        /// id.
+        /// </summary>
+        public void Reload(TransactionData transaction)
+        {
+            Client.ProcessTransaction(transaction);
+        }
+
         public void SubmitTransaction(TransactionData transaction)
         {
             // The id returned by the upsert replaces the transaction's id, so a new record gets
@@ -538,9 +549,9 @@ namespace Service.CreditHandler
 
         public int GetPendingTransactionsCount()
         {
-            // A CastlesPay client reports its pending count from the terminal device, not from the
-            // in-memory list.
-            if (Client is CastlesPay)
+            // A Castles-terminal client reports its pending count from the terminal device, not
+            // from the in-memory list.
+            if (Client is iCreditHandlerSwipe)
             {
                return deviceService.GetDevice<ICastlesTerminal>().PendingTransactions;
             }
@@ -588,7 +599,7 @@ namespace Service.CreditHandler
                     }
                     else if (transaction.Offline == true)
                     {
-                        if (transaction.TransactionType == TransactionType.BALANCEINQUIRY) //For Offline we can drop balance inquiries they are not needed
+                        if (transaction.TransactionType == TransactionType.BALANCE_INQUIRY) //For Offline we can drop balance inquiries they are not needed
                         {
                             transaction.Status = CreditHandlerTransactionStatus.FAILURE;
                             SaveToDB(transaction);
@@ -662,9 +673,9 @@ namespace Service.CreditHandler
             var isOfflineSales = configurationService.GetValue(SettingNames.CREDITHANDLER_OFFLINESALES, false);
             var offlineCCSales = configurationService.GetValue(SettingNames.CREDITHANDLER_OFFLINECREDITCARDSALES, false);
 
-            // Transactions with no PURSE card swipe are treated as stored-value or cash. Those
-            // with a PURSE swipe take the offline credit card branch below.
-            if (transaction.CardSwipes.Where(x => x.CardType == Service.Device.CardType.PURSE).Any() == false)
+            // Transactions with no CREDIT card swipe are treated as stored-value or cash. Those
+            // with a CREDIT swipe take the offline credit card branch below.
+            if (transaction.CardSwipes.Where(x => x.CardType == Service.Device.CardType.CREDIT).Any() == false)
             {
                 if (transaction.TransactionType == TransactionType.SALE && isOfflineSales)
                 {
@@ -697,11 +708,11 @@ namespace Service.CreditHandler
                     // allowed, whatever its size.
                     if (maxAmount > currentBalance)
                     {
-                        if (transaction.TransactionType == TransactionType.SALE || transaction.TransactionType == TransactionType.PAYMENT)
+                        if (transaction.TransactionType == TransactionType.SALE)
                         {
                             result = true;
                         }
-                        else if (transaction.TransactionType == TransactionType.RELOAD && transaction.TransactionMethod == TransactionMethod.CREDITCARD)
+                        else if (transaction.TransactionType == TransactionType.RELOAD && transaction.TransactionMethod == TransactionMethod.CARD)
                         {
                             result = true;
                         }
@@ -916,11 +927,11 @@ namespace Service.CreditHandler
                     TransactionId = transaction.TransactionId,
                     TransactionDate = transaction.TransactionDate,
                     ReloadAmount = transaction.ReloadAmount,
-                    PaymentTypeId = transaction.TransactionMethod == TransactionMethod.CASH ? PaymentTypes.CASH : PaymentTypes.CREDITCARD
+                    PaymentTypeId = transaction.TransactionMethod == TransactionMethod.CASH ? PaymentTypes.CASH : PaymentTypes.CREDIT_CARD
                 };
                 // A card-funded reload records the funding payment's processor id. If that payment
                 // has none, its status text is used instead.
-                if (reload.PaymentTypeId == PaymentTypes.CREDITCARD)
+                if (reload.PaymentTypeId == PaymentTypes.CREDIT_CARD)
                 {
                     var payment = repository.GetReloadTransaction(transaction.ReloadTransactionId);
                     if(payment != null)

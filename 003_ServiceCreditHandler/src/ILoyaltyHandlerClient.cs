@@ -1,9 +1,5 @@
 using Newtonsoft.Json;
 using Service.Configuration;
-using Service.CreditHandler.Aiteronline;
-using Service.DataProcessor;
-using Service.Device.NCR;
-using Service.Session;
 
 namespace Service.CreditHandler
 {

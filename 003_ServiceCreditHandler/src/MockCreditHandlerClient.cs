@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Service.Device;
-using Service.Session;
 
 namespace Service.CreditHandler
 {
@@ -33,15 +32,15 @@ namespace Service.CreditHandler
         #region ICreditHandlerClient
         public void ProcessTransaction(TransactionData transaction)
         {
-            // The record is saved while still PROCESSING and the final status is set only in
-            // memory afterwards, so the stored copy never shows the outcome unless the caller
-            // saves again.
+            // The record is saved while PROCESSING, and again with the final status, so a finished
+            // transaction is not loaded again at the next start.
             transaction.Status = CreditHandlerTransactionStatus.PROCESSING;
             creditHandlerService.SaveToDB(transaction);
             // Blocks the calling thread for 500 ms to mimic processor latency; there is no async
             // path, so callers on a UI thread freeze for that time.
             Task.Delay(500).Wait();
             transaction.Status = outputStatus;
+            creditHandlerService.SaveToDB(transaction);
         }
 
         /// <summary>

@@ -86,5 +86,11 @@ namespace Service.CreditHandler
         public DateTime LastAttempt { get; set; }
         public CardRegistration CardRegistration { get; set; }
         public int Duration { get; set; }
+        /// <summary>
+        /// True when the card pays only part of the sale; AuthAmount is then the amount asked of
+        /// the card.
+        /// </summary>
+        public bool IsSplitPayment { get; set; }
+        public decimal AuthAmount { get; set; }
     }
 }

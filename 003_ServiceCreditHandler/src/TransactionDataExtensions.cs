@@ -76,7 +76,15 @@ namespace Service.CreditHandler
                     Token = transaction.Token,
                     TransactionId = transaction.TransactionId,
                     TransactionId2 = transaction.TransactionId2,
-                    Offline = transaction.Offline
+                    Offline = transaction.Offline,
+                    TransactionDate = transaction.TransactionDate,
+                    LastAttempt = transaction.LastAttempt,
+                    ReloadTransactionId = transaction.ReloadTransactionId,
+                    BadgeNum = transaction.BadgeNum,
+                    TransactionRequest = transaction.TransactionData,
+                    TransactionResult = transaction.TransactionResult,
+                    InsufficientFunds = transaction.InsufficientFunds,
+                    Duration = transaction.Duration
                 };
 
                 
@@ -150,9 +158,9 @@ namespace Service.CreditHandler
             // Highest TaxRate1 on any item, or 0 when there are no items.
             toReturn.TaxRate = transaction.Sale.SaleItems.OrderByDescending(x => x.TaxRate1).Select(x => x.TaxRate1).FirstOrDefault();
             int multipleTaxRates = transaction.Sale.SaleItems.Where(x => x.TaxRate1 > 0).Any() ? 1 : 0;
-            multipleTaxRates += toReturn.MultipleTaxRates && transaction.Sale.SaleItems.Where(x => x.TaxRate2 > 0).Any() ? 1 : 0;
-            multipleTaxRates += toReturn.MultipleTaxRates && transaction.Sale.SaleItems.Where(x => x.TaxRate3 > 0).Any() ? 1 : 0;
-            multipleTaxRates += toReturn.MultipleTaxRates && transaction.Sale.SaleItems.Where(x => x.TaxRate4 > 0).Any() ? 1 : 0;
+            multipleTaxRates += transaction.Sale.SaleItems.Where(x => x.TaxRate2 > 0).Any() ? 1 : 0;
+            multipleTaxRates += transaction.Sale.SaleItems.Where(x => x.TaxRate3 > 0).Any() ? 1 : 0;
+            multipleTaxRates += transaction.Sale.SaleItems.Where(x => x.TaxRate4 > 0).Any() ? 1 : 0;
             toReturn.MultipleTaxRates = multipleTaxRates > 1;
             // Tax base is the per-unit net clamped at 0, so over-discounted items add no tax.
             // Example: net 9, rate 0.08, Quantity 3 gives 2.16. Deposits are never taxed.
@@ -209,13 +217,13 @@ namespace Service.CreditHandler
                 decimal tieredPricingFee = configuration.GetValue(SettingNames.TIEREDPRICING_TIEREDPRICINGFEE, 0.00M);
                 tieredPricingFeeTypes tieredPricingFeeType = configuration.GetValue<tieredPricingFeeTypes>(SettingNames.TIEREDPRICING_TIEREDPRICINGFEETYPE, tieredPricingFeeTypes.Fixed);
                 tieredPricingTypes tieredPricingType = configuration.GetValue<tieredPricingTypes>(SettingNames.TIEREDPRICING_TIEREDPRICINGTYPE, default(tieredPricingTypes));
-                if (tieredPricingFee > 0 && transaction.TransactionType == TransactionType.Sale)
+                if (tieredPricingFee > 0 && transaction.TransactionType == TransactionType.SALE)
                 {
-                    // Inverted gives non-credit payments a discount. Normal adds a surcharge to
+                    // Discount gives non-credit payments a discount. Fee adds a surcharge to
                     // credit payments. Any other type changes nothing.
-                    if (tieredPricingType == tieredPricingTypes.Inverted)
+                    if (tieredPricingType == tieredPricingTypes.Discount)
                     {
-                        if (transaction.Sale.PaymentTypeId != PaymentTypes.Credit)
+                        if (transaction.Sale.PaymentTypeId != PaymentTypes.CREDIT_CARD)
                         {
                             if (tieredPricingFeeType == tieredPricingFeeTypes.Percentage)
                             {
@@ -247,9 +255,9 @@ namespace Service.CreditHandler
                             }
                         }
                     }
-                    else if (tieredPricingType == tieredPricingTypes.Normal)
+                    else if (tieredPricingType == tieredPricingTypes.Fee)
                     {
-                        if (transaction.Sale.PaymentTypeId == PaymentTypes.Credit)
+                        if (transaction.Sale.PaymentTypeId == PaymentTypes.CREDIT_CARD)
                         {
                             if (tieredPricingFeeType == tieredPricingFeeTypes.Percentage)
                             {
@@ -302,20 +310,20 @@ namespace Service.CreditHandler
         {
             List<TransactionMethod> transactionMethodsToCopy = new List<TransactionMethod>()
             {
-                TransactionMethod.Swipe,
-                TransactionMethod.Scan,
-                TransactionMethod.Token,
-                TransactionMethod.BadgeScan
+                TransactionMethod.CARD,
+                TransactionMethod.BARCODE,
+                TransactionMethod.TOKEN,
+                TransactionMethod.BADGE
             };
 
             // Only these identifying methods are copied. Other methods leave the transaction
             // unchanged.
-            if (copyFrom.TransactionMethod != DataModel.TransactionMethod.NotSet && transactionMethodsToCopy.Contains(copyFrom.TransactionMethod))
+            if (copyFrom.TransactionMethod != default(TransactionMethod) && transactionMethodsToCopy.Contains(copyFrom.TransactionMethod))
             {
                 transaction.TransactionMethod = copyFrom.TransactionMethod;
                 switch(copyFrom.TransactionMethod)
                 {
-                    case DataModel.TransactionMethod.Swipe:
+                    case DataModel.TransactionMethod.CARD:
                         if (transaction.CardSwipes == null)
                         {
                             //this is legacy online mode
@@ -331,13 +339,13 @@ namespace Service.CreditHandler
                         }
                         transaction.CardSwipes.Add(copyFrom.CardSwipes.Where(x => x.CardType == CardType.STORED_VALUE).FirstOrDefault());
                         break;
-                    case DataModel.TransactionMethod.Scan:
+                    case DataModel.TransactionMethod.BARCODE:
                         transaction.Barcode = copyFrom.Barcode;
                         break;
-                    case DataModel.TransactionMethod.Token:
+                    case DataModel.TransactionMethod.TOKEN:
                         transaction.Token = copyFrom.Token;
                         break;
-                    case DataModel.TransactionMethod.BadgeScan:
+                    case DataModel.TransactionMethod.BADGE:
                         // For a badge scan a scanned barcode wins over the badge number.
                         if (!string.IsNullOrEmpty(copyFrom.Barcode))
                         {
@@ -370,11 +378,12 @@ namespace Service.CreditHandler
             else if (transaction.CardSwipes != null && transaction.CardSwipes.Where(x => x.CardType == CardType.STORED_VALUE).Any())
             {
                 string track2Masked = transaction.CardSwipes.Where(x => x.CardType == CardType.STORED_VALUE).FirstOrDefault().Track2Masked;
-                int len = track2Masked.Length > 16 ? 16 : track2Masked.Length;
-                // Starts after the first ';', or at index 0 when there is none. Takes up to 16
-                // characters, so len characters must remain after the start. Example:
+                int start = track2Masked.IndexOf(";") + 1;
+                int len = track2Masked.Length - start > 16 ? 16 : track2Masked.Length - start;
+                // Starts after the first ';', or at index 0 when there is none. Takes up to 16 of
+                // the characters after the start. Example:
                 // ";1234567890123456=…" gives "1234567890123456".
-                toReturn = track2Masked.Substring(track2Masked.IndexOf(";") + 1, len);
+                toReturn = track2Masked.Substring(start, len);
             }
             else if (!string.IsNullOrEmpty(transaction.Token))
             {
@@ -393,7 +402,7 @@ namespace Service.CreditHandler
             string toReturn = string.Empty;
 
             // The token set here is overridden by a barcode or stored-value swipe below.
-            if (transaction.TransactionMethod == DataModel.TransactionMethod.Token)
+            if (transaction.TransactionMethod == DataModel.TransactionMethod.TOKEN)
             {
                 toReturn = transaction.Token;
             }
@@ -423,7 +432,7 @@ namespace Service.CreditHandler
                 }
                 else
                 {
-                    len = track2Masked.Length > 16 ? 16 : track2Masked.Length;
+                    len = track2Masked.Length - track2Masked.IndexOf(";") - 1 > 16 ? 16 : track2Masked.Length - track2Masked.IndexOf(";") - 1;
                 }
 
                 toReturn = track2Masked.Substring(track2Masked.IndexOf(";") + 1, len);

@@ -119,12 +119,19 @@ namespace Service.Device
         /// <summary>
         /// The plug-and-play devices whose USB vendor and product ids are those of the given
         /// device id (such as USB\VID_0BED&amp;PID_1101), each with the "Port" that reaches it:
-        /// here the serial ports under /sys/class/tty. An empty list where none matches.
+        /// first a link (or file) named by the ids (such as VID_0BED&amp;PID_1101) in the folder
+        /// named by the environment variable KIOSK_PNP_LINKS, its path as the port; then the
+        /// serial ports under /sys/class/tty. An empty list where none matches.
         /// </summary>
         public static List<Dictionary<string, object>> FindPnPDevice(string property, string value)
         {
             var found = new List<Dictionary<string, object>>();
             var ids = Regex.Match(value ?? string.Empty, @"VID_([0-9A-Fa-f]{4})[&+]PID_([0-9A-Fa-f]{4})");
+            var links = Environment.GetEnvironmentVariable("KIOSK_PNP_LINKS");
+            if (ids.Success && links != null && File.Exists(Path.Combine(links, ids.Value)))
+            {
+                found.Add(new Dictionary<string, object> { { property, value }, { "Port", Path.Combine(links, ids.Value) } });
+            }
             if (!ids.Success || !Directory.Exists("/sys/class/tty"))
             {
                 return found;

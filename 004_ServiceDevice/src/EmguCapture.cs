@@ -43,7 +43,7 @@ namespace Service.Device
         public override event EventHandler<DeviceAlertArgs> DeviceAlert;
 
         /// <summary>
-        /// Constructor; the camera is opened only by Start.
+        /// Opens the camera; throws when it cannot be opened, so that the factory takes the mock.
         /// </summary>
         /// <param name="width">Frame width in pixels</param>
         /// <param name="height">Frame height in pixels</param>
@@ -51,6 +51,13 @@ namespace Service.Device
         {
             this.width = width;
             this.height = height;
+            using (var probe = new VideoCapture(cameraIndex))
+            {
+                if (!probe.IsOpened)
+                {
+                    throw new Exception($"{deviceName} {cameraIndex} could not be opened");
+                }
+            }
             logger.Info($"{deviceName} configured for {width}x{height}, awaiting Start");
         }
 

@@ -1,3 +1,4 @@
+using Common;
 using Service.Configuration;
 using System;
 using System.Collections.Generic;
@@ -782,7 +783,7 @@ namespace Service.Device
         {
             RBA_API.SetParam(PARAMETER_ID.PR_97, "01");
             RBA_API.ProcessMessage(MESSAGE_ID.M14_SET_TX_TYPE);
-            RBA_API.SetParam(PARAMETER_ID.PR_94, "100");
+            RBA_API.SetParam(PARAMETER_ID.PR_94, amount.ToIntegerCurrency().ToString());
             RBA_API.ProcessMessage(MESSAGE_ID.M13_SET_TX_AMOUNT);
         }
         public void StopEmv()

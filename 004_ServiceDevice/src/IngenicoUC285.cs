@@ -737,7 +737,7 @@ namespace Service.Device
                             }
                             EnableCardSwipes();
                         }
-                        else if (emvCardData.Cid.Equals("00"))
+                        else if (emvCardData.Cid == "00")
                         {
                             // agent discretion
                             CardReadError?.Invoke(this, CardReadErrorTypes.EMV_CID_AAC);

@@ -33,7 +33,7 @@ namespace Service.Device
         /// The last badge number reported, reset to 0 while no card is present. A badge is reported
         /// once per presentation, not on every poll.
         /// </summary>
-        private int lastCard;
+        private ulong lastCard;
 
         /// <summary>
         /// The number of low bits of the 7-byte ID that form the badge number, read on every poll.
@@ -140,9 +140,9 @@ namespace Service.Device
                         }
 
                         // Add Debounce
-                        if ((long)CardNumber != lastCard)
+                        if (CardNumber != lastCard)
                         {
-                            lastCard = (int)CardNumber;
+                            lastCard = CardNumber;
 
                             logger.Info($"RfidReader PcProxPlus - Read badge # {CardNumber}");
                             // Raised on the polling thread, and the next read waits until the

@@ -203,8 +203,9 @@ namespace Service.Device
             logger.Info("Nayax VPOS onReady");
             if (timedOut)
             {
-                nayaxOnReady.Set();
+                // Cleared before the release, so the woken task does not read it as a timeout.
                 timedOut = false;
+                nayaxOnReady.Set();
             }
         }
 

@@ -1,9 +1,13 @@
 // Stand-in for the Emgu CV SDK (the .NET wrapper of OpenCV): only the members the kiosk's
 // EmguCapture uses, named as in Emgu CV 4 (VideoCapture, Mat, CvEnum.CapProp and the ToBitmap
-// extension). No camera is reached through this stand-in: a VideoCapture never opens and
-// QueryFrame gives no frame.
+// extension). Its camera is a folder of image files named by the environment variable
+// KIOSK_CAMERA_FRAMES: a VideoCapture opens when the folder holds images, and QueryFrame gives
+// them in name order, one each 100 ms, over and over, at the size set on the capture.
 using System;
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using Emgu.CV.CvEnum;
 
 namespace Emgu.CV.CvEnum
@@ -25,9 +29,17 @@ namespace Emgu.CV
     /// </summary>
     public class Mat : IDisposable
     {
-        public int Width { get; }
+        internal Bitmap Image { get; }
 
-        public int Height { get; }
+        public int Width
+        {
+            get { return Image?.Width ?? 0; }
+        }
+
+        public int Height
+        {
+            get { return Image?.Height ?? 0; }
+        }
 
         /// <summary>
         /// True when the image holds no pixels.
@@ -41,8 +53,14 @@ namespace Emgu.CV
         {
         }
 
+        internal Mat(Bitmap image)
+        {
+            Image = image;
+        }
+
         public void Dispose()
         {
+            Image?.Dispose();
         }
     }
 
@@ -53,7 +71,7 @@ namespace Emgu.CV
     {
         public static Bitmap ToBitmap(this Mat mat)
         {
-            return new Bitmap(mat.Width, mat.Height);
+            return new Bitmap(mat.Image);
         }
     }
 
@@ -62,11 +80,21 @@ namespace Emgu.CV
     /// </summary>
     public class VideoCapture : IDisposable
     {
+        private const int frameIntervalMs = 100;
+        private readonly string[] frames;
+        private int next;
+        private int width;
+        private int height;
+
         /// <summary>
         /// Opens camera camIndex (0 is the first).
         /// </summary>
         public VideoCapture(int camIndex = 0)
         {
+            string folder = Environment.GetEnvironmentVariable("KIOSK_CAMERA_FRAMES");
+            frames = camIndex == 0 && Directory.Exists(folder)
+                ? Directory.GetFiles(folder).Where(x => new[] { ".png", ".jpg", ".jpeg", ".bmp" }.Contains(Path.GetExtension(x).ToLowerInvariant())).OrderBy(x => x).ToArray()
+                : new string[0];
         }
 
         /// <summary>
@@ -74,7 +102,7 @@ namespace Emgu.CV
         /// </summary>
         public bool IsOpened
         {
-            get { return false; }
+            get { return frames.Length > 0; }
         }
 
         /// <summary>
@@ -82,7 +110,15 @@ namespace Emgu.CV
         /// </summary>
         public bool Set(CapProp property, double value)
         {
-            return false;
+            if (property == CapProp.FrameWidth)
+            {
+                width = (int)value;
+            }
+            else
+            {
+                height = (int)value;
+            }
+            return IsOpened;
         }
 
         /// <summary>
@@ -90,7 +126,15 @@ namespace Emgu.CV
         /// </summary>
         public Mat QueryFrame()
         {
-            return null;
+            if (!IsOpened)
+            {
+                return null;
+            }
+            Thread.Sleep(frameIntervalMs);
+            using (var image = new Bitmap(frames[next++ % frames.Length]))
+            {
+                return new Mat(new Bitmap(image, width > 0 ? width : image.Width, height > 0 ? height : image.Height));
+            }
         }
 
         public void Dispose()

@@ -1,9 +1,20 @@
-// Stand-in for the Nayax Marshall VMC framework (com.bitmick.marshall): only the members the
-// kiosk's VPOS class uses, plus the transport type (vmc_lowlevel_t) through which the framework
-// talks to the terminal and which the kiosk's lowlevel_serial implements. start opens the
-// transport with the configured port and baud rate and stop closes it; nothing is exchanged
-// over it yet, so no callback is called.
+// Stand-in for the Nayax Marshall VMC framework (com.bitmick.marshall), for tests and trials:
+// only the members the kiosk's VPOS class uses, plus the transport type (vmc_lowlevel_t) through
+// which the framework talks to the terminal and which the kiosk's lowlevel_serial implements.
+// In place of the vendor's packets it speaks a line protocol of its own (ASCII, one line ending
+// in LF each) with the stand-in terminal at the other end of the port (stubs/Nayax/terminal.sh):
+//   framework: HELLO (each second until READY), SESSION <0 sale|1 info>, VEND <price cents>,
+//              VENDED <1|0> (what onVendApproved returned), CANCEL
+//   terminal:  READY <serial> (link and vend onReady), BEGIN <funds cents> (onSessionBegin),
+//              APPROVED <card uid hex> (onTransactionInfo, then onVendApproved), DENIED
+//              (onVendDenied), INFO <card uid hex> (onTransactionInfo), SETTLED <1|0> (onSettlement)
+// The callbacks are called on the framework's reader thread. The socket calls do nothing: the
+// stand-in never dials the address it is given.
 using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Text;
+using System.Threading;
 
 namespace com.bitmick.marshall.models
 {
@@ -99,6 +110,15 @@ namespace com.bitmick.marshall.protocol
         {
             transport = lowlevel;
         }
+
+        /// <summary>
+        /// Writes one line to the terminal; false when it could not be written.
+        /// </summary>
+        internal bool send(string line)
+        {
+            byte[] data = Encoding.ASCII.GetBytes(line + "\n");
+            return transport != null && transport.write(data, 0, data.Length);
+        }
     }
 
     /// <summary>
@@ -169,7 +189,14 @@ namespace com.bitmick.marshall.protocol
             }
         }
 
+        private readonly vmc_link link;
         private vend_callbacks_t callbacks;
+        private vend_session_t session;
+
+        internal vmc_vend_t(vmc_link link)
+        {
+            this.link = link;
+        }
 
         public void register_callbacks(vend_callbacks_t callbacks)
         {
@@ -181,10 +208,12 @@ namespace com.bitmick.marshall.protocol
         /// </summary>
         public void session_start(int type)
         {
+            link.send("SESSION " + type);
         }
 
         public void session_cancel()
         {
+            link.send("CANCEL");
         }
 
         /// <summary>
@@ -192,6 +221,37 @@ namespace com.bitmick.marshall.protocol
         /// </summary>
         public void vend_request(vend_session_t session)
         {
+            this.session = session;
+            link.send("VEND " + session.product_price);
+        }
+
+        /// <summary>
+        /// Hands a line of the terminal to the vend callback it stands for.
+        /// </summary>
+        internal void received(string word, string argument)
+        {
+            switch (word)
+            {
+                case "READY":
+                    callbacks?.onReady(session);
+                    break;
+                case "BEGIN":
+                    callbacks?.onSessionBegin(int.Parse(argument, CultureInfo.InvariantCulture));
+                    break;
+                case "APPROVED":
+                    callbacks?.onTransactionInfo(new vend_session_data_t { prop_card_uid = argument });
+                    link.send("VENDED " + (callbacks != null && callbacks.onVendApproved(session) ? 1 : 0));
+                    break;
+                case "DENIED":
+                    callbacks?.onVendDenied(session);
+                    break;
+                case "INFO":
+                    callbacks?.onTransactionInfo(new vend_session_data_t { prop_card_uid = argument });
+                    break;
+                case "SETTLED":
+                    callbacks?.onSettlement(argument == "1");
+                    break;
+            }
         }
     }
 
@@ -276,14 +336,17 @@ namespace com.bitmick.marshall.protocol
         private static readonly object instanceLock = new object();
         private static vmc_framework instance;
         private vmc_configuration configuration;
+        private Thread reader;
+        private volatile bool running;
 
         public vmc_link link { get; } = new vmc_link();
-        public vmc_vend_t vend { get; } = new vmc_vend_t();
+        public vmc_vend_t vend { get; }
         public vmc_socket_t socket { get; } = new vmc_socket_t();
         public vmc_general_t general { get; } = new vmc_general_t();
 
         private vmc_framework()
         {
+            vend = new vmc_vend_t(link);
         }
 
         public static vmc_framework getInstance()
@@ -304,22 +367,87 @@ namespace com.bitmick.marshall.protocol
         }
 
         /// <summary>
-        /// Opens the transport on port_vpos at port_vpos_baud.
+        /// Opens the transport on port_vpos at port_vpos_baud and starts the reader; nothing
+        /// happens when it is running or the port cannot be opened.
         /// </summary>
         public void start()
         {
-            if (link.transport != null && configuration != null && !link.transport.is_open())
+            if (running || link.transport == null || configuration == null)
             {
-                link.transport.open(configuration.port_vpos, configuration.port_vpos_baud);
+                return;
             }
+
+            if (!link.transport.is_open() && !link.transport.open(configuration.port_vpos, configuration.port_vpos_baud))
+            {
+                return;
+            }
+
+            running = true;
+            reader = new Thread(read) { IsBackground = true, Name = "vmc_framework" };
+            reader.Start();
         }
 
         /// <summary>
-        /// Closes the transport.
+        /// Stops the reader and closes the transport.
         /// </summary>
         public void stop()
         {
+            running = false;
             link.transport?.close();
+            if (reader != null && reader != Thread.CurrentThread)
+            {
+                reader.Join(2000);
+            }
+            reader = null;
+        }
+
+        /// <summary>
+        /// Says HELLO each second until the terminal is READY and hands each line it sends to the
+        /// callbacks.
+        /// </summary>
+        private void read()
+        {
+            var line = new StringBuilder();
+            bool ready = false;
+            link.send("HELLO");
+            while (running)
+            {
+                int b = link.transport.read_byte(1000);
+                if (b < 0)
+                {
+                    if (!ready && running)
+                    {
+                        link.send("HELLO");
+                    }
+                    continue;
+                }
+
+                if (b != '\n')
+                {
+                    line.Append((char)b);
+                    continue;
+                }
+
+                string text = line.ToString().Trim();
+                string[] words = text.Split(' ', 2, StringSplitOptions.TrimEntries);
+                line.Clear();
+                string argument = words.Length > 1 ? words[1] : string.Empty;
+                try
+                {
+                    if (words[0] == "READY")
+                    {
+                        ready = true;
+                        byte[] serial = Encoding.ASCII.GetBytes(argument);
+                        Array.Reverse(serial);
+                        link.events?.onReady(new vmc_link.vpos_config_t { vpos_serial = serial });
+                    }
+                    vend.received(words[0], argument);
+                }
+                catch (Exception e)
+                {
+                    Trace.TraceError("vmc_framework: " + text + ": " + e.Message);
+                }
+            }
         }
     }
 }

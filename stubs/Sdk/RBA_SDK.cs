@@ -1,9 +1,18 @@
 // Stand-in for the Ingenico RBA SDK (RBA_SDK): only the members the kiosk's card reader classes
 // (IngenicoUC285, IngenicoSelf) use. The two classes were written against two SDK versions that
 // name messages and parameters differently, so MESSAGE_ID and PARAMETER_ID hold the names of
-// both, each with its own value. No terminal answers this stand-in: Connect and ProcessMessage
-// report ERR_NOT_CONNECTED, GetParam gives an empty string and no handler is called.
+// both, each with its own value. The stand-in takes two names with one number (M07_GET_INFO and
+// M7_GET_UNIT_INFO, PR_168 and P168_GET_PAY_STATUS) as one, and sends its messages under the
+// names of the card request (M23) last made. The terminal is the file named by
+// rs232_config.ComPort (a plain file, a FIFO or a pseudo-terminal): each line written to it after
+// Connect presents one card, in JSON (see RBA_API.Card).
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
 
 namespace RBA_SDK
 {
@@ -148,8 +157,9 @@ namespace RBA_SDK
         public SETTINGS_RS232 rs232_config;
     }
 
+
     /// <summary>
-    /// The SDK's entry points.
+    /// The SDK's entry points, for one terminal at a time.
     /// </summary>
     public static class RBA_API
     {
@@ -160,6 +170,71 @@ namespace RBA_SDK
 
         private static ConnectHandler connectHandler;
         private static DisconnectHandler disconnectHandler;
+
+        /// <summary>
+        /// The status (parameter 84) with no card in the reader; "18" while a chip card is in.
+        /// </summary>
+        private const string Idle = "01";
+
+        /// <summary>
+        /// The unit information M07 / M7 gives in parameters 14 to 36; those not listed are "0".
+        /// </summary>
+        private static readonly Dictionary<int, string> unitInfo = new Dictionary<int, string>
+        {
+            { 14, "STAND-IN" }, { 15, "RBA STAND-IN" }, { 16, "0000000SI000001" }, { 21, "1.0" }, { 22, "1.0" }, { 27, "00000001" }
+        };
+
+        // The connection: the port followed (null when none), the connection's number (a new one
+        // ends the previous follower), the parameters by number, the tags of the EMV message, the
+        // card request last made and the card presented last.
+        private static readonly object sync = new object();
+        private static string port;
+        private static volatile int connection;
+        private static readonly Dictionary<int, string> parameters = new Dictionary<int, string>();
+        private static readonly Queue<KeyValuePair<int, byte[]>> tags = new Queue<KeyValuePair<int, byte[]>>();
+        private static MESSAGE_ID cardRequest;
+        private static Card card;
+
+        /// <summary>
+        /// A card, one line of the port, for example
+        /// {"entry":"M","track2":"411111******1111=2512101*********","cipher":"..."} or
+        /// {"entry":"q","tags":{"9F06":"A0000000031010","9F27":"80","57":"4111111111111111D2512201F"}}.
+        /// </summary>
+        private class Card
+        {
+            /// <summary>
+            /// How the card was read (parameter 169): M swipe, C contactless stripe data, q tap,
+            /// Q chip. A good tap or chip read is followed by the EMV message with Tags.
+            /// </summary>
+            public string Entry { get; set; } = "M";
+
+            /// <summary>
+            /// The read's status (parameter 168): "0" is a good read.
+            /// </summary>
+            public string Status { get; set; } = "0";
+
+            /// <summary>
+            /// A swipe's masked tracks (parameters 170 and 171) and cipher text (172).
+            /// </summary>
+            public string Track1 { get; set; } = string.Empty;
+            public string Track2 { get; set; } = string.Empty;
+            public string Cipher { get; set; } = string.Empty;
+
+            /// <summary>
+            /// The security status M61 gives (parameter 328): "11" clear, "4" to "6" encrypted.
+            /// </summary>
+            public string Crypto { get; set; } = "11";
+
+            /// <summary>
+            /// The key transmission block M90 gives (parameter 478); without one M90 reports "1" in 477.
+            /// </summary>
+            public string Ktb { get; set; } = string.Empty;
+
+            /// <summary>
+            /// EMV tags, hex tag to hex value, sent in this order.
+            /// </summary>
+            public Dictionary<string, string> Tags { get; set; } = new Dictionary<string, string>();
+        }
 
         public static ERROR_ID Initialize()
         {
@@ -179,37 +254,110 @@ namespace RBA_SDK
         }
 
         /// <summary>
-        /// Connects to the terminal; ConnectHandler follows on success.
+        /// Connects to the terminal at rs232_config.ComPort, which must exist, and follows it from
+        /// its present end; ConnectHandler is called before it returns.
         /// </summary>
         public static ERROR_ID Connect(SETTINGS_COMMUNICATION settings)
         {
-            return ERROR_ID.ERR_NOT_CONNECTED;
+            lock (sync)
+            {
+                if (port != null)
+                {
+                    return cardRequest == MESSAGE_ID.M23_CARD_READ ? ERROR_ID.RETURN__CONNECTED : ERROR_ID.ERR_ALREADY_CONNECTED;
+                }
+                string path = settings?.rs232_config.ComPort;
+                if (string.IsNullOrEmpty(path) || !File.Exists(path))
+                {
+                    return ERROR_ID.ERR_NOT_CONNECTED;
+                }
+                port = path;
+                parameters.Clear();
+                parameters[84] = Idle;
+                tags.Clear();
+                cardRequest = MESSAGE_ID.M23_GET_CARD;
+                card = new Card();
+                int number = ++connection;
+                var file = new FileInfo(path);
+                long start = ((FileInfo)file.ResolveLinkTarget(true) ?? file).Length;
+                new Thread(() => Follow(path, start, number)) { IsBackground = true, Name = "RBA_SDK" }.Start();
+            }
+            connectHandler?.Invoke();
+            return ERROR_ID.SUCCESS;
         }
 
         public static ERROR_ID Disconnect()
         {
+            lock (sync)
+            {
+                port = null;
+                connection++;
+            }
             return ERROR_ID.SUCCESS;
         }
 
         /// <summary>
-        /// Sends a message built from the parameters set before it.
+        /// Sends a message built from the parameters set before it. M07 / M7 gives the unit
+        /// information, M29 the version (210), M61 the security status (328: "9" when 321 is "8",
+        /// else the card's), M90 the card's key block (477, 478); M97 reboots the terminal, which
+        /// calls DisconnectHandler and then ConnectHandler before it returns.
         /// </summary>
         public static ERROR_ID ProcessMessage(MESSAGE_ID msgID)
         {
-            return ERROR_ID.ERR_NOT_CONNECTED;
+            lock (sync)
+            {
+                if (port == null)
+                {
+                    return ERROR_ID.ERR_NOT_CONNECTED;
+                }
+                switch (Number(msgID.ToString()))
+                {
+                    case 7:
+                        for (int n = 14; n <= 36; n++)
+                        {
+                            parameters[n] = unitInfo.TryGetValue(n, out string value) ? value : "0";
+                        }
+                        break;
+                    case 23:
+                        cardRequest = msgID;
+                        break;
+                    case 29:
+                        parameters[210] = "STAND-IN";
+                        break;
+                    case 61:
+                        parameters[328] = Get(321) == "8" ? "9" : card.Crypto;
+                        break;
+                    case 90:
+                        parameters[477] = string.IsNullOrEmpty(card.Ktb) ? "1" : "0";
+                        parameters[478] = card.Ktb ?? string.Empty;
+                        break;
+                }
+            }
+            if (msgID == MESSAGE_ID.M97_REBOOT)
+            {
+                disconnectHandler?.Invoke();
+                connectHandler?.Invoke();
+            }
+            return ERROR_ID.SUCCESS;
         }
 
         public static ERROR_ID SetParam(PARAMETER_ID paramID, string value)
         {
+            lock (sync)
+            {
+                parameters[Number(paramID.ToString())] = value ?? string.Empty;
+            }
             return ERROR_ID.SUCCESS;
         }
 
         /// <summary>
-        /// The value of a parameter from the last message; empty when there is none.
+        /// The value of a parameter, as the terminal or SetParam left it; empty when there is none.
         /// </summary>
         public static string GetParam(PARAMETER_ID paramID)
         {
-            return string.Empty;
+            lock (sync)
+            {
+                return Get(Number(paramID.ToString()));
+            }
         }
 
         /// <summary>
@@ -217,7 +365,10 @@ namespace RBA_SDK
         /// </summary>
         public static int GetTagParamLen(MESSAGE_ID msgID)
         {
-            return 0;
+            lock (sync)
+            {
+                return tags.Count > 0 ? tags.Peek().Value.Length : 0;
+            }
         }
 
         /// <summary>
@@ -225,8 +376,130 @@ namespace RBA_SDK
         /// </summary>
         public static int GetTagParam(MESSAGE_ID msgID, out byte[] data)
         {
-            data = new byte[0];
-            return 0;
+            lock (sync)
+            {
+                var tag = tags.Count > 0 ? tags.Dequeue() : new KeyValuePair<int, byte[]>(0, new byte[0]);
+                data = tag.Value;
+                return tag.Key;
+            }
+        }
+
+        /// <summary>
+        /// The number in a message or parameter name: M07_GET_INFO and M7_GET_UNIT_INFO give 7,
+        /// PR_168 and P168_GET_PAY_STATUS give 168.
+        /// </summary>
+        private static int Number(string name)
+        {
+            return int.Parse(new string(name.SkipWhile(c => !char.IsDigit(c)).TakeWhile(char.IsDigit).ToArray()));
+        }
+
+        private static string Get(int number)
+        {
+            return parameters.TryGetValue(number, out string value) ? value : string.Empty;
+        }
+
+        /// <summary>
+        /// Reads the port, from where it ended at Connect, one card a line until the connection
+        /// ends: a plain file as it grows, a FIFO or a pseudo-terminal as it is written.
+        /// </summary>
+        private static void Follow(string path, long start, int number)
+        {
+            try
+            {
+                using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (var reader = new StreamReader(stream))
+                {
+                    if (stream.CanSeek)
+                    {
+                        stream.Seek(start, SeekOrigin.Begin);
+                    }
+                    var line = new StringBuilder();
+                    while (number == connection)
+                    {
+                        int c = reader.Read();
+                        if (c < 0)
+                        {
+                            Thread.Sleep(50);
+                        }
+                        else if (c != '\n')
+                        {
+                            line.Append((char)c);
+                        }
+                        else
+                        {
+                            Present(line.ToString());
+                            line.Clear();
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine($"RBA_SDK stand-in: {path} is no longer read: {ex.Message}");
+            }
+        }
+
+        /// <summary>
+        /// Presents a card as a terminal sends it: a chip's insertion (status "18", M09 / M9), the
+        /// read (M23), after a good tap or chip read the EMV message (M33_03 / M117) with its
+        /// tags, and a chip's removal (M09 / M9). A line or handler that fails is reported on
+        /// standard error and the next line is read.
+        /// </summary>
+        private static void Present(string line)
+        {
+            if (string.IsNullOrWhiteSpace(line))
+            {
+                return;
+            }
+            try
+            {
+                var read = JsonSerializer.Deserialize<Card>(line, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+                bool self = cardRequest == MESSAGE_ID.M23_CARD_READ;
+                bool chip = read.Entry == "Q";
+                lock (sync)
+                {
+                    card = read;
+                    parameters[168] = read.Status ?? string.Empty;
+                    parameters[169] = read.Entry ?? string.Empty;
+                    parameters[170] = read.Track1 ?? string.Empty;
+                    parameters[171] = read.Track2 ?? string.Empty;
+                    parameters[172] = read.Cipher ?? string.Empty;
+                    tags.Clear();
+                    foreach (var tag in read.Tags ?? new Dictionary<string, string>())
+                    {
+                        tags.Enqueue(new KeyValuePair<int, byte[]>(Convert.ToInt32(tag.Key, 16), Convert.FromHexString(tag.Value)));
+                    }
+                }
+                if (chip)
+                {
+                    SetStatus("18", self);
+                }
+                pinpadHandler?.Invoke(self ? MESSAGE_ID.M23_CARD_READ : MESSAGE_ID.M23_GET_CARD);
+                if ((chip || read.Entry == "q") && read.Status == "0")
+                {
+                    pinpadHandler?.Invoke(self ? MESSAGE_ID.M33_03_EMV_AUTHORIZATION_REQUEST : MESSAGE_ID.M117_EMV_QUICK_CHIP);
+                }
+                if (chip)
+                {
+                    SetStatus(Idle, self);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine($"RBA_SDK stand-in: card not presented: {ex}");
+            }
+        }
+
+        /// <summary>
+        /// Sets the status (parameter 84) and sends the status message.
+        /// </summary>
+        private static void SetStatus(string status, bool self)
+        {
+            lock (sync)
+            {
+                parameters[84] = status;
+            }
+            pinpadHandler?.Invoke(self ? MESSAGE_ID.M09_STATUS : MESSAGE_ID.M9_GET_OFFLINE);
         }
     }
 }

@@ -2,6 +2,9 @@ using Service.Configuration.Enums;
 using Service.Device;
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Kiosk.Tests
@@ -67,6 +70,37 @@ namespace Kiosk.Tests
                 Assert.IsType<MockScale>(Scale.Factory(config, service));
                 Assert.IsType<MockSensorBoard>(SensorBoard.Factory(config, service));
                 Assert.Single(alerts);
+            }
+        }
+
+        [Fact]
+        public void TheCameraDeliversFramesAtItsSizeAndWithoutOneTheFactoryTakesTheMock()
+        {
+            using (var db = new TempDatabase())
+            {
+                var config = db.Services.Configuration;
+                var service = new DeviceService();
+                string frames = Path.Combine(Path.GetTempPath(), "kiosk-frames-" + Path.GetRandomFileName());
+                Environment.SetEnvironmentVariable("KIOSK_CAMERA_FRAMES", frames);
+                Assert.IsType<MockCamera>(Camera.Factory(config, service));
+
+                Directory.CreateDirectory(frames);
+                using (var image = new Bitmap(32, 16))
+                {
+                    image.Save(Path.Combine(frames, "frame.png"));
+                }
+                config.SetValue(SettingNames.DEVICES_CAMERAWIDTH, 64);
+                config.SetValue(SettingNames.DEVICES_CAMERAHEIGHT, 48);
+                var camera = Camera.Factory(config, service);
+                Assert.IsType<EmguCapture>(camera);
+                var frame = new TaskCompletionSource<Size>();
+                camera.FrameChanged += (s, bitmap) => frame.TrySetResult(bitmap.Size);
+                camera.Start();
+                Assert.True(frame.Task.Wait(5000));
+                camera.Stop();
+                Environment.SetEnvironmentVariable("KIOSK_CAMERA_FRAMES", null);
+                Directory.Delete(frames, true);
+                Assert.Equal(new Size(64, 48), frame.Task.Result);
             }
         }
     }
