@@ -198,7 +198,7 @@ namespace RBA_SDK
         /// <summary>
         /// A card, one line of the port, for example
         /// {"entry":"M","track2":"411111******1111=2512101*********","cipher":"..."} or
-        /// {"entry":"q","tags":{"9F06":"A0000000031010","9F27":"80","57":"4111111111111111D2512201F"}}.
+        /// {"entry":"q","tags":{"9F06":"A0000000031010","9F27":"80","57":"4111111111111111D2512201000F"}}.
         /// </summary>
         private class Card
         {
@@ -231,7 +231,8 @@ namespace RBA_SDK
             public string Ktb { get; set; } = string.Empty;
 
             /// <summary>
-            /// EMV tags, hex tag to hex value, sent in this order.
+            /// EMV tags, hex tag to hex value (whole bytes; an empty value ends the tags), sent in
+            /// this order.
             /// </summary>
             public Dictionary<string, string> Tags { get; set; } = new Dictionary<string, string>();
         }

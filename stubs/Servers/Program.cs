@@ -19,7 +19,8 @@ namespace Stubs.Servers
         /// </summary>
         private static readonly Dictionary<string, Func<WebApplication>> Servers = new Dictionary<string, Func<WebApplication>>(StringComparer.OrdinalIgnoreCase)
         {
-            { "apriva", () => AprivaServer.Create() }
+            { "apriva", () => AprivaServer.Create() },
+            { "backoffice", () => BackOfficeServer.Create() }
         };
 
         public static async Task<int> Main(string[] args)
