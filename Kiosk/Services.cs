@@ -5,6 +5,9 @@ using Service.Configuration.Enums;
 using Service.CreditHandler;
 using Service.Device;
 using Service.Language;
+using Service.Middleware;
+using Service.Session;
+using Service.TemperatureMonitor;
 using System;
 using System.Data.SQLite;
 using System.IO;
@@ -19,11 +22,33 @@ namespace Kiosk
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
 
+        /// <summary>
+        /// The type of equipment this program is, as provisioning tells the back office.
+        /// </summary>
+        public const int EquipmentTypeId = 1;
+
         public EquipmentRepositorySqlite Repository { get; private set; }
         public ServiceConfiguration Configuration { get; private set; }
         public LanguageService Language { get; private set; }
         public DeviceService Devices { get; private set; }
         public CreditHandlerService CreditHandler { get; private set; }
+        public SessionService Session { get; private set; }
+        public TemperatureMonitorService TemperatureMonitor { get; private set; }
+        /// <summary>
+        /// The back-office sync; null when its settings do not let it be built.
+        /// </summary>
+        public MiddlewareService Middleware { get; private set; }
+
+        /// <summary>
+        /// The middleware, the credit handler or the Nayax terminal asks for the services to be
+        /// built again from the settings.
+        /// </summary>
+        public event EventHandler SoftReboot;
+
+        /// <summary>
+        /// The middleware asks for the machine to be rebooted.
+        /// </summary>
+        public event EventHandler Reboot;
 
         /// <summary>
         /// Opens (or creates) the database, loads the settings from it and, when a settings file
@@ -89,6 +114,11 @@ namespace Kiosk
                     logger.Error(ex, Devices.CreateDeviceServiceAlert("DeviceAlert", "UPT1000 Failure - Failed to initialize"));
                 }
             }
+            var nayax = Devices.GetDevice<INayaxTerminal>();
+            if (nayax != null)
+            {
+                nayax.SoftReboot += OnSoftReboot;
+            }
             Devices.StartAll();
             logger.Info("Device service started");
 
@@ -98,9 +128,38 @@ namespace Kiosk
             CreditHandler.TransactionReversed += (s, e) => logger.Info($"Transaction reversed: {e}");
             CreditHandler.PendingOfflineTransactions += (s, e) => logger.Warn($"Pending offline transactions: {e}");
             CreditHandler.AuthorizationFailure += (s, e) => logger.Error($"Authorization failure: {e}");
+            CreditHandler.SoftReboot += OnSoftReboot;
             CreditHandler.SetCreditHandlerClient(CreateCreditHandlerClient());
             CreditHandler.Start();
             logger.Info($"Credit handler service started with {CreditHandler.Client.GetType().Name}");
+
+            Session = new SessionService();
+            TemperatureMonitor = new TemperatureMonitorService(Devices, Configuration, Repository);
+            try
+            {
+                Middleware = new MiddlewareService(Devices, TemperatureMonitor, CreditHandler, Configuration, Repository, EquipmentTypeId, Session, null);
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, "Running without the middleware service: it needs the settings Middleware.Uri, Middleware.ThreadPauseDuration, Middleware.ErrorCountToReboot and Middleware.TimeoutReboot");
+                return;
+            }
+            Middleware.SoftReboot += OnSoftReboot;
+            Middleware.Reboot += OnReboot;
+            Middleware.Start();
+            logger.Info("Middleware service started");
+        }
+
+        private void OnSoftReboot(object sender, EventArgs e)
+        {
+            logger.Warn($"Soft reboot asked for by {sender?.GetType().Name}");
+            SoftReboot?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void OnReboot(object sender, EventArgs e)
+        {
+            logger.Warn($"Reboot asked for by {sender?.GetType().Name}");
+            Reboot?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -125,10 +184,15 @@ namespace Kiosk
         }
 
         /// <summary>
-        /// Stops the services.
+        /// Stops the services, the middleware first; from then on they raise no SoftReboot or
+        /// Reboot.
         /// </summary>
         public void Stop()
         {
+            SoftReboot = null;
+            Reboot = null;
+            Middleware?.Stop();
+            TemperatureMonitor?.Stop();
             CreditHandler?.Stop();
             Devices?.StopAll();
             Devices?.RemoveAll();

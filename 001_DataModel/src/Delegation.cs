@@ -54,7 +54,12 @@ namespace DataModel
         EQUIPMENTALERT = 1,
         EMAIL = 2,
         RECEIPTEMAIL = 6,
-        RECEIPTSMS = 7
+        RECEIPTSMS = 7,
+        /// <summary>
+        /// A report with no recipient (an event log entry, the outcome of a back-office command),
+        /// stored like an email and sent with the messages.
+        /// </summary>
+        Information = 8
     }
 
     public enum PaymentTypes
@@ -109,7 +114,12 @@ namespace DataModel
         CASH,
         TOKEN,
         BARCODE,
-        BADGE
+        BADGE,
+        /// <summary>
+        /// Stored value for a digital receipt (Volante): the card number is looked up as track
+        /// text, and the badge and the stored-value payment type go on the sale. Value 6.
+        /// </summary>
+        DigitalReceipt
     }
 
     public enum TransactionStatus

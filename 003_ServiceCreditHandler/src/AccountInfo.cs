@@ -35,6 +35,13 @@ namespace Service.CreditHandler
         public bool NewTerms { get; set; }
         public AccountHolderTermsDTO AccountHolderTermsDTO { get; set; }
         public TermsDTO[] TermsDTO { get; set; }
+        /// <summary>
+        /// A gift card (cash card): no holder; a sale over its balance is answered with what it
+        /// still holds.
+        /// </summary>
+        public bool GiftCard { get; set; }
+        public string GiftCardName { get; set; }
+        public VeCash.LoyaltyStatusDTO LoyaltyStatus { get; set; }
     }
 
     public class AccountHolderTermsDTO

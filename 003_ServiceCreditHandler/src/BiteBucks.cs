@@ -5,7 +5,7 @@ using NLog;
 using Service.Configuration;
 using Service.Configuration.Enums;
 using Service.CreditHandler;
-using Service.CreditHandler.TalveNo;
+using static Service.CreditHandler.TalveNo;
 using Service.CreditHandler.VeCash;
 using Service.Session;
 using System;
@@ -203,9 +203,9 @@ namespace Service.CreditHandler
         /// <summary>
         /// This builds an authenticated request. When isVECard is false it targets the connect URI
         /// with the raw connect token as Authorization and takes no query string. When isVECard is
-        /// true it targets the cash card URI with a Bearer token and appends api-version=3.1 when a
-        /// query dictionary is passed. It returns null if building the request throws, and callers
-        /// then fail on SendAsync inside their own catch blocks.
+        /// true it targets the cash card URI with a Bearer token and appends api-version=3.1 and
+        /// the query dictionary, if one is passed. It returns null if building the request throws,
+        /// and callers then fail on SendAsync inside their own catch blocks.
         /// </summary>
         public HttpRequestMessage GetClientRequest(System.Net.Http.HttpMethod method, string action, Dictionary<string, string> queryString = null)
         {
@@ -222,9 +222,8 @@ namespace Service.CreditHandler
             else
             {
                 uri = configurationService.GetValue(SettingNames.CREDITHANDLER_CASHCARD_URI);
-                // api-version is added only when the caller passes queryString. None of the calls
-                // in this file pass one, so their URLs carry only the query text written into the
-                // action string.
+                // api-version goes on every request, followed by the caller's queryString if one
+                // is passed; after query text written into the action string they follow an "&".
                 var alwaysIncludeQueryStrings = new Dictionary<string, string>
                 {
                  { "api-version", "3.1" },
@@ -235,23 +234,22 @@ namespace Service.CreditHandler
                     // ToDictionary throws on duplicate keys, so a caller that also passes
                     // "api-version" makes the request null.
                     alwaysIncludeQueryStrings = alwaysIncludeQueryStrings.Concat(queryString).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
-                    bool first = true;
-                    foreach (var kvp in alwaysIncludeQueryStrings)
+                }
+                bool first = !action.Contains("?");
+                foreach (var kvp in alwaysIncludeQueryStrings)
+                {
+                    if (!first)
                     {
-                        if (!first)
-                        {
-                            stringBuilder.Append("&");
-                        }
-                        else
-                        {
-                            stringBuilder.Append("?");
-                        }
-                        // Keys and values are percent-encoded here. Query text written straight
-                        // into the action string bypasses this encoding.
-                        stringBuilder.AppendFormat("{0}={1}", Uri.EscapeDataString(kvp.Key), Uri.EscapeDataString(kvp.Value));
-                        first = false;
+                        stringBuilder.Append("&");
                     }
-                    stringBuilder.ToString();
+                    else
+                    {
+                        stringBuilder.Append("?");
+                    }
+                    // Keys and values are percent-encoded here. Query text written straight
+                    // into the action string bypasses this encoding.
+                    stringBuilder.AppendFormat("{0}={1}", Uri.EscapeDataString(kvp.Key), Uri.EscapeDataString(kvp.Value));
+                    first = false;
                 }
                 // This URI is built before the trailing slash is added below, so that slash never
                 // changes the request target.
@@ -758,7 +756,7 @@ namespace Service.CreditHandler
                 if (responseTask.Result.IsSuccessStatusCode)
                 {
                     logger.Info("TalveNo GetAccountInfo Success: AccountId: " + transaction.GetStoredValueVeCashCardNumber(isUSATCard));
-                    transaction.TransactionMethod = TransactionMethod.STOREDVALUE;
+                    transaction.TransactionMethod = TransactionMethod.TOKEN;
                     transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
                     creditHandlerService.SaveToDB(transaction);
                 }
@@ -807,7 +805,7 @@ namespace Service.CreditHandler
                     // Callers can match on this exact message text, so it is kept as written.
                     transaction.Message = "ConverIDMatched";
                     transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
-                    transaction.TransactionMethod = TransactionMethod.STOREDVALUE;
+                    transaction.TransactionMethod = TransactionMethod.TOKEN;
                     transaction.StoredValueInfo.AccountHolderId = responseResult.AccountHolderId;
                     transaction.StoredValueInfo.AccountId = responseResult.AccountId;
                     transaction.Token = responseResult.Token;
@@ -990,7 +988,7 @@ namespace Service.CreditHandler
                     // Token always comes from the first account, even when AccountId came from
                     // another one through the barcode match above.
                     transactionData.Token = responseResult.Accounts[0].Token;
-                    transactionData.TransactionMethod = TransactionMethod.STOREDVALUE;
+                    transactionData.TransactionMethod = TransactionMethod.TOKEN;
                     transactionData.StoredValueInfo.StoredValueTransactionType = StoredValueTransactionType.REGISTER;
                     logger.Info(string.Format("VECashCard StoredValueVECardCreateAccount Success: AccountId: {0} Balance: {1}", transactionData.GetStoredValueVeCashCardNumber(isUSATCard), responseResult.Accounts[0].CurrentBalance));
                     transactionData.Status = CreditHandlerTransactionStatus.SUCCESS;
@@ -1202,7 +1200,7 @@ namespace Service.CreditHandler
                             LoyaltyStatus = responseResult.LoyaltyStatus
                         };
                         transaction.StoredValueInfo.AccountHolderId = responseResult.Id.ToString();
-                        transaction.TransactionMethod = TransactionMethod.STOREDVALUE;
+                        transaction.TransactionMethod = TransactionMethod.TOKEN;
                         if (responseResult.Accounts.Length > 0)
                         {
                             transaction.StoredValueInfo.Barcode = responseResult.Accounts[0].Token;
@@ -1231,7 +1229,7 @@ namespace Service.CreditHandler
                             TermsDTO = responseResult.Terms,
                             LoyaltyStatus = responseResult.LoyaltyStatus
                         };
-                        transaction.TransactionMethod = TransactionMethod.STOREDVALUE;
+                        transaction.TransactionMethod = TransactionMethod.TOKEN;
                         if (responseResult.Accounts.Length > 0)
                         {
                             transaction.StoredValueInfo.Barcode = responseResult.Accounts[0].Token;
@@ -1314,7 +1312,7 @@ namespace Service.CreditHandler
                 };
 
                 // Token registration merges the stored token instead of the scanned barcode.
-                if (transactionData.TransactionType == TransactionType.REGISTERTOKEN)
+                if (transactionData.TransactionType == TransactionType.REGISTER_TOKEN)
                 {
                     details.token = transactionData.Token;
                 }
@@ -1332,7 +1330,7 @@ namespace Service.CreditHandler
                 if (responseTask.Result.IsSuccessStatusCode)
                 {
                     transactionData.Message = "StoredValueAddNewCardToAccount";
-                    if (transactionData.TransactionType == TransactionType.REGISTERTOKEN)
+                    if (transactionData.TransactionType == TransactionType.REGISTER_TOKEN)
                     {
                         logger.Info(string.Format("VecashCard Register Fingerprint: {0} Success", transactionData.Id));
                         transactionData.Status = CreditHandlerTransactionStatus.SUCCESS;
@@ -1488,7 +1486,7 @@ namespace Service.CreditHandler
                     equipmentId = configurationService.GetValue(SettingNames.NAME),
                     saleType = "AUTH",
                     totalAmount = transaction.Sale.GrandTotal,
-                    transactionDate = transaction.TransactionDate.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
+                    transactionDate = transaction.TransactionDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
                 };
                 // LoyaltyDiscount is reset before a SALE so that a value from an earlier attempt
                 // cannot change the amount saved below.
@@ -1770,8 +1768,9 @@ namespace Service.CreditHandler
         }
         /// <summary>
         /// This accepts the first loaded terms for the card token: the barcode, then
-        /// transaction.Token, then StoredValueInfo.Barcode. For a LOGIN it then marks REGISTER. For
-        /// any other type it retries the sale right away.
+        /// transaction.Token, then StoredValueInfo.Barcode. For an account lookup (the login,
+        /// BALANCE_INQUIRY) it then marks REGISTER. For any other type it retries the sale right
+        /// away.
         /// </summary>
         public void ApprovedTermsOfService(TransactionData transaction)
         {
@@ -1808,7 +1807,7 @@ namespace Service.CreditHandler
                 transaction.IsToSRequired = false;
                 if (responseTask.Result.IsSuccessStatusCode)
                 {
-                    if (transaction.TransactionType == TransactionType.LOGIN)
+                    if (transaction.TransactionType == TransactionType.BALANCE_INQUIRY)
                     {
                         transaction.StoredValueInfo.StoredValueTransactionType = StoredValueTransactionType.REGISTER;
                         transaction.Status = CreditHandlerTransactionStatus.SUCCESS;

@@ -25,7 +25,7 @@ namespace Service.CreditHandler
         #region Private Fields
 
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
-        private static CancellationTokenSource cts;
+        private CancellationTokenSource cts;
         private static TaskScheduler scheduler = TaskScheduler.Default;
         private static XmlSerializer xs = new XmlSerializer(typeof(Sale));
         private static XmlSerializer xcs = new XmlSerializer(typeof(List<CardData>));

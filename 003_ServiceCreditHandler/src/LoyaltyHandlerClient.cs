@@ -41,13 +41,11 @@ namespace Service.CreditHandler
             // lands on whichever case that value names, not necessarily the default branch.
             switch (configurationService.GetValue(SettingNames.LOYALTYHANDLER_CLIENT, default(loyaltyClientTypes)))
             {
-                case loyaltyClientTypes.USATMorecard:
-                    client = new USATMoreCard(deviceService.GetDevice<IMagneticStripeReader>(), creditHandlerService, configurationService);
-                    break;
+                case loyaltyClientTypes.USATMoreCard:
                 case loyaltyClientTypes.MoreCard:
                     client = new MoreCard(deviceService.GetDevice<IMagneticStripeReader>(), creditHandlerService, configurationService);
                     break;
-                case loyaltyClientTypes.PartnerMag:
+                case loyaltyClientTypes.BiteBucks:
                     client = new BiteBucks(creditHandlerService, configurationService);
                     break;
                 case loyaltyClientTypes.Volante:
@@ -56,8 +54,8 @@ namespace Service.CreditHandler
                 case loyaltyClientTypes.TalveNo:
                     client = new TalveNo(creditHandlerService, configurationService);
                     break;
-                case loyaltyClientTypes.Demo:
-                    client = new Demo(creditHandlerService, configurationService);
+                case loyaltyClientTypes.TradeShow:
+                    client = new MockCreditHandlerClient(deviceService.GetDevice<IMagneticStripeReader>(), creditHandlerService);
                     break;
                 // An unrecognized value still yields a working mock client so the kiosk keeps
                 // running, and the failure is reported through the credit handler service and

@@ -4,7 +4,7 @@ using Service.Device;
 
 namespace Service.CreditHandler
 {
-    public class MockCreditHandlerClient : ICreditHandlerClient
+    public class MockCreditHandlerClient : ICreditHandlerClient, ILoyaltyHandlerClient
 	{
         public string StoredValueName { get; private set; }
         private CreditHandlerTransactionStatus outputStatus;
@@ -68,6 +68,131 @@ namespace Service.CreditHandler
         public void CreditSale(TransactionData transaction)
         {
 
+        }
+        #endregion
+        #region ILoyaltyHandlerClient
+        // As the trade-show loyalty client, every operation ends the transaction as a card payment
+        // does here, with the outcome set by SetTransactionOutputStatus.
+
+        public bool isBAC { get; set; }
+
+        public bool is400Error { get; set; }
+
+        public bool isConvertingBarcode { get; set; }
+
+        public bool LoginCheckout()
+        {
+            return false;
+        }
+
+        public bool ISNewCardAddedToAccount()
+        {
+            return false;
+        }
+
+        public string TransationErrorMessage()
+        {
+            return null;
+        }
+
+        public void StoredValueSearchAccount(TransactionData transaction, bool isAddingNewCard)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void SendReload(TransactionData transaction, ReloadTwoModelDto reload)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredValueSale(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void GetAccountInfo(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void RegisterToken(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void UnregisterToken(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredValueConvertCard(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void CheckCardID(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredValueVECardCreateAccount(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredValueVECardAccountInfoDetails(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void MoreCardRegistation(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void ApprovedTermsOfService(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredValueVECardUpdateInfo(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredValuePinRecover(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredValueAddNewCardToAccount(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredAuth(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void ClaimPoints(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredReversal(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredCapture(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
+        }
+
+        public void StoredValueRedeemPromoCode(TransactionData transaction)
+        {
+            ProcessTransaction(transaction);
         }
         #endregion
         #region old code

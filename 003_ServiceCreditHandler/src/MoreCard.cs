@@ -1,3 +1,4 @@
+using Common;
 using NLog;
 using Service.Configuration;
 using Service.Configuration.Enums;
@@ -269,7 +270,7 @@ namespace Service.CreditHandler
                       
                         // The request text stored with the transaction records only the card data
                         // length. The card data itself is never written into it.
-                        transaction.TransactionRequest = string.Format($"EPortConnectService.getCardInfoPlain(Username, Password, {cpSerialNumberPrefix}, {((CardReaderType)ReaderType).ToString()}, {xCardData.Length}, storedValueCard?.Track2, storedValueCard?.KeySerialNumber, TRAN_RESULT_SUCCESS, string.Empty);", 0);
+                        transaction.TransactionRequest = string.Format($"EPortConnectService.getCardInfoPlain(Username, Password, {cpSerialNumberPrefix}, {((magneticStripeReaderTypes)ReaderType).ToString()}, {xCardData.Length}, storedValueCard?.Track2, storedValueCard?.KeySerialNumber, TRAN_RESULT_SUCCESS, string.Empty);", 0);
 
                         // If cpClient is null, ?. yields null, the next line throws, and the outer
                         // catch logs it. In that case the transaction is not saved and its status
@@ -339,8 +340,7 @@ namespace Service.CreditHandler
 
                 switch (transaction.TransactionMethod)
                 {
-                    case DataModel.TransactionMethod.Tap:
-                    case DataModel.TransactionMethod.Swipe:
+                    case DataModel.TransactionMethod.CARD:
                         {
                             GetUsatCredentials("PROXIMITY");
 
@@ -481,15 +481,14 @@ namespace Service.CreditHandler
 
                 switch (transaction.TransactionMethod)
                 {
-                    case DataModel.TransactionMethod.Tap:
-                    case DataModel.TransactionMethod.Swipe:
+                    case DataModel.TransactionMethod.CARD:
                         {
                             if (transaction.StoredValueInfo != null)
                             {
-                                // A tap or swipe reload needs a CASH-type card among the swipes.
+                                // A card reload needs the funding card (CREDIT) among the swipes.
                                 // If none is found, the reload fails without contacting the
                                 // network.
-                                CardData cashCard = transaction.CardSwipes.Where(x => x.CardType == CardType.CASH).FirstOrDefault();
+                                CardData cashCard = transaction.CardSwipes.Where(x => x.CardType == CardType.CREDIT).FirstOrDefault();
 
                                 if (cashCard != null)
                                 {
@@ -499,11 +498,11 @@ namespace Service.CreditHandler
                                     // not an integer. The same is true of the indexer when the
                                     // consumerId key is absent, so both must already be set before
                                     // this point.
-                                    transaction.TransactionRequest = string.Format("EPortConnectService.replenishPlain({0}, password, {1}, {2},  {3}, {4},{5}, TRAN_ATTR_OFFLINE_FALSE", this.cpUsername, cpSerialNumberPrefix, usatTransactionID, transaction.ReloadAmount.ToIntegerCurrency(), int.Parse(transaction.StoredValueInfo.AccountId), int.Parse(transaction.StoredValueInfo.Attributes["consumerId"]));
+                                    transaction.TransactionRequest = string.Format("EPortConnectService.replenishCash({0}, password, {1}, {2},  {3}, {4},{5}, TRAN_ATTR_OFFLINE_FALSE", this.cpUsername, cpSerialNumberPrefix, usatTransactionID, transaction.ReloadAmount.ToIntegerCurrency(), int.Parse(transaction.StoredValueInfo.AccountId), int.Parse(transaction.StoredValueInfo.Attributes["consumerId"]));
 
-                                    // The tap/swipe branch calls replenishCash even though the
-                                    // logged request names replenishPlain. The card's Track2 read
-                                    // above is never sent.
+                                    // The funding card is charged by the credit handler (the
+                                    // reload's ReloadTransactionId); ePort Connect only books the
+                                    // amount, so its Track2 is not sent.
                                     EC2ReplenishResponse replenishResponse = cpClient?.replenishCash(this.cpUsername, this.cpPassword, cpSerialNumberPrefix, usatTransactionID, transaction.ReloadAmount.ToIntegerCurrency(), int.Parse(transaction.StoredValueInfo.AccountId), int.Parse(transaction.StoredValueInfo.Attributes["consumerId"]), TRAN_ATTR_OFFLINE_FALSE);
                                    
                                     transaction.TransactionResult += ((EC2AuthResponse)replenishResponse).ToXml();
@@ -514,27 +513,26 @@ namespace Service.CreditHandler
                                         {
                                             logger.Info(string.Format("USAT Reload - ActionCode set to 1/TRUE - New transactionId detected, attempting retry using TransactionId: {0}", replenishResponse.newTranId));
                                             transaction.TransactionId = replenishResponse.newTranId.ToString();
-                                            // The retry goes back through
-                                            // creditHandlerService.Reload, not straight to this
-                                            // method. The transaction is still saved below, after
-                                            // the retry returns.
-                                            creditHandlerService.Reload(transaction);
+                                            // The retry sends the reload again under the new id,
+                                            // as the sale does. The transaction is still saved
+                                            // below, after the retry returns.
+                                            SendReload(transaction, reloadDto);
                                         }
                                         else if (replenishResponse.returnCode == (int)USATReturnCodeType.AUTH_FAILED && replenishResponse.returnMessage == "Authentication failure")
                                         {
-                                            logger.Error(creditHandlerService.OnAuthorizationFailure(string.Format("Reload replenishPlain: {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)replenishResponse.returnCode, replenishResponse.returnCode, replenishResponse.returnMessage, replenishResponse.serialNumber)));
+                                            logger.Error(creditHandlerService.OnAuthorizationFailure(string.Format("Reload replenishCash: {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)replenishResponse.returnCode, replenishResponse.returnCode, replenishResponse.returnMessage, replenishResponse.serialNumber)));
                                             transaction.Status = CreditHandlerTransactionStatus.FAILURE;
                                         }
                                         else
                                         {
-                                            logger.Error(string.Format("Reload replenishPlain: ReturnCode Failure {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)replenishResponse.returnCode, replenishResponse.returnCode, replenishResponse.returnMessage, replenishResponse.serialNumber));
+                                            logger.Error(string.Format("Reload replenishCash: ReturnCode Failure {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)replenishResponse.returnCode, replenishResponse.returnCode, replenishResponse.returnMessage, replenishResponse.serialNumber));
                                             transaction.StoredValueInfo.AccountId = replenishResponse.cardId.ToString();
                                             transaction.Status = CreditHandlerTransactionStatus.FAILURE;
                                         }
                                     }
                                     else
                                     {
-                                        logger.Info(string.Format("Reload replenishPlain: ReturnCode Success {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)replenishResponse.returnCode, replenishResponse.returnCode, replenishResponse.returnMessage, replenishResponse.serialNumber));
+                                        logger.Info(string.Format("Reload replenishCash: ReturnCode Success {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)replenishResponse.returnCode, replenishResponse.returnCode, replenishResponse.returnMessage, replenishResponse.serialNumber));
                                         transaction.StoredValueInfo.Balance = replenishResponse.replenishBalanceAmount.ToCurrency();
                                         transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
                                         // The reload record is written only on success. The
@@ -561,7 +559,7 @@ namespace Service.CreditHandler
                         }
                         break;
 
-                    case DataModel.TransactionMethod.Cash:
+                    case DataModel.TransactionMethod.CASH:
                         {
                             if (transaction.StoredValueInfo != null)
                             {
@@ -604,7 +602,7 @@ namespace Service.CreditHandler
                                         {
                                             logger.Info(string.Format("USAT actionCode set to 1/TRUE - New transactionId detected, attempting retry using TransactionId: {0}", replenishResponse.newTranId));
                                             transaction.TransactionId = replenishResponse.newTranId.ToString();
-                                            creditHandlerService.Reload(transaction);
+                                            SendReload(transaction, reloadDto);
                                         }
                                         else if (replenishResponse.returnCode == (int)USATReturnCodeType.AUTH_FAILED && replenishResponse.returnMessage == "Authentication failure")
                                         {

@@ -7,16 +7,14 @@ using Service.Configuration.Enums;
 using Service.Configuration;
 using Newtonsoft.Json;
 using System.Text;
-using Service.CreditHandler.TalveNo;
-using Service.Util.Enums;
+using static Service.CreditHandler.TalveNo;
 using System.Threading.Tasks;
-using Service.CreditHandler.Models;
 using System.Net;
 using Newtonsoft.Json.Linq;
 
 namespace Service.CreditHandler
 {
-    public class TalveNo : ILoyaltyHandlerClient
+    public partial class TalveNo : ILoyaltyHandlerClient
     {
         private static readonly NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
         public String StoredValueName { get; private set; }
@@ -39,6 +37,7 @@ namespace Service.CreditHandler
         {
             this.configurationService = configurationService;
             this.creditHandlerService = creditHandlerService;
+            StoredValueName = "TalveNo";
 
             webToken = configurationService.GetValue(SettingNames.STOREDVALUECARD_WEBTOKEN);
             kioskName = configurationService.GetValue(SettingNames.NAME);
@@ -267,8 +266,8 @@ namespace Service.CreditHandler
             try
             {
                 string accountId = transaction.GetStoredValueCardNumber();
-                // accountId is built here but never used. The request below puts the untransformed
-                // card number into the path.
+                // Cards with this prefix are known to the server by their account_info, as
+                // StoredValueSale sends them.
                 if (accountId.Substring(0, 6) == QUADPREFIX)
                 {
                     // This needs at least 15 characters, or Substring throws and the exception is
@@ -276,7 +275,7 @@ namespace Service.CreditHandler
                     accountId = "quadbb~" + accountId.Substring(0, 15);
                 }
 
-                HttpRequestMessage message = GetClientRequest(HttpMethod.Get, "migrate/account/" + transaction.GetStoredValueCardNumber(), null);
+                HttpRequestMessage message = GetClientRequest(HttpMethod.Get, "migrate/account/" + accountId, null);
 
                 Task<HttpResponseMessage> response = client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
                 response.Wait();                               //Returns on response recieved http call finished returning

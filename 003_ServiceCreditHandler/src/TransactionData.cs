@@ -44,7 +44,14 @@ namespace Service.CreditHandler
                 if (value != _status)
                 {
                     _status = value;
-                    OnPropertyChanged();
+                    if (SuppressEvents)
+                    {
+                        pendingStatusEvent = true;
+                    }
+                    else
+                    {
+                        OnPropertyChanged();
+                    }
                 }
 
             }
@@ -92,5 +99,27 @@ namespace Service.CreditHandler
         /// </summary>
         public bool IsSplitPayment { get; set; }
         public decimal AuthAmount { get; set; }
+        /// <summary>
+        /// The amount a stored-value sale was charged when the processor applied a loyalty
+        /// discount; 0 without one.
+        /// </summary>
+        public decimal LoyaltyDiscount { get; set; }
+        /// <summary>
+        /// While true, a Status change raises no PropertyChanged; RaisePendingEvents raises it
+        /// afterwards, so listeners see the status once it is saved.
+        /// </summary>
+        public bool SuppressEvents { get; set; }
+        private bool pendingStatusEvent;
+        /// <summary>
+        /// Raises the Status change held back while SuppressEvents was true.
+        /// </summary>
+        public void RaisePendingEvents()
+        {
+            if (pendingStatusEvent)
+            {
+                pendingStatusEvent = false;
+                OnPropertyChanged(nameof(Status));
+            }
+        }
     }
 }

@@ -680,7 +680,7 @@ namespace Service.CreditHandler
                 if (transaction.TransactionMethod == TransactionMethod.DigitalReceipt)
                 {
                     transaction.Sale.BadgeNum = transaction.BadgeNum;
-                    transaction.Sale.PaymentTypeId = PaymentTypes.StoredValue;
+                    transaction.Sale.PaymentTypeId = PaymentTypes.STORED_VALUE;
                 }
 
                 if (SetCustomerId(transaction))

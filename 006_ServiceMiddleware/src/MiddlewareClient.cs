@@ -2,7 +2,6 @@ using DataModel.Repositories;
 using Newtonsoft.Json;
 using NLog;
 using Service.Middleware.Model;
-using Service.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -1526,7 +1525,7 @@ namespace Service.Middleware
                             
                             var newMiddlewareLog2 = new DataModel.Middleware
                             {
-                                ReferenceId = alerts[0].Recipient,
+                                ReferenceId = alerts[0].Recipient ?? DateTime.Now.ToString("yyyyMMddHHmmssfff"),
                                 Type = "PostMessages",
                                 Request = request.ToString() + json,
                                 Response = response.ToString(),

@@ -268,7 +268,7 @@ namespace Service.Middleware
 											UpdateProducts();
 											UpdateAdvertisements();
 											UpdateMetadata();
-											UpdateWeather();
+											Weather = UpdateWeather() ?? Weather;
 											break;
 
 										case "ResetTerminal":
@@ -403,7 +403,7 @@ namespace Service.Middleware
 				metadataDTO.MacAddress = metadataDTO.Tag = macAddress;
 
 				var version = Assembly.GetEntryAssembly()
-					.GetCustomAttribute<AssemblyFileVersionAttribute>().Version;
+					.GetCustomAttribute<AssemblyFileVersionAttribute>()?.Version;
 				metadataDTO.Version = version ?? "";
 
 				if (sensorBoard != null && !(sensorBoard is MockSensorBoard))
@@ -653,7 +653,7 @@ namespace Service.Middleware
 									// A slot the server still lists is dropped from both the
 									// leftover list and the returned list; whatever remains
 									// afterwards has been removed on the server.
-									planogramSlots.Remove(repositoryPlanogramSlot);
+									planogramSlots.RemoveAll(x => x.Id == repositoryPlanogramSlot.Id);
 								}
 							}
 						}
@@ -968,14 +968,13 @@ namespace Service.Middleware
 							}
 						}
 					}
-					// The wait sits inside the try, so an exception skips it and the loop retries
-					// at once without pausing.
-					cts.Token.WaitHandle.WaitOne(interval);
 				}
 				catch (Exception e)
 				{
 					middlewareLogger.Error(e, "MiddlewareService - An unhandled exception has occured while posting Cash Collections");
 				}
+
+				cts.Token.WaitHandle.WaitOne(interval);
 			}
 		}
 
@@ -1181,7 +1180,7 @@ namespace Service.Middleware
 						{
 							middlewareLogger.Info($"Removing {itemsToRemove.Count()} Advertisements");
 							itemsToRemove.ForEach(x => localAds.Remove(x));
-							itemsToRemove.ForEach(x => repository.RemoveDataFile(x.DataFile));
+							itemsToRemove.Where(x => x.DataFile != null).ToList().ForEach(x => repository.RemoveDataFile(x.DataFile));
 							repository.RemoveAdvertisements(itemsToRemove);
 						}
 
@@ -1415,7 +1414,7 @@ namespace Service.Middleware
 					// This stores cumulative bytes received since the interface came up, not the
 					// rate; the daily pass takes differences between samples.
 					stat.Value = nic[i].GetIPv4Statistics().BytesReceived.ToString();
-					stat.Timeframe = DataModel.TimeframeTypes.Second;
+					stat.Timeframe = DataModel.TimeframeTypes.TEN_MIN;
 					stat.Created = DateTime.Now;
 					stats.Add(stat);
 				}
@@ -1439,7 +1438,7 @@ namespace Service.Middleware
 
 		public void DailyNetworkUsage()
 		{
-			var allstats = repository.GetNetworkUsage(DateTime.Now.AddDays(-1), null, null, null, DataModel.TimeframeTypes.Second).GroupBy(x => x.Key).ToList();
+			var allstats = repository.GetNetworkUsage(DateTime.Now.AddDays(-1), null, null, null, DataModel.TimeframeTypes.TEN_MIN).GroupBy(x => x.Key).ToList();
             List<DataModel.Stats> stats = new List<DataModel.Stats>();
 			List<DataModel.Stats> newstats = new List<DataModel.Stats>();
             try
@@ -1456,9 +1455,9 @@ namespace Service.Middleware
                     // key over the past day; samples of 1000 and 6000 give 5000. This relies on
                     // the repository returning each key's samples in time order.
                     stat.Value = (long.Parse(stats[stats.Count - 1].Value) - long.Parse(stats[0].Value)).ToString();
-                    stat.Timeframe = DataModel.TimeframeTypes.Day;
+                    stat.Timeframe = DataModel.TimeframeTypes.DAY;
                     stat.Created = DateTime.Now;
-                    // Removing the per-second samples once they are rolled up keeps the next daily
+                    // Removing the TEN_MIN samples once they are rolled up keeps the next daily
                     // pass from counting them again.
                     repository.RemoveNetworkUsage(stats);
                     newstats.Add(stat);

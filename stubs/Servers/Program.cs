@@ -20,7 +20,12 @@ namespace Stubs.Servers
         private static readonly Dictionary<string, Func<WebApplication>> Servers = new Dictionary<string, Func<WebApplication>>(StringComparer.OrdinalIgnoreCase)
         {
             { "apriva", () => AprivaServer.Create() },
-            { "backoffice", () => BackOfficeServer.Create() }
+            { "usat", () => UsatServer.Create() },
+            { "heartland", () => HeartlandServer.Create() },
+            { "backoffice", () => BackOfficeServer.Create() },
+            { "volante", () => VolanteServer.Create() },
+            { "talveno", () => TalveNoServer.Create() },
+            { "cashcard", () => CashCardServer.Create() }
         };
 
         public static async Task<int> Main(string[] args)

@@ -45,8 +45,7 @@ namespace Kiosk.Tests
 
     /// <summary>
     /// The credit handler service with its client, built and started as the program's start builds
-    /// them. All credit tests live in this one class: the service keeps its cancellation source in
-    /// a static field, so two services in one process must not run at once.
+    /// them. The credit tests live in this one class, so they run one after another.
     /// </summary>
     public class CreditHandlerTests : IClassFixture<AprivaStandIn>
     {
@@ -95,7 +94,7 @@ namespace Kiosk.Tests
             finally
             {
                 services.Stop();
-                // The worker loops end at their next wait; let them go before the next service.
+                // The worker loops end at their next wait.
                 Thread.Sleep(300);
             }
         }
@@ -543,6 +542,36 @@ namespace Kiosk.Tests
                     // With offline sales off, a pending sale is not replayed.
                     Assert.Equal("SUBMITTED", s.Repository.GetTransaction(sale.Id).Status);
                 }, c => c.SetValue(SettingNames.CREDITHANDLER_MAXLIFETIME, 30));
+            }
+        }
+
+        [Fact]
+        public void AfterASoftRebootTheStoppedServiceSendsNothingMore()
+        {
+            using (var db = new TempDatabase())
+            {
+                TransactionData late = null;
+                Run(db.Services, creditHandlerClientTypes.TradeShow, s =>
+                {
+                    // Six sales fall due together and keep the worker in one pass of about 3 s, past
+                    // the stop and the new start; the late sale falls due after that.
+                    var busy = Enumerable.Range(1, 6).Select(i => Card(TransactionType.SALE, i)).ToList();
+                    late = Card(TransactionType.SALE, 9.00m);
+                    foreach (var x in busy.Append(late))
+                    {
+                        x.NumberOfAttempts = x == late ? 8 : 3;
+                        x.LastAttempt = DateTime.Now;
+                        Submit(s, x);
+                    }
+                    Assert.NotEqual("SUBMITTED", WaitFor(s, busy[0].Id, x => x.Status != "SUBMITTED").Status);
+                });
+
+                // The soft reboot: the services stopped, then built and started again.
+                Run(new Services(db.File), creditHandlerClientTypes.TradeShow, s =>
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0, (late.LastAttempt.AddSeconds(10) - DateTime.Now).TotalSeconds)));
+                    Assert.Equal("SUBMITTED", s.Repository.GetTransaction(late.Id).Status);
+                });
             }
         }
 

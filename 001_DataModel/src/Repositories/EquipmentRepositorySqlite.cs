@@ -794,6 +794,7 @@ namespace DataModel.Repositories
                             }
                             break;
                         case MessageTypes.EMAIL:
+                        case MessageTypes.Information:
                             if (!string.IsNullOrEmpty(subject))
                             {
                                 var emailToSend = new Message { MessageType = (int)messageType, MessageTime = DateTime.Now, Recipient = recipient, Subject = subject, Body = body };
@@ -889,7 +890,7 @@ namespace DataModel.Repositories
             {
                 using (var context = new EfDbContext(connectionString))
                 {
-                    List<MessageTypes> messageTypes = new List<MessageTypes>() { MessageTypes.EMAIL, MessageTypes.RECEIPTEMAIL, MessageTypes.RECEIPTSMS };
+                    List<MessageTypes> messageTypes = new List<MessageTypes>() { MessageTypes.EMAIL, MessageTypes.RECEIPTEMAIL, MessageTypes.RECEIPTSMS, MessageTypes.Information };
                     // Equipment alerts are excluded here because GetPendingEvents returns them
                     // separately.
                     emailsToSubmit = context.Messages.Where(s => s.ProcessedDate == null && messageTypes.Contains((MessageTypes)s.MessageType)).ToList();

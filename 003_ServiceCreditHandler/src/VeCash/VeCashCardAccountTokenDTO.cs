@@ -1,5 +1,5 @@
 using System;
-using Service.CreditHandler.TalveNo;
+using static Service.CreditHandler.TalveNo;
 
 namespace Service.CreditHandler.VeCash
 {

@@ -1,3 +1,4 @@
+using Common;
 using DataModel;
 using NLog;
 using Service.Configuration;
@@ -13,14 +14,13 @@ using System.ServiceModel.Channels;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Service.CreditHandler.TalveNo;
 
 namespace Service.CreditHandler
 {
     /// <summary>
     /// This component integrates with USATech to handle credit card transactions
     /// </summary>
-    public class MoreHeartland : ICreditHandlerClient
+    public class USAT : ICreditHandlerClient
     {
         /// <summary>
         /// The Logger object used to log messages.
@@ -70,7 +70,7 @@ namespace Service.CreditHandler
         private ICreditHandlerService creditHandlerService;
         private Heartland heartland;
 
-        public MoreHeartland(IMagneticStripeReader msr, ICreditHandlerService creditHandlerService, IConfigurationService configurationService, Heartland heartland)
+        public USAT(IMagneticStripeReader msr, ICreditHandlerService creditHandlerService, IConfigurationService configurationService, Heartland heartland)
         {
             this.msr = msr;
             this.creditHandlerService = creditHandlerService;
@@ -246,9 +246,9 @@ namespace Service.CreditHandler
         {
             try
             {
-                // Only a swipe already typed as STOREDVALUE is used. When there is no such swipe,
+                // Only a swipe already typed as STORED_VALUE is used. When there is no such swipe,
                 // a non-empty transaction Token is sent as the track data instead.
-                CardData storedValueCard = transaction.CardSwipes.Where(cd => cd.CardType == CardType.STOREDVALUE).FirstOrDefault();
+                CardData storedValueCard = transaction.CardSwipes.Where(cd => cd.CardType == CardType.STORED_VALUE).FirstOrDefault();
                 string token = transaction.Token;
                 if (storedValueCard != null || !string.IsNullOrEmpty(token))
                 {
@@ -261,7 +261,7 @@ namespace Service.CreditHandler
 
                     // The request text records the length of track2, not its value, so card data
                     // does not end up in the stored request.
-                    transaction.TransactionRequest = string.Format(string.Format("EPortConnectService.getCardInfoPlain(Username, Password, {0}, {1}, {2}, storedValueCard?.Track2, storedValueCard?.KeySerialNumber, TRAN_RESULT_SUCCESS, string.Empty);", cpSerialNumberPrefix, ((CardReaderType)ReaderType).ToString(), track2.Length));
+                    transaction.TransactionRequest = string.Format(string.Format("EPortConnectService.getCardInfoPlain(Username, Password, {0}, {1}, {2}, storedValueCard?.Track2, storedValueCard?.KeySerialNumber, TRAN_RESULT_SUCCESS, string.Empty);", cpSerialNumberPrefix, ((magneticStripeReaderTypes)ReaderType).ToString(), track2.Length));
 
 
                     EC2CardInfo response = cpClient?.getCardInfoPlain(cpUsername, cpPassword, cpSerialNumberPrefix, track2, TRAN_RESULT_SUCCESS, TRAN_ATTR_OFFLINE_FALSE);
@@ -309,11 +309,6 @@ namespace Service.CreditHandler
                 }
 
                 creditHandlerService.SaveToDB(transaction);
-
-                logger.Error(String.Format("USAT GetAccountInfo was passed an invalid TransactionMethod ({0})", transaction.TransactionMethod));
-                transaction.Status = CreditHandlerTransactionStatus.FAILURE;
-                creditHandlerService.SaveToDB(transaction);
-
             }
             catch (Exception e)
             {
@@ -335,8 +330,8 @@ namespace Service.CreditHandler
 
                 switch (transaction.TransactionMethod)
                 {
-                    case TransactionMethod.SWIPE:
-                    case TransactionMethod.MANUAL:
+                    case TransactionMethod.CARD:
+                    case TransactionMethod.TOKEN:
                         GetUsatCredentials("PROXIMITY");
                         // The grand total is converted to integer currency before it is sent. For
                         // example, a 1.25 total would go out as 125, assuming ToIntegerCurrency
@@ -367,13 +362,12 @@ namespace Service.CreditHandler
                             if (response.returnCode != 2)
                             {
                                 // When the gateway asks for a retry with a new transaction id, the
-                                // id is replaced and the sale is sent to CreditSale, which is the
-                                // Heartland bank card path, not back into this method.
+                                // id is replaced and the stored-value sale is sent again.
                                 if (response.actionCode == 1 && response.newTranId != 0)
                                 {
                                     logger.Info(string.Format("USAT actionCode set to 1/TRUE - New transactionId detected, attempting retry using TransactionId: {0}", response.newTranId));
                                     transaction.TransactionId = response.newTranId.ToString();
-                                    this.CreditSale(transaction);
+                                    this.StoredCardCreditSale(transaction);
                                 }
                                 else if (response.returnCode == 0 && response.returnMessage == "Authentication failure")
                                 {
@@ -470,24 +464,20 @@ namespace Service.CreditHandler
                     // The dependent bank card charge is created only once. On later calls
                     // ReloadTransaction is already set, so only its status is checked and no
                     // second charge is made.
+                    // The swipes are typed first, so the CREDIT tests below see the detected types.
+                    transaction.CardSwipes.ForEach(x => GetCardDataType(x));
                     if(transaction.ReloadTransaction == null)  
-                        if (transaction.CardSwipes.Any(x => x.CardType == CardType.BANKCARD))
+                        if (transaction.CardSwipes.Any(x => x.CardType == CardType.CREDIT))
                         {
-                            // The swipes are typed first, so the BANKCARD filter below sees the
-                            // detected types.
-                            transaction.CardSwipes.ForEach(x => 
-                            { 
-                                GetCardDataType(x);
-                            });
                             transaction.ReloadTransaction = new TransactionData()
                             {
-                                CardSwipes = transaction.CardSwipes.Where(x => x.CardType == CardType.BANKCARD).ToList(),
+                                CardSwipes = transaction.CardSwipes.Where(x => x.CardType == CardType.CREDIT).ToList(),
                                 Status = CreditHandlerTransactionStatus.SUBMITTED,
-                                TransactionMethod = TransactionMethod.SWIPE,
+                                TransactionMethod = TransactionMethod.CARD,
                                 Sale = new Sale()
                                 {
                                     TransactionDate = DateTime.Now,
-                                    PaymentTypeId = PaymentTypes.Credit,
+                                    PaymentTypeId = PaymentTypes.CREDIT_CARD,
                                     GrandTotal = transaction.ReloadAmount,
                                     SaleItems = new List<SaleItem>()
                                     {
@@ -500,7 +490,7 @@ namespace Service.CreditHandler
                                         }
                                     }
                                 },
-                                TransactionType = TransactionType.CREDIT,
+                                TransactionType = TransactionType.SALE,
                                 ReloadAmount = transaction.ReloadAmount,
                                 Offline = false
                             };
@@ -528,7 +518,7 @@ namespace Service.CreditHandler
                         transaction.TransactionId2 = Guid.NewGuid().ToString();
                     }
 
-                    ReloadDto reloadDto = new ReloadDto()
+                    ReloadTwoModelDto reloadDto = new ReloadTwoModelDto()
                     {
                         card_number = transaction.GetStoredValueCardNumber(),
                         external_reference_id = Guid.NewGuid().ToString(),
@@ -599,7 +589,7 @@ namespace Service.CreditHandler
         }
 
         /// <summary>Attempts to SENDReload a Stored Value card</summary>
-        private void SendReload(TransactionData transaction, ReloadDto reloadCashCardDto)
+        private void SendReload(TransactionData transaction, ReloadTwoModelDto reloadCashCardDto)
         {
             try
             {
@@ -613,14 +603,14 @@ namespace Service.CreditHandler
 
                 switch (transaction.TransactionMethod)
                 {
-                    case TransactionMethod.SWIPE:
-                    case TransactionMethod.MANUAL:
+                    case TransactionMethod.CARD:
+                    case TransactionMethod.TOKEN:
                         if (transaction.StoredValueInfo != null)
                         {
-                            // The card path needs a BANKCARD swipe on the transaction. It proceeds
+                            // The card path needs a CREDIT swipe on the transaction. It proceeds
                             // with AccountId and consumerId already in StoredValueInfo, and these
                             // must parse as int.
-                            CardData swipedCard = transaction.CardSwipes.Where(x => x.CardType == CardType.BANKCARD).FirstOrDefault();
+                            CardData swipedCard = transaction.CardSwipes.Where(x => x.CardType == CardType.CREDIT).FirstOrDefault();
                             if (swipedCard != null)
                             {
                                 transaction.TransactionRequest = string.Format(string.Format("EPortConnectService.replenishPlain({0}, password, {1}, {2},  {3}, {4},{5}, TRAN_ATTR_OFFLINE_FALSE", cpUsername, cpSerialNumberPrefix, authId, transaction.ReloadAmount.ToIntegerCurrency(), int.Parse(transaction.StoredValueInfo.AccountId), int.Parse(transaction.StoredValueInfo.Attributes["consumerId"])));
@@ -689,7 +679,7 @@ namespace Service.CreditHandler
                             if (string.IsNullOrEmpty(transaction.StoredValueInfo.AccountId) || !transaction.StoredValueInfo.Attributes.TryGetValue("consumerId", out consumerId))
                             {
                                 logger.Warn("USAT Reload Cash - missing required AccountId/ConsumerId - attempting to retreive via call to USAT");
-                                CardData storedValueCard = transaction.CardSwipes.Where(cd => cd.CardType == CardType.STOREDVALUE).FirstOrDefault();
+                                CardData storedValueCard = transaction.CardSwipes.Where(cd => cd.CardType == CardType.STORED_VALUE).FirstOrDefault();
                                 if (storedValueCard != null)
                                 {
                                     EC2CardInfo response = cpClient?.getCardInfoPlain(cpUsername, cpPassword, cpSerialNumberPrefix, storedValueCard?.Track2, TRAN_RESULT_SUCCESS, TRAN_ATTR_OFFLINE_FALSE);
@@ -777,10 +767,12 @@ namespace Service.CreditHandler
             }
         }
 
-        /// <summary>Submit each transaction to USATech as a batch</summary>
+        /// <summary>Submit each stored-value transaction to USATech as a batch; the bank-card auths, made at Heartland, are captured there</summary>
         /// <param name="transactions">List of credit card transactions to submit as a batch</param>
         public void BatchTransactions(List<TransactionData> transactions)
         {
+            // mutated
+
             // Each transaction is sent on its own. A failure or exception marks only that
             // transaction as failed, and the loop moves on.
             foreach (TransactionData transaction in transactions)
@@ -830,7 +822,7 @@ namespace Service.CreditHandler
 
             switch (transaction.TransactionType)
             {
-                case TransactionType.CREDIT:
+                case TransactionType.SALE:
                     // Card types must be set before IsStoredValue is checked, because that check
                     // relies on them.
                     transaction.CardSwipes.ForEach(x => { GetCardDataType(x); });
@@ -860,7 +852,7 @@ namespace Service.CreditHandler
                         creditHandlerService.SaveToDB(transaction);
                     }
                     break;
-                case TransactionType.ACCT_INFO:
+                case TransactionType.BALANCE_INQUIRY:
                     GetAccountInfo(transaction);
                     break;
                 case TransactionType.RELOAD:
@@ -872,7 +864,7 @@ namespace Service.CreditHandler
                 case TransactionType.UNREGISTER_TOKEN:
                     UnregisterToken(transaction);
                     break;
-                case TransactionType.CREDIT_REVERSAL:
+                case TransactionType.REVERSAL:
                     CreditReversal(transaction);
                     break;
                 case TransactionType.AUTH:
@@ -977,14 +969,14 @@ namespace Service.CreditHandler
                     // Skips the first character of the masked track, takes the next six, and
                     // compares them exactly against the list. "6396**" is matched only as those
                     // literal characters. A track shorter than two characters gives a shorter
-                    // string that matches nothing, so the card is typed BANKCARD.
+                    // string that matches nothing, so the card is typed CREDIT.
                     if (rifs.Contains(new string(cardData.Track2Masked.Substring(1).Take(6).ToArray())))
                     {
-                        cardData.CardType = CardType.STOREDVALUE;
+                        cardData.CardType = CardType.STORED_VALUE;
                     }
                     else
                     {
-                        cardData.CardType = CardType.BANKCARD;
+                        cardData.CardType = CardType.CREDIT;
                     }
                 }
                 else
@@ -1003,9 +995,9 @@ namespace Service.CreditHandler
         /// <param name="transaction"></param>
         public void CreditReversal(TransactionData transaction)
         {
-            logger.Error("MoreHeartland - TransactionType: " + transaction.TransactionType.ToString() + " is unsupported");
+            logger.Error("USAT - TransactionType: " + transaction.TransactionType.ToString() + " is unsupported");
             // The result text is replaced, not appended, so earlier result text is lost.
-            transaction.TransactionResult = "MoreHeartland - TransactionType: " + transaction.TransactionType.ToString() + " is unsupported";
+            transaction.TransactionResult = "USAT - TransactionType: " + transaction.TransactionType.ToString() + " is unsupported";
             transaction.Status = CreditHandlerTransactionStatus.FAILURE;
             creditHandlerService.SaveToDB(transaction);
         }
@@ -1076,7 +1068,7 @@ namespace Service.CreditHandler
         public void StoredAuth(TransactionData transaction, decimal AmountRefund)
         {
             // Only logs. The transaction status is not changed and nothing is saved.
-            logger.Error("MOREHEARTLAND-Reverse StoredValue- TransactionId: " + transaction.TransactionId + " is unsupported");
+            logger.Error("USAT-Reverse StoredValue- TransactionId: " + transaction.TransactionId + " is unsupported");
         }
     }
 }

@@ -1,0 +1,27 @@
+namespace Service.CreditHandler.HeartlandPortico
+{
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.9032.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://Hps.Exchange.PosGateway", IncludeInSchema=false)]
+    public enum ItemChoiceType1
+    {
+        /// <remarks/>
+        CreditAddToBatch,
+
+        /// <remarks/>
+        CreditAuth,
+
+        /// <remarks/>
+        CreditReversal,
+
+        /// <remarks/>
+        CreditSale,
+
+        /// <remarks/>
+        NTRSCreateToken,
+
+        /// <remarks/>
+        NTRSDeleteToken,
+    }
+}

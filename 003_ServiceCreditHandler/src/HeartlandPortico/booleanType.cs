@@ -1,0 +1,15 @@
+namespace Service.CreditHandler.HeartlandPortico
+{
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.9032.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://Hps.Exchange.PosGateway")]
+    public enum booleanType
+    {
+        /// <remarks/>
+        Y,
+
+        /// <remarks/>
+        N,
+    }
+}
