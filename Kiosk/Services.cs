@@ -7,6 +7,7 @@ using Service.Device;
 using Service.Language;
 using Service.Middleware;
 using Service.Session;
+using Service.ShoppingCart;
 using Service.TemperatureMonitor;
 using System;
 using System.Data.SQLite;
@@ -38,6 +39,8 @@ namespace Kiosk
         /// The back-office sync; null when its settings do not let it be built.
         /// </summary>
         public MiddlewareService Middleware { get; private set; }
+        public ILoyaltyHandlerClient LoyaltyHandler { get; private set; }
+        public ShoppingCartService ShoppingCart { get; private set; }
 
         /// <summary>
         /// The middleware, the credit handler or the Nayax terminal asks for the services to be
@@ -134,6 +137,8 @@ namespace Kiosk
             logger.Info($"Credit handler service started with {CreditHandler.Client.GetType().Name}");
 
             Session = new SessionService();
+            LoyaltyHandler = LoyaltyHandlerClient.Factory(Devices, CreditHandler, Configuration, Session);
+            logger.Info($"Loyalty handler client {LoyaltyHandler.GetType().Name}");
             TemperatureMonitor = new TemperatureMonitorService(Devices, Configuration, Repository);
             try
             {
@@ -146,6 +151,16 @@ namespace Kiosk
             }
             Middleware.SoftReboot += OnSoftReboot;
             Middleware.Reboot += OnReboot;
+
+            // The cart reads the stored promotions and then follows the middleware's promotion
+            // syncs, so it starts first.
+            ShoppingCart = new ShoppingCartService(Configuration, Middleware, CreditHandler, Repository);
+            ShoppingCart.ShoppingCartMaxAmountExceeded += (s, e) => logger.Warn(e);
+            ShoppingCart.ShoppingCartMaxQuantityExceeded += (s, e) => logger.Warn(e);
+            ShoppingCart.ShoppingCartCancelled += (s, e) => logger.Info("Shopping cart cancelled");
+            ShoppingCart.Start();
+            logger.Info("Shopping cart service started");
+
             Middleware.Start();
             logger.Info("Middleware service started");
         }
@@ -173,6 +188,10 @@ namespace Kiosk
             {
                 case creditHandlerClientTypes.Apriva:
                     return new Apriva(Configuration, CreditHandler);
+                case creditHandlerClientTypes.Heartland:
+                    return new Heartland(Devices.GetDevice<IMagneticStripeReader>(), CreditHandler, Configuration);
+                case creditHandlerClientTypes.USAT:
+                    return new USAT(Devices.GetDevice<IMagneticStripeReader>(), CreditHandler, Configuration, new Heartland(Devices.GetDevice<IMagneticStripeReader>(), CreditHandler, Configuration));
                 case creditHandlerClientTypes.None:
                 case creditHandlerClientTypes.TradeShow:
                     break;
@@ -191,6 +210,7 @@ namespace Kiosk
         {
             SoftReboot = null;
             Reboot = null;
+            ShoppingCart?.Stop();
             Middleware?.Stop();
             TemperatureMonitor?.Stop();
             CreditHandler?.Stop();

@@ -497,15 +497,6 @@ namespace Service.CreditHandler
 
 
 
-        /// <summary>
-        /// Sends a reload through the client again, as a client's retry under a new transaction
-        /// id.
-        /// </summary>
-        public void Reload(TransactionData transaction)
-        {
-            Client.ProcessTransaction(transaction);
-        }
-
         public void SubmitTransaction(TransactionData transaction)
         {
             // The id returned by the upsert replaces the transaction's id, so a new record gets

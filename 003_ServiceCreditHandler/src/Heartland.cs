@@ -32,7 +32,6 @@ namespace Service.CreditHandler
         /// </summary>
         private const string RSP_APPROVED = "00";
 
-        private IMagneticStripeReader msr;
         private ICreditHandlerService creditHandlerService;
         private IConfigurationService configurationService;
         private PosGatewayInterfaceClient client;
@@ -61,9 +60,11 @@ namespace Service.CreditHandler
 
         #region Constructor
 
+        /// <summary>
+        /// Reads the settings; the card reader is named in the start-up log line only.
+        /// </summary>
         public Heartland(IMagneticStripeReader msr, ICreditHandlerService creditHandlerService, IConfigurationService configurationService)
         {
-            this.msr = msr;
             this.creditHandlerService = creditHandlerService;
             this.configurationService = configurationService;
             this.configurationService.SettingsUpdated += (sender, e) => InitSettings();
@@ -75,6 +76,9 @@ namespace Service.CreditHandler
 
         #region Properties
 
+        /// <summary>
+        /// The CreditHandler.Heartland.StoredValueName setting; Heartland keeps no stored value.
+        /// </summary>
         public string StoredValueName { get; private set; }
 
         #endregion Properties

@@ -91,11 +91,6 @@ namespace Service.CreditHandler
         /// </summary>
         int GetPendingTransactionsCount();
 
-        /// <summary>
-        /// Sends a reload through the client again, for a retry under a new transaction id.
-        /// </summary>
-        void Reload(TransactionData transaction);
-
         #endregion Queue
 
         #region Offline

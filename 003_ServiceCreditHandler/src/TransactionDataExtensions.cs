@@ -263,7 +263,7 @@ namespace Service.CreditHandler
                             {
                                 transaction.Sale.SaleItems.ForEach(x =>
                                 {
-                                    if ((x.Discount + tieredPricingFee) <= (x.Price + x.Fee))
+                                    if ((x.Discount + Math.Round(x.Price * (tieredPricingFee / 100), 2, MidpointRounding.AwayFromZero)) <= (x.Price + x.Fee))
                                     {
                                         x.Fee += Math.Round(x.Price * (tieredPricingFee / 100), 2, MidpointRounding.AwayFromZero);
                                     }

@@ -771,11 +771,11 @@ namespace Service.CreditHandler
         /// <param name="transactions">List of credit card transactions to submit as a batch</param>
         public void BatchTransactions(List<TransactionData> transactions)
         {
-            // mutated
+            heartland.BatchTransactions(transactions.Where(x => !x.IsStoredValue()).ToList());
 
             // Each transaction is sent on its own. A failure or exception marks only that
             // transaction as failed, and the loop moves on.
-            foreach (TransactionData transaction in transactions)
+            foreach (TransactionData transaction in transactions.Where(x => x.IsStoredValue()))
             {
                 try
                 {

@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Dynamic;
 using System.Linq;
-using Service.CreditHandler.Enums;
 using System.Diagnostics;
 using DataModel.Repositories;
 
@@ -188,7 +187,7 @@ namespace Service.ShoppingCart
                 // or less disables that check.
                 if (maxAmount > 0 && GetShoppingCartTotal().Total > maxAmount)
                 {
-                    // The rollback passes confirm false so that the item is removed without asking
+                    // Both rollbacks pass confirm false so that the item is removed without asking
                     // the customer.
                     RemoveItem(product, false);
                     ShoppingCartMaxAmountExceeded?.Invoke(
@@ -201,9 +200,7 @@ namespace Service.ShoppingCart
                 {
                     if (GetShoppingCart().Sum(x => x.Quantity) > maxQuantity)
                     {
-                        // This call uses the default confirm true. Rolling back a first unit
-                        // therefore raises ConfirmRemoval instead of removing the item.
-                        RemoveItem(product);
+                        RemoveItem(product, false);
                         ShoppingCartMaxQuantityExceeded?.Invoke(
                             this,
                             string.Format(
@@ -314,6 +311,11 @@ namespace Service.ShoppingCart
                             // last in AddItem.
                             var keydata = existingItem.SlotNumbers.Keys.Last();
                             existingItem.SlotNumbers.Remove(keydata);
+                        }
+                        if (existingItem.EvocaCoffeeProductList.Any())
+                        {
+                            // The coffee entry of the unit added last goes with it.
+                            existingItem.EvocaCoffeeProductList.RemoveAt(existingItem.EvocaCoffeeProductList.Count - 1);
                         }
                         existingItem.Quantity -= 1;
                         this.ShoppingCart[this.ShoppingCart.IndexOf(existingItem)] = existingItem;
@@ -441,7 +443,7 @@ namespace Service.ShoppingCart
                                 switch (promotion.PromotionTypeId)
                                 {
                                     /**3 For $4**/
-                                    case DataModel.PromotionTypes.NxQtyPrice:
+                                    case DataModel.PromotionTypes.FreeProduct:
                                         productCode = promotion.PromotionProducts.FirstOrDefault().ProductCode;
                                         if (!(string.IsNullOrEmpty(productCode)) && shoppingCartItems.ContainsKey(productCode))
                                         {
@@ -474,7 +476,7 @@ namespace Service.ShoppingCart
                                         break;
 
                                     //**Buy 1 Get 1 At Price**/
-                                    case DataModel.PromotionTypes.BxG1Price:
+                                    case DataModel.PromotionTypes.BOGO:
 
                                         productCode = promotion.PromotionProducts.FirstOrDefault().ProductCode;
                                         // This branch needs at least two remaining units, and each
@@ -502,7 +504,7 @@ namespace Service.ShoppingCart
                                         }
                                         break;
                                     /**Buy 1 Get 1**/
-                                    case DataModel.PromotionTypes.BxG1:
+                                    case DataModel.PromotionTypes.BuyOneGetOneDiscounted:
                                         productCode = promotion.PromotionProducts.FirstOrDefault().ProductCode;
                                         if (!(string.IsNullOrEmpty(productCode)) && shoppingCartItems.ContainsKey(productCode) && shoppingCartItems[productCode] >= 2)
                                         {
@@ -556,7 +558,7 @@ namespace Service.ShoppingCart
                                         break;
 
                                     /**Multi-Item Bundle**/
-                                    case DataModel.PromotionTypes.BundlePrice:
+                                    case DataModel.PromotionTypes.DiscountedBundle:
                                         bool allitemscontained = true;
                                         // The bundle applies only when every listed product code
                                         // still has at least one unit left in the working copy.
@@ -624,7 +626,7 @@ namespace Service.ShoppingCart
                                         break;
 
                                     /* Transaction Discount*/
-                                    case DataModel.PromotionTypes.TransDiscount:
+                                    case DataModel.PromotionTypes.MarketCategoryDiscount:
                                         // A "*" category targets the first remaining code in the
                                         // working copy, so each loop pass discounts one more unit
                                         // until the copy is empty.
@@ -711,7 +713,7 @@ namespace Service.ShoppingCart
                                         break;
 
                                     /**Price Reduction**/
-                                    case DataModel.PromotionTypes.PriceReduce:
+                                    case DataModel.PromotionTypes.SingleItemDiscount:
                                         // The first listed product that is still in the working
                                         // copy is the one that gets the reduction.
                                         productCode = promotion.PromotionProducts.Where(x => shoppingCartItems.ContainsKey(x.ProductCode)).FirstOrDefault()?.ProductCode;
@@ -771,7 +773,7 @@ namespace Service.ShoppingCart
                                         });
                                     }
                                     //Adding Existing ProductCode Discounts
-                                    else if (promotion.PromotionTypeId == DataModel.PromotionTypes.TransDiscount)
+                                    else if (promotion.PromotionTypeId == DataModel.PromotionTypes.MarketCategoryDiscount)
                                     {
                                         // Only existing promotion lines with the same product code
                                         // are counted here. A line with that code from another
@@ -901,7 +903,7 @@ namespace Service.ShoppingCart
                 // positive.
                 if (total.Total > 0)
                 {
-                    if (tieredPricingFee > 0 && tieredPricingType == tieredPricingTypes.FeeBased)
+                    if (tieredPricingFee > 0 && tieredPricingType == tieredPricingTypes.Fee)
                     {
                         if (tieredPricingFeeType == tieredPricingFeeTypes.Fixed)
                         {
@@ -930,7 +932,7 @@ namespace Service.ShoppingCart
                         {
                             foreach (ShoppingCartItem cartItem in this.ShoppingCart)
                             {
-                                if (((cartItem.Product.Discount + tieredPricingFee) <= (cartItem.Product.Price + cartItem.Product.Fee)))
+                                if (((cartItem.Product.Discount + Math.Round(cartItem.Product.Price * (tieredPricingFee / 100), 2, MidpointRounding.AwayFromZero)) <= (cartItem.Product.Price + cartItem.Product.Fee)))
                                 {
                                     // Each line is rounded to cents before summing. For example,
                                     // 1.99 x 3% x 3 = 0.1791, which rounds to 0.18.

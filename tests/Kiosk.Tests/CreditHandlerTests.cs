@@ -47,6 +47,7 @@ namespace Kiosk.Tests
     /// The credit handler service with its client, built and started as the program's start builds
     /// them. The credit tests live in this one class, so they run one after another.
     /// </summary>
+    [Collection("CreditHandler")]
     public class CreditHandlerTests : IClassFixture<AprivaStandIn>
     {
         private const string ApprovedCard = "4055011111111111";

@@ -4,6 +4,7 @@ using Service.Configuration;
 using Service.Configuration.Enums;
 using Service.CreditHandler;
 using Service.Device;
+using Service.Session;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -299,5 +300,68 @@ namespace Kiosk.Tests
         }
 
         #endregion Rules and branches
+
+        #region The loyalty client of the start
+
+        [Theory]
+        [InlineData(null, typeof(MockCreditHandlerClient), true)]
+        [InlineData("None", typeof(MockCreditHandlerClient), true)]
+        [InlineData("TradeShow", typeof(MockCreditHandlerClient), false)]
+        [InlineData("USATMoreCard", typeof(MoreCard), false)]
+        [InlineData("MoreCard", typeof(MoreCard), false)]
+        [InlineData("BiteBucks", typeof(BiteBucks), false)]
+        [InlineData("Volante", typeof(Volante), false)]
+        [InlineData("TalveNo", typeof(TalveNo), false)]
+        public void TheFactoryBuildsTheClientTheSettingNamesAndReportsAnUnrecognizedOne(string setting, Type expected, bool reported)
+        {
+            using (var db = new TempDatabase())
+            {
+                ServiceConfiguration config = db.Services.Configuration;
+                if (setting != null)
+                {
+                    config.SetValue(SettingNames.LOYALTYHANDLER_CLIENT, setting);
+                }
+                // The prefixes the BiteBucks and Volante clients split as they are built.
+                config.SetValue(SettingNames.CREDITHANDLER_USAT_LOYALTY_PREFIX, "639621");
+                config.SetValue(SettingNames.CREDITHANDLER_CASHCARD_MAGNET_PREFIX, "639600");
+                config.SetValue(SettingNames.CREDITHANDLER_CASHCARD_PREFIX, "639700");
+                config.SetValue(SettingNames.CREDITHANDLER_VOLANTE_PREFIX, "585710");
+                var devices = new DeviceService();
+                devices.AddDevice(new MockMagneticStripeReader());
+                var service = new CreditHandlerService(devices, config, db.Services.Repository);
+                var failures = new ConcurrentQueue<string>();
+                service.ClientFailure += (s, e) => failures.Enqueue(e);
+
+                ILoyaltyHandlerClient client = LoyaltyHandlerClient.Factory(devices, service, config, new SessionService());
+
+                Assert.IsType(expected, client);
+                Assert.Equal(reported, failures.Any(x => x.Contains("Configuration unrecognized")));
+            }
+        }
+
+        [Fact]
+        public void TheTradeShowLoyaltyClientEndsEachOperationAsItsOutcomeIsSet()
+        {
+            using (var db = new TempDatabase())
+            {
+                ServiceConfiguration config = db.Services.Configuration;
+                config.SetValue(SettingNames.LOYALTYHANDLER_CLIENT, "TradeShow");
+                var devices = new DeviceService();
+                devices.AddDevice(new MockMagneticStripeReader());
+                var service = new CreditHandlerService(devices, config, db.Services.Repository);
+                var client = (MockCreditHandlerClient)LoyaltyHandlerClient.Factory(devices, service, config, new SessionService());
+
+                var sale = Stored(Card, price: 4.50m);
+                client.StoredValueSale(sale);
+                Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, sale.Status);
+
+                client.SetTransactionOutputStatus(CreditHandlerTransactionStatus.FAILURE);
+                var reload = Stored(Card, reload: 10.00m, method: TransactionMethod.CASH);
+                client.SendReload(reload, null);
+                Assert.Equal(CreditHandlerTransactionStatus.FAILURE, reload.Status);
+            }
+        }
+
+        #endregion The loyalty client of the start
     }
 }
