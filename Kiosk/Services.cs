@@ -132,11 +132,11 @@ namespace Kiosk
             CreditHandler.PendingOfflineTransactions += (s, e) => logger.Warn($"Pending offline transactions: {e}");
             CreditHandler.AuthorizationFailure += (s, e) => logger.Error($"Authorization failure: {e}");
             CreditHandler.SoftReboot += OnSoftReboot;
+            Session = new SessionService();
             CreditHandler.SetCreditHandlerClient(CreateCreditHandlerClient());
             CreditHandler.Start();
             logger.Info($"Credit handler service started with {CreditHandler.Client.GetType().Name}");
 
-            Session = new SessionService();
             LoyaltyHandler = LoyaltyHandlerClient.Factory(Devices, CreditHandler, Configuration, Session);
             logger.Info($"Loyalty handler client {LoyaltyHandler.GetType().Name}");
             TemperatureMonitor = new TemperatureMonitorService(Devices, Configuration, Repository);
@@ -192,6 +192,16 @@ namespace Kiosk
                     return new Heartland(Devices.GetDevice<IMagneticStripeReader>(), CreditHandler, Configuration);
                 case creditHandlerClientTypes.USAT:
                     return new USAT(Devices.GetDevice<IMagneticStripeReader>(), CreditHandler, Configuration, new Heartland(Devices.GetDevice<IMagneticStripeReader>(), CreditHandler, Configuration));
+                case creditHandlerClientTypes.Swipe:
+                    var terminal = Devices.GetDevice<ICastlesTerminal>();
+                    if (terminal == null)
+                    {
+                        logger.Error("The Swipe credit handler client needs the UPT1000 (Devices.CastlesTerminal); taking the mock");
+                        break;
+                    }
+                    var heartland = new Heartland(Devices.GetDevice<IMagneticStripeReader>(), CreditHandler, Configuration);
+                    var usat = new USAT(Devices.GetDevice<IMagneticStripeReader>(), CreditHandler, Configuration, heartland);
+                    return new SwipeVeCash(terminal, CreditHandler, Configuration, Session, new VeCashCard(CreditHandler, heartland, usat, Configuration));
                 case creditHandlerClientTypes.None:
                 case creditHandlerClientTypes.TradeShow:
                     break;

@@ -12,7 +12,6 @@ using Service.Device;
 using Service.Device.Helpers;
 using Service.Session;
 using DataModel;
-using Common.Helpers;
 
 namespace Service.CreditHandler
 {
@@ -170,12 +169,12 @@ namespace Service.CreditHandler
                     // with no track data.
                     if (!string.IsNullOrEmpty(cmdSessionBegin.StoredValueCardNumber))
                     {
-                        CardSwiped?.Invoke(this, new CardData { CardType = CardType.StoredValue, Track2 = cmdSessionBegin.StoredValueCardNumber, Track2Masked = cmdSessionBegin.StoredValueCardNumber });
+                        CardSwiped?.Invoke(this, new CardData { CardType = CardType.STORED_VALUE, Track2 = cmdSessionBegin.StoredValueCardNumber, Track2Masked = cmdSessionBegin.StoredValueCardNumber });
                         logger.Info("SwipeVeCash - Stored Value Card swipe detected: " + cmdSessionBegin.StoredValueCardNumber);
                     }
                     else
                     {
-                        CardSwiped?.Invoke(this, new CardData { CardType = CardType.CreditCard, Track2Masked = "Credit" });
+                        CardSwiped?.Invoke(this, new CardData { CardType = CardType.CREDIT, Track2Masked = "Credit" });
                         logger.Info("SwipeVeCash - Credit Card swipe detected");
                     }
                 }
@@ -183,11 +182,11 @@ namespace Service.CreditHandler
                 {
                     logger.Info(String.Format("SwipeVeCash - Heartbeat ACI Connected:{0} Max Vends:{1} Max Amount:{2}", cmdSessionBegin.IsAciConnected ? "Y" : "N", cmdSessionBegin.MaxVends, cmdSessionBegin.MaxAmount));
 
-                    // Update value if the two are different
-                    if (castlesTerminal.Offline != cmdSessionBegin.IsAciConnected)
+                    // Update value if the two are different: connected with the ACI is online
+                    if (castlesTerminal.Offline == cmdSessionBegin.IsAciConnected)
                     {
-                        logger.Info("SwipeVeCash - ACI Connected changed to " + (cmdSessionBegin.IsAciConnected ? "Offline" : "Online") + " was " + (castlesTerminal.Offline ? "Offline" : "Online"));
-                        castlesTerminal.Offline = cmdSessionBegin.IsAciConnected;
+                        logger.Info("SwipeVeCash - ACI Connected changed to " + (cmdSessionBegin.IsAciConnected ? "Online" : "Offline") + " was " + (castlesTerminal.Offline ? "Offline" : "Online"));
+                        castlesTerminal.Offline = !cmdSessionBegin.IsAciConnected;
                     }
 
                     decimal shoppingCartMaxAmount = configurationService.GetValue(SettingNames.SHOPPINGCART_MAXAMOUNT, 0m);
@@ -297,7 +296,7 @@ namespace Service.CreditHandler
 
             switch (transaction.TransactionType)
             {
-                case TransactionType.Sale:
+                case TransactionType.SALE:
                     // The stored-value check comes before the amount check. A stored-value sale
                     // therefore goes to the cash-card service even when its total is zero.
                     if (transaction.IsStoredValue())
@@ -326,11 +325,11 @@ namespace Service.CreditHandler
                     }
                     break;
 
-                case TransactionType.NoSale:
+                case TransactionType.BALANCE_INQUIRY:
                     VeCashCard.StoredValueVECardAccountDetails(transaction);
                     break;
 
-                case TransactionType.StoreCredit:
+                case TransactionType.RELOAD:
                     Reload(transaction);
                     break;
                 default:
@@ -397,7 +396,7 @@ namespace Service.CreditHandler
                 {
 
                     // One time call when conditions are met.  Meant to defer to CreditSale, case 1.  Mainly for loads with a cash or credit card attached, loads without the card or with credit only return and goto the if below
-                    if (transaction.ReloadTransaction == null && transaction.TransactionMethod != TransactionMethod.CashLoad)
+                    if (transaction.ReloadTransaction == null && transaction.TransactionMethod != TransactionMethod.CASH)
                     {
 
                         // Each swipe is classified first so that isBAC reflects the cards on this
@@ -409,16 +408,16 @@ namespace Service.CreditHandler
                         transaction.ReloadTransaction = new TransactionData
                         {
                             Status = CreditHandlerTransactionStatus.SUBMITTED,
-                            TransactionMethod = TransactionMethod.CreditLoad,
+                            TransactionMethod = TransactionMethod.CARD,
                             Sale = new DataModel.Sale
                             {
                                 TransactionDate = DateTime.Now,
-                                PaymentTypeId = PaymentTypes.Credit,
+                                PaymentTypeId = PaymentTypes.CREDIT_CARD,
                                 GrandTotal = transaction.ReloadAmount,
                                 SaleItems = new List<DataModel.SaleItem> { {
                                 new DataModel.SaleItem { Price = transaction.ReloadAmount, Quantity = 1, ProductName = "Heartland - Stored Value Reload", ProductCode = "StoredValueReload" } } }
                             },
-                            TransactionType = TransactionType.Sale,
+                            TransactionType = TransactionType.SALE,
                             ReloadAmount = transaction.ReloadAmount,
                             Offline = false
                         };
@@ -445,11 +444,11 @@ namespace Service.CreditHandler
                         saleType = "LOAD",
                         fundingUnit = "usd",
                         totalAmount = (double)transaction.ReloadAmount, // SendReload will update once complete
-                        transactionDate = transaction.TransactionDate.ToString("yyyy-MM-ddTHH:mm:ss.fffZ")
+                        transactionDate = transaction.TransactionDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ")
 
                     };
 
-                    if (transaction.TransactionMethod == TransactionMethod.CashLoad)
+                    if (transaction.TransactionMethod == TransactionMethod.CASH)
                     {
                         // Cash loads have no card payment to wait for, so they go straight to the
                         // cash-card service.

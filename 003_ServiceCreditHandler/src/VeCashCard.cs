@@ -12,15 +12,10 @@ using Newtonsoft.Json.Linq;
 using NLog;
 using Service.Configuration;
 using Service.Configuration.Enums;
-using Service.CreditHandler.TalveNo;
+using static Service.CreditHandler.TalveNo;
 using Service.CreditHandler.VeCash;
 using Service.Device;
 using static System.Net.Mime.MediaTypeNames;
-using static Service.CreditHandler.DinersClubDTO;
-using static Service.CreditHandler.MarqetaCreateCardResponseDTO;
-using static Service.CreditHandler.TalveNo.UserAccountDetailsDto;
-using static Service.CreditHandler.UsStoredValue;
-using static Service.Device.KioskFunctionsClient;
 
 namespace Service.CreditHandler
 {
@@ -87,14 +82,13 @@ namespace Service.CreditHandler
 
             RequiredFields();
 
-            // Entries are compared with StartsWith as plain text, so no character in them acts as
-            // a wildcard. They are checked only after the configured prefixes, and always
-            // case-sensitively.
+            // Entries are compared with StartsWith as plain text. They are checked only after the
+            // configured prefixes, and always case-sensitively.
             StoredValuePrefixes = new List<string>()
             {
                 "639621",
                 "639600",
-                "6396**", //for DEMO
+                "6396", //for DEMO: any 6396** card
             };
 
 
@@ -237,10 +231,10 @@ namespace Service.CreditHandler
             isBAC = false;
             if (!isConvertingBarcode)
             {
-                // Skips the first character of the masked track and takes the next six as the
-                // prefix, so "X639621..." yields "639621". A null track yields an empty string,
-                // which never matches and routes the swipe to Heartland.
-                if (StoredValuePrefixes.Contains(new string(cardData.Track2Masked?.Substring(1).Take(6).ToArray())))
+                // Skips the first character of the masked track and matches the next six against
+                // the prefixes, so "X639621..." matches "639621". A null track yields an empty
+                // string, which never matches and routes the swipe to Heartland.
+                if (StoredValuePrefixes.Any(new string(cardData.Track2Masked?.Substring(1).Take(6).ToArray()).StartsWith))
                 {
                     isVECard = true;
                     isUSATCard = true;
@@ -275,7 +269,7 @@ namespace Service.CreditHandler
 
             switch (transaction.TransactionType)
             {
-                case TransactionType.CreditSale:
+                case TransactionType.SALE:
                     // Card types are resolved per swipe, and the last swipe processed leaves its
                     // values in the shared flags.
                     transaction.CardSwipes.ForEach(x => GetCardDataType(x));
@@ -315,26 +309,26 @@ namespace Service.CreditHandler
 
                     }
                     break;
-                case TransactionType.StoredValueAccountInfo:
+                case TransactionType.BALANCE_INQUIRY:
                     if (IsVeCashCard(accountName) || isUSATCard)
                     {
                         StoredValueVECardAccountDetails(transaction);
                     }
                     break;
-                case TransactionType.RegisterToken:
+                case TransactionType.REGISTER_TOKEN:
                     RegisterToken(transaction);
                     break;
-                case TransactionType.UnregisterToken:
+                case TransactionType.UNREGISTER_TOKEN:
                     UnregisterToken(transaction);
                     break;
-                case TransactionType.StoredValueReload:
+                case TransactionType.RELOAD:
                     if (IsVeCashCard(accountName) || isUSATCard)
                     {
                         StoredValueVeCardReLoad(transaction);
                     }
                     break;
 
-                case TransactionType.CreditAuth:
+                case TransactionType.AUTH:
                     // Zero and negative totals skip the processor and are recorded as successful.
                     if (transaction.GetGrandTotal() > 0)
                     {
@@ -353,7 +347,7 @@ namespace Service.CreditHandler
                         creditHandlerService.SaveToDB(transaction);
                     }
                     break;
-                case TransactionType.CreditCardReversal:
+                case TransactionType.REVERSAL:
                     transaction.CardSwipes.ForEach(x => GetCardDataType(x));
 
                     if (!transaction.IsStoredValue())
@@ -411,25 +405,26 @@ namespace Service.CreditHandler
                     // The api-version pair always comes first in the query. A caller key named
                     // "api-version" makes ToDictionary throw on the duplicate, and because this
                     // runs before the try it escapes this method. Example: {"a":"b"} gives
-                    // "?api-version=3.1&a=b". With a null queryString no query is appended at all,
-                    // not even api-version.
+                    // "?api-version=3.1&a=b".
                     additionalProperties = additionalProperties.Concat(queryString).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
-                    bool first = true;
-                    foreach (KeyValuePair<string, string> property in additionalProperties)
+                }
+                // api-version goes on every request; after query text written into the action
+                // string it follows an "&".
+                bool first = !action.Contains("?");
+                foreach (KeyValuePair<string, string> property in additionalProperties)
+                {
+                    if (!first)
                     {
-                        if (!first)
-                        {
-                            query.Append("&");
-                        }
-                        else
-                        {
-                            query.Append("?");
-                        }
-
-                        // Keys and values are percent-encoded, so "a b" becomes "a%20b".
-                        query.AppendFormat("{0}={1}", Uri.EscapeDataString(property.Key), Uri.EscapeDataString(property.Value));
-                        first = false;
+                        query.Append("&");
                     }
+                    else
+                    {
+                        query.Append("?");
+                    }
+
+                    // Keys and values are percent-encoded, so "a b" becomes "a%20b".
+                    query.AppendFormat("{0}={1}", Uri.EscapeDataString(property.Key), Uri.EscapeDataString(property.Value));
+                    first = false;
                 }
 
                 ClientUri = new Uri(uri + action + query.ToString());
@@ -605,11 +600,11 @@ namespace Service.CreditHandler
                             {
                                 CardSwipes = transaction.CardSwipes.Where(x => x.CardType == CardType.CREDIT).ToList(),
                                 Status = CreditHandlerTransactionStatus.SUBMITTED,
-                                TransactionMethod = TransactionMethod.Card,
+                                TransactionMethod = TransactionMethod.CARD,
                                 Sale = new Sale()
                                 {
                                     TransactionDate = DateTime.Now,
-                                    PaymentTypeId = PaymentTypes.CreditCard,
+                                    PaymentTypeId = PaymentTypes.CREDIT_CARD,
                                     GrandTotal = transaction.ReloadAmount,
                                     SaleItems = new List<SaleItem>()
                                     {
@@ -622,7 +617,7 @@ namespace Service.CreditHandler
                                         }
                                     }
                                 },
-                                TransactionType = TransactionType.CreditSale,
+                                TransactionType = TransactionType.SALE,
                                 ReloadAmount = transaction.ReloadAmount,
                                 Offline = transaction.Offline
                             };
@@ -651,10 +646,10 @@ namespace Service.CreditHandler
                         saleType = "LOAD",
                         fundingUnit = "usd",
                         totalAmount = (double)transaction.ReloadAmount,
-                        transactionDate = transaction.TransactionDate.ToString("yyyy-MM-ddTHH:mm:ss.fffZ")
+                        transactionDate = transaction.TransactionDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ")
                     };
 
-                    if (transaction.TransactionMethod == TransactionMethod.Cash)
+                    if (transaction.TransactionMethod == TransactionMethod.CASH)
                     {
                         reloadCashCardDto.load_type = "cash";
                         continueReload = true;
@@ -997,7 +992,7 @@ namespace Service.CreditHandler
 
 
                     //start@20190429
-                    transaction.TransactionMethod = TransactionMethod.Token;
+                    transaction.TransactionMethod = TransactionMethod.TOKEN;
                     //end@20190429
                     transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
 
@@ -1062,7 +1057,7 @@ namespace Service.CreditHandler
                     transaction.Message = "ConverIDMatched";
                     transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
 
-                    transaction.TransactionMethod = TransactionMethod.Token;
+                    transaction.TransactionMethod = TransactionMethod.TOKEN;
                     transaction.StoredValueInfo.AccountHolderId = checkIDresult.AccountHolderId;
                     transaction.StoredValueInfo.AccountId = checkIDresult.AccountId;
 
@@ -1285,7 +1280,7 @@ namespace Service.CreditHandler
                     
                     transactionData.Token = createAccountResults.Accounts[0].Token;
 
-                    transactionData.TransactionMethod = TransactionMethod.Token;
+                    transactionData.TransactionMethod = TransactionMethod.TOKEN;
                     transactionData.StoredValueInfo.StoredValueTransactionType = StoredValueTransactionType.REGISTER;
 
                     logger.Info($"VECashCard StoredValueVECardCreateAccount Success: AccountId: {transactionData.GetStoredValueVeCashCardNumber(isUSATCard)} Balance: {createAccountResults.Accounts[0].CurrentBalance}");
@@ -1512,7 +1507,7 @@ namespace Service.CreditHandler
                             //end@11ago2021
                         };
                         transaction.StoredValueInfo.AccountHolderId = searchAccountsDto.Id.ToString();
-                        transaction.TransactionMethod = TransactionMethod.Token;
+                        transaction.TransactionMethod = TransactionMethod.TOKEN;
                         // Barcode and AccountId are taken from the first account. A holder without
                         // accounts keeps the defaults.
                         if (searchAccountsDto.Accounts.Length > 0)
@@ -1548,7 +1543,7 @@ namespace Service.CreditHandler
                             TermsDTO = searchAccountsDto.Terms
                             //end@17sep2021
                         };
-                        transaction.TransactionMethod = TransactionMethod.Token;
+                        transaction.TransactionMethod = TransactionMethod.TOKEN;
                         if (searchAccountsDto.Accounts.Length > 0)
                         {
                             //start@12dec2019
@@ -1556,9 +1551,7 @@ namespace Service.CreditHandler
                             transaction.Barcode = searchAccountsDto.Accounts[0].Token;
                             //end@12dec2019
                         }
-                        // The log line reads Accounts[0] even when the array is empty. That throws
-                        // before the status is set, so nothing is saved.
-                        logger.Info($"VECashCard StoredValueSearchAccount Success: AccountId: {transaction.GetStoredValueVeCashCardNumber(isUSATCard)} Balance: {searchAccountsDto.Accounts[0].CurrentBalance}");
+                        logger.Info($"VECashCard StoredValueSearchAccount Success: AccountId: {transaction.GetStoredValueVeCashCardNumber(isUSATCard)} Balance: {searchAccountsDto.Accounts.FirstOrDefault()?.CurrentBalance}");
                         transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
 
                         creditHandlerService.SaveToDB(transaction);
@@ -1631,7 +1624,7 @@ namespace Service.CreditHandler
 
                 // Fingerprint registration merges by the fingerprint token instead of the scanned
                 // barcode.
-                if (transactionData.TransactionType == TransactionType.RegisterToken)
+                if (transactionData.TransactionType == TransactionType.REGISTER_TOKEN)
                 {
                     // The merge body carries the source PIN as sourcePassword and the target PIN
                     // as targetPassword.
@@ -1660,7 +1653,7 @@ namespace Service.CreditHandler
                 if (results.Result.IsSuccessStatusCode)
                 {
                     transactionData.Message = "StoredValueAddNewCardToAccount";
-                    if (transactionData.TransactionType == TransactionType.RegisterToken)
+                    if (transactionData.TransactionType == TransactionType.REGISTER_TOKEN)
                     {
                         logger.Info($"VecashCard Register Fingerprint: {transactionData.Id} Success");
                         transactionData.Status = CreditHandlerTransactionStatus.SUCCESS;
@@ -1809,7 +1802,7 @@ namespace Service.CreditHandler
                     equipmentId = configurationService.GetValue(SettingNames.NAME),
                     saleType = "SALE",
                     totalAmount = transaction.Sale.GrandTotal,
-                    transactionDate = transaction.TransactionDate.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
+                    transactionDate = transaction.TransactionDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
                 };
 
                 request.Content = new StringContent(JsonConvert.SerializeObject(purchaseVECashDto), Encoding.UTF8, "application/json");
@@ -1923,7 +1916,7 @@ namespace Service.CreditHandler
                     equipmentId = configurationService.GetValue(SettingNames.NAME),
                     saleType = "REVERSE",
                     totalAmount = AmountRefund,
-                    transactionDate = transaction.TransactionDate.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
+                    transactionDate = transaction.TransactionDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
                 };
 
                 request.Content = new StringContent(JsonConvert.SerializeObject(purchaseVECashDto), Encoding.UTF8, "application/json");
@@ -2074,7 +2067,7 @@ namespace Service.CreditHandler
                 {
                     // Account-info flows end in REGISTER with SUCCESS, but this method does not
                     // save them.
-                    if (transaction.TransactionType == TransactionType.StoredValueAccountInfo)
+                    if (transaction.TransactionType == TransactionType.BALANCE_INQUIRY)
                     {
                         transaction.StoredValueInfo.StoredValueTransactionType = StoredValueTransactionType.REGISTER;
                         transaction.Status = CreditHandlerTransactionStatus.SUCCESS;

@@ -7,11 +7,11 @@ using System.Linq;
 namespace Stubs.Devices
 {
     /// <summary>
-    /// dotnet run --project stubs/Devices -- &lt;ucb|scale|sensorboard&gt; &lt;device path&gt;
+    /// dotnet run --project stubs/Devices -- &lt;ucb|scale|sensorboard|upt1000&gt; &lt;device path&gt;
     /// </summary>
     public static class Program
     {
-        private const string Usage = "usage: Devices <ucb|scale|sensorboard> <device path>";
+        private const string Usage = "usage: Devices <ucb|scale|sensorboard|upt1000> <device path>";
 
         private const string UcbHelp =
             "door open|closed, credit <cents>, cashless <cents>, sel <sel> <price cents> <stock>, unsel <sel>,\n" +
@@ -19,6 +19,9 @@ namespace Stubs.Devices
             "fail on|off, event <text>, disabled <text>, discount <text>, rev <id> <firmware>, slaves <flags>";
         private const string ScaleHelp = "weight <decimal>";
         private const string SensorBoardHelp = "temp <probe 1-5> <decimal|none>, door open|closed";
+        private const string Upt1000Help =
+            "swipe <card number>, decline <card number>, approve <card number>, aci on|off, limits <max vends> <max amount cents>,\n" +
+            "heartbeat <ms>, salewait <ms>, svprefix <prefix,prefix,...>, serial <serial number>, version <text>";
         private const string CommonHelp = "state, quiet on|off, help, quit";
 
         private static volatile bool quiet;
@@ -61,6 +64,13 @@ namespace Stubs.Devices
                     command = words => SensorBoardCommand(board, words);
                     state = () => SensorBoardState(board);
                     help = SensorBoardHelp;
+                    break;
+                case "upt1000":
+                    var terminal = new Upt1000Device(args[1]);
+                    device = terminal;
+                    command = words => Upt1000Command(terminal, words);
+                    state = () => Upt1000State(terminal);
+                    help = Upt1000Help;
                     break;
                 default:
                     Console.Error.WriteLine(Usage);
@@ -230,6 +240,39 @@ namespace Stubs.Devices
             var probes = Enumerable.Range(1, SensorBoardDevice.Probes)
                 .Select(x => $"{x}:{board.GetTemperature(x)?.ToString(CultureInfo.InvariantCulture) ?? "none"}");
             return $"temps {string.Join(" ", probes)}, door {(board.DoorOpen ? "open" : "closed")}";
+        }
+
+        #endregion
+
+        #region upt1000
+
+        private static bool Upt1000Command(Upt1000Device terminal, string[] words)
+        {
+            switch (words[0].ToLowerInvariant())
+            {
+                case "swipe": terminal.Swipe(words[1]); return true;
+                case "decline": terminal.Decline(words[1], true); return true;
+                case "approve": terminal.Decline(words[1], false); return true;
+                case "aci": terminal.AciConnected = OnOff(words); return true;
+                case "limits":
+                    terminal.MaxVends = int.Parse(words[1], CultureInfo.InvariantCulture);
+                    terminal.MaxAmount = int.Parse(words[2], CultureInfo.InvariantCulture);
+                    return true;
+                case "heartbeat": terminal.HeartbeatMs = int.Parse(words[1], CultureInfo.InvariantCulture); return true;
+                case "salewait": terminal.SaleWaitMs = int.Parse(words[1], CultureInfo.InvariantCulture); return true;
+                case "svprefix": terminal.StoredValuePrefixes = words[1].Split(','); return true;
+                case "serial": terminal.SerialNumber = words[1]; return true;
+                case "version": terminal.Version = words[1]; return true;
+                default: return false;
+            }
+        }
+
+        private static string Upt1000State(Upt1000Device terminal)
+        {
+            return $"serial {terminal.SerialNumber}, version {terminal.Version}, aci {(terminal.AciConnected ? "on" : "off")}, " +
+                $"limits {terminal.MaxVends} {terminal.MaxAmount}, heartbeat {terminal.HeartbeatMs}, salewait {terminal.SaleWaitMs}, " +
+                $"svprefix {string.Join(",", terminal.StoredValuePrefixes)}, declined [{string.Join(" ", terminal.GetDeclined())}], " +
+                $"card {terminal.Card ?? "none"}, last sale {terminal.LastSale}, last scan {terminal.LastScan}, reboots {terminal.Reboots}";
         }
 
         #endregion

@@ -35,6 +35,11 @@ namespace Service.CreditHandler.VeCash
         public string transactionDate { get; set; }
         public double currentBalance { get; set; }
         public List<SalePaymentTypes> salePaymentTypes { get; set; }
+        /// <summary>
+        /// VeCashCard's reloads: "cash" or "card", and the redacted card number.
+        /// </summary>
+        public string load_type { get; set; }
+        public string card_number { get; set; }
     }
 
     /// <summary>
@@ -58,5 +63,9 @@ namespace Service.CreditHandler.VeCash
         public int? PointsEarned { get; set; }
         public string GiftCardName { get; set; }
         public VeCashCardAccountTokenDTO accountTokenDTO { get; set; }
+        /// <summary>
+        /// The holder's contact fields, as VeCashCard reads them.
+        /// </summary>
+        public AccountHolderDTO accountHolder { get; set; }
     }
 }
