@@ -577,7 +577,7 @@ namespace Service.Middleware
         /// </summary>
         public List<PromotionDTO> GetPromotions(string equipmentName = null)
         {
-            var output = new List<PromotionDTO>();
+            List<PromotionDTO> output = null;
 
             var promotionPullServerError = Errors.Where(x => x.ServerErrorName == "GET_PROMOTIONS").FirstOrDefault();
             if ((promotionPullServerError == null) || (promotionPullServerError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now))

@@ -463,8 +463,8 @@ namespace Service.Middleware
 		{
 			while (!cts.IsCancellationRequested)
 			{
-				UpdatePlanograms();
 				UpdateProducts();
+				UpdatePlanograms();
 				LastProductUpdate = DateTime.Now;
 				cts.Token.WaitHandle.WaitOne(interval);
 			}

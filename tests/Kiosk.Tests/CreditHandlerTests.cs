@@ -159,7 +159,7 @@ namespace Kiosk.Tests
         /// <summary>
         /// The stored row once it meets the condition, or as it is after 20 s.
         /// </summary>
-        private static Transaction WaitFor(Services services, int id, Func<Transaction, bool> until)
+        internal static Transaction WaitFor(Services services, int id, Func<Transaction, bool> until)
         {
             var deadline = DateTime.Now.AddSeconds(20);
             Transaction row = services.Repository.GetTransaction(id);
@@ -174,7 +174,7 @@ namespace Kiosk.Tests
         /// <summary>
         /// The stored status once the transaction has left SUBMITTED and PROCESSING.
         /// </summary>
-        private static string Outcome(Services services, TransactionData transaction)
+        internal static string Outcome(Services services, TransactionData transaction)
         {
             return WaitFor(services, transaction.Id, x => !Open.Contains(x.Status)).Status;
         }

@@ -52,7 +52,6 @@ namespace Kiosk.Tests
         private const string ApprovedCard = "4055011111111111";
         private const string DeclinedCard = "4055010000000002";
         private const string StoredValueCard = "6396210000000001";
-        private static readonly string[] Open = { "SUBMITTED", "PROCESSING" };
         private readonly HeartlandStandIn gateway;
 
         public HeartlandTests(HeartlandStandIn gateway)
@@ -153,28 +152,6 @@ namespace Kiosk.Tests
             return transaction;
         }
 
-        /// <summary>
-        /// The stored row once it meets the condition, or as it is after 20 s.
-        /// </summary>
-        private static Transaction WaitFor(Services services, int id, Func<Transaction, bool> until)
-        {
-            var deadline = DateTime.Now.AddSeconds(20);
-            Transaction row = services.Repository.GetTransaction(id);
-            while (!until(row) && DateTime.Now < deadline)
-            {
-                Thread.Sleep(100);
-                row = services.Repository.GetTransaction(id);
-            }
-            return row;
-        }
-
-        /// <summary>
-        /// The stored status once the transaction has left SUBMITTED and PROCESSING.
-        /// </summary>
-        private static string Outcome(Services services, TransactionData transaction)
-        {
-            return WaitFor(services, transaction.Id, x => !Open.Contains(x.Status)).Status;
-        }
 
         /// <summary>
         /// The stored-value card's account as a balance inquiry through the service gives it; the
@@ -183,7 +160,7 @@ namespace Kiosk.Tests
         private static AccountInfo LookUp(CreditHandlerService service, Services services)
         {
             var inquiry = Submit(service, Card(TransactionType.BALANCE_INQUIRY, 0m, StoredValueCard));
-            Assert.Equal("SUCCESS", Outcome(services, inquiry));
+            Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(services, inquiry));
             return inquiry.StoredValueInfo;
         }
 
@@ -199,7 +176,7 @@ namespace Kiosk.Tests
             WithService(client, (service, s) =>
             {
                 var sale = Submit(service, Card(TransactionType.SALE, 12.34m));
-                Assert.Equal("SUCCESS", Outcome(s, sale));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, sale));
                 var row = s.Repository.GetTransaction(sale.Id);
                 Assert.True(long.Parse(row.TransactionId) > 1000000);
                 Assert.Matches("^A[0-9]{5}$", sale.AuthorizationCode);
@@ -208,7 +185,7 @@ namespace Kiosk.Tests
                 Assert.Equal(12.34m, s.Repository.GetSale(row.TransactionId).GrandTotal);
 
                 var declined = Submit(service, Card(TransactionType.SALE, 12.35m, DeclinedCard));
-                Assert.Equal("FAILURE", Outcome(s, declined));
+                Assert.Equal("FAILURE", CreditHandlerTests.Outcome(s, declined));
                 Assert.Contains("DECLINE", s.Repository.GetTransaction(declined.Id).TransactionResult);
                 Assert.Null(s.Repository.GetSale(declined.TransactionId));
             });
@@ -222,13 +199,13 @@ namespace Kiosk.Tests
             WithService(client, (service, s) =>
             {
                 var auth = Submit(service, Card(TransactionType.AUTH, 20.00m));
-                Assert.Equal("OPENAUTH", Outcome(s, auth));
+                Assert.Equal("OPENAUTH", CreditHandlerTests.Outcome(s, auth));
 
                 // The batch loop takes the open auths on its first pass after a start.
                 service.Stop();
                 Thread.Sleep(500);
                 service.Start();
-                var row = WaitFor(s, auth.Id, x => x.Status != "OPENAUTH");
+                var row = CreditHandlerTests.WaitFor(s, auth.Id, x => x.Status != "OPENAUTH");
                 Assert.Equal("SUCCESS", row.Status);
                 Assert.Contains("CreditAddToBatch", row.TransactionResult);
 
@@ -251,14 +228,14 @@ namespace Kiosk.Tests
                 var reversed = new ConcurrentQueue<string>();
                 service.TransactionReversed += (o, e) => reversed.Enqueue(e);
                 var sale = Submit(service, Card(TransactionType.SALE, 30.00m));
-                Assert.Equal("SUCCESS", Outcome(s, sale));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, sale));
 
                 var reversal = Submit(service, new TransactionData { TransactionType = TransactionType.REVERSAL, TransactionMethod = TransactionMethod.CARD, TransactionId = sale.TransactionId });
-                Assert.Equal("SUCCESS", Outcome(s, reversal));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, reversal));
                 Assert.Contains("Success: " + sale.TransactionId, reversed.Single());
 
                 var again = Submit(service, new TransactionData { TransactionType = TransactionType.REVERSAL, TransactionMethod = TransactionMethod.CARD, TransactionId = sale.TransactionId });
-                Assert.Equal("FAILURE", Outcome(s, again));
+                Assert.Equal("FAILURE", CreditHandlerTests.Outcome(s, again));
                 Assert.Contains("is reversed", reversed.Last());
             });
         }
@@ -271,10 +248,10 @@ namespace Kiosk.Tests
                 var reversed = new ConcurrentQueue<string>();
                 service.TransactionReversed += (o, e) => reversed.Enqueue(e);
                 var sale = Submit(service, Card(TransactionType.SALE, 30.00m));
-                Assert.Equal("SUCCESS", Outcome(s, sale));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, sale));
 
                 var reversal = Submit(service, new TransactionData { TransactionType = TransactionType.REVERSAL, TransactionMethod = TransactionMethod.CARD, TransactionId = sale.TransactionId });
-                Assert.Equal("FAILURE", Outcome(s, reversal));
+                Assert.Equal("FAILURE", CreditHandlerTests.Outcome(s, reversal));
                 Assert.Contains("is unsupported", s.Repository.GetTransaction(reversal.Id).TransactionResult);
                 Assert.Empty(reversed);
             });
@@ -286,13 +263,13 @@ namespace Kiosk.Tests
             WithService(creditHandlerClientTypes.Heartland, (service, s) =>
             {
                 var register = Submit(service, Card(TransactionType.REGISTER_TOKEN, 0m));
-                Assert.Equal("SUCCESS", Outcome(s, register));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, register));
                 Assert.StartsWith("TK", register.Token);
 
                 var unregister = Submit(service, new TransactionData { TransactionType = TransactionType.UNREGISTER_TOKEN, TransactionMethod = TransactionMethod.TOKEN, Token = register.Token });
-                Assert.Equal("SUCCESS", Outcome(s, unregister));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, unregister));
                 var again = Submit(service, new TransactionData { TransactionType = TransactionType.UNREGISTER_TOKEN, TransactionMethod = TransactionMethod.TOKEN, Token = register.Token });
-                Assert.Equal("FAILURE", Outcome(s, again));
+                Assert.Equal("FAILURE", CreditHandlerTests.Outcome(s, again));
             });
         }
 
@@ -303,7 +280,7 @@ namespace Kiosk.Tests
             {
                 var register = Card(TransactionType.REGISTER_TOKEN, 0m, StoredValueCard);
                 register.StoredValueInfo = LookUp(service, s);
-                Assert.Equal("SUCCESS", Outcome(s, Submit(service, register)));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, Submit(service, register)));
                 Assert.Equal(register.CardSwipes[0].Track2, register.Token);
             });
         }
@@ -320,7 +297,7 @@ namespace Kiosk.Tests
                 Assert.Equal(25.00m, LookUp(service, s).Balance);
 
                 var sale = Submit(service, Card(TransactionType.SALE, 4.50m, StoredValueCard));
-                Assert.Equal("SUCCESS", Outcome(s, sale));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, sale));
                 Assert.Equal(20.50m, sale.StoredValueInfo.Balance);
                 Assert.Equal(4.50m, s.Repository.GetSale(sale.TransactionId).GrandTotal);
                 Assert.Equal(20.50m, LookUp(service, s).Balance);
@@ -328,7 +305,7 @@ namespace Kiosk.Tests
                 // USAT asks for the sale again under a new id when its id is used.
                 var retried = Card(TransactionType.SALE, 1.00m, StoredValueCard);
                 retried.TransactionId = sale.TransactionId;
-                Assert.Equal("SUCCESS", Outcome(s, Submit(service, retried)));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, Submit(service, retried)));
                 Assert.NotEqual(sale.TransactionId, retried.TransactionId);
                 Assert.Equal(19.50m, LookUp(service, s).Balance);
             });
@@ -347,7 +324,7 @@ namespace Kiosk.Tests
                     CardSwipes = { Swipe(StoredValueCard), Swipe(ApprovedCard) },
                     StoredValueInfo = LookUp(service, s)
                 };
-                Assert.Equal("SUCCESS", Outcome(s, Submit(service, reload)));
+                Assert.Equal("SUCCESS", CreditHandlerTests.Outcome(s, Submit(service, reload)));
 
                 var payment = s.Repository.GetTransaction(reload.ReloadTransactionId);
                 Assert.Equal("SUCCESS", payment.Status);
