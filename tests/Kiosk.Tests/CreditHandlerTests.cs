@@ -8,8 +8,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -28,12 +26,7 @@ namespace Kiosk.Tests
 
         public AprivaStandIn()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            app = Stubs.Servers.AprivaServer.Create(port);
-            app.StartAsync().GetAwaiter().GetResult();
+            app = StandIn.Start(Stubs.Servers.AprivaServer.Create, out int port);
             Url = "http://127.0.0.1:" + port;
         }
 

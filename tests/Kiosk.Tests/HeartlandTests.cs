@@ -7,8 +7,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
@@ -25,12 +23,7 @@ namespace Kiosk.Tests
 
         public HeartlandStandIn()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            app = Stubs.Servers.HeartlandServer.Create(port);
-            app.StartAsync().GetAwaiter().GetResult();
+            app = StandIn.Start(Stubs.Servers.HeartlandServer.Create, out int port);
             Url = "http://127.0.0.1:" + port + Stubs.Servers.HeartlandServer.Path;
         }
 
@@ -68,12 +61,8 @@ namespace Kiosk.Tests
         /// </summary>
         private void WithService(creditHandlerClientTypes client, Action<CreditHandlerService, Services> test)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            WebApplication usat = client == creditHandlerClientTypes.USAT ? Stubs.Servers.UsatServer.Create(port) : null;
-            usat?.StartAsync().GetAwaiter().GetResult();
+            int port = 0;
+            WebApplication usat = client == creditHandlerClientTypes.USAT ? StandIn.Start(x => Stubs.Servers.UsatServer.Create(x), out port) : null;
             try
             {
                 using (var db = new TempDatabase())

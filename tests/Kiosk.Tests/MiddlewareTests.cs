@@ -6,9 +6,7 @@ using Stubs.Devices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
 using Xunit;
@@ -50,12 +48,7 @@ namespace Kiosk.Tests
 
             public BackOffice()
             {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                app = Stubs.Servers.BackOfficeServer.Create(port);
-                app.StartAsync().GetAwaiter().GetResult();
+                app = StandIn.Start(x => Stubs.Servers.BackOfficeServer.Create(x), out int port);
                 Url = "http://127.0.0.1:" + port;
             }
 

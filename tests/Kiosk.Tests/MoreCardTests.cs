@@ -11,8 +11,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Xunit;
@@ -64,12 +62,7 @@ namespace Kiosk.Tests
         /// </summary>
         private static void WithMoreCard(Action<MoreCard, CreditHandlerService, Services> test, string password = Stubs.Servers.UsatServer.Password)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            WebApplication app = Stubs.Servers.UsatServer.Create(port);
-            app.StartAsync().GetAwaiter().GetResult();
+            WebApplication app = StandIn.Start(x => Stubs.Servers.UsatServer.Create(x), out int port);
             try
             {
                 using (var db = new TempDatabase())

@@ -9,9 +9,7 @@ using Service.TemperatureMonitor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using Xunit;
 
@@ -130,12 +128,8 @@ namespace Kiosk.Tests
         [Fact]
         public void PromotionChangedAtTheBackOfficeReachesTheCartAfterTheNextSync()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
-            listener.Stop();
-            var backOffice = Stubs.Servers.BackOfficeServer.Create(new Uri(url).Port);
-            backOffice.StartAsync().GetAwaiter().GetResult();
+            var backOffice = StandIn.Start(x => Stubs.Servers.BackOfficeServer.Create(x), out int port);
+            string url = "http://127.0.0.1:" + port + "/";
             try
             {
                 using (var db = new TempDatabase())

@@ -7,9 +7,7 @@ using Service.Device;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
 using Xunit;
@@ -38,12 +36,7 @@ namespace Kiosk.Tests
 
         private string Start(Func<int, WebApplication> create)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var app = create(port);
-            app.StartAsync().GetAwaiter().GetResult();
+            var app = StandIn.Start(create, out int port);
             apps.Add(app);
             return "http://127.0.0.1:" + port;
         }
