@@ -98,6 +98,7 @@ namespace Kiosk
 
             Devices = new DeviceService();
             Devices.DeviceServiceAlert += (s, e) => logger.Warn($"Device alert from {s?.GetType().Name}: {e.Subject} {e.Body}");
+            Devices.DeviceServiceAlert += (s, e) => Repository.AddMessage(DataModel.MessageTypes.EQUIPMENTALERT, null, e.Subject, e.Body);
             Devices.AddDevice(BillValidator.Factory(Configuration, Devices));
             Devices.AddDevice(MagneticStripeReader.Factory(Configuration, Devices, Language));
             Devices.AddDevice(RfidReader.Factory(Configuration, Devices));

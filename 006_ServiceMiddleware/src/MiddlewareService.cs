@@ -465,6 +465,7 @@ namespace Service.Middleware
 			{
 				UpdateProducts();
 				UpdatePlanograms();
+				UpdateProductImages();
 				LastProductUpdate = DateTime.Now;
 				cts.Token.WaitHandle.WaitOne(interval);
 			}
@@ -753,7 +754,7 @@ namespace Service.Middleware
 				}
 				catch (Exception e)
 				{
-					middlewareLogger.Error(e, "MiddlewareService - RunUpdateProductImages: An unhandled error has occurred");
+					middlewareLogger.Error(e, "MiddlewareService - UpdateProductImages: An unhandled error has occurred");
 				}
 			}
 

@@ -1,6 +1,7 @@
 using DataModel;
 using DataModel.Repositories;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
 using Service.Configuration.Enums;
 using Stubs.Devices;
 using System;
@@ -226,6 +227,7 @@ namespace Kiosk.Tests
                 Assert.Equal(8, products.Count);
                 var iceCream = products.Single(x => x.Code == "P3001");
                 Assert.Equal(3.25m, iceCream.Price);
+                Assert.Equal(1.2m, iceCream.Cost);
                 Assert.Equal(0.07m, iceCream.TaxRate1);
                 Assert.Equal("Freezer", iceCream.Area);
                 Assert.Equal("2000000000060", iceCream.Barcodes);
@@ -235,6 +237,7 @@ namespace Kiosk.Tests
                 Assert.Equal(8, slots.Count);
                 Assert.Equal("P3001", slots.Single(x => x.SlotNum == 6).ProductCode);
                 Assert.Equal(10, slots.Single(x => x.SlotNum == 6).Par);
+                Assert.Equal(2, s.Repository.GetProductImages().Count(x => x.DataFile != null));
             });
         }
 
@@ -318,6 +321,16 @@ namespace Kiosk.Tests
         }
 
         [Fact]
+        public void ADeviceAlertIsPostedAsAnEvent()
+        {
+            Run((s, b) =>
+            {
+                s.Configuration.SetValue(SettingNames.MIDDLEWARE_SENDMESSAGES, 1);
+                s.Configuration.SetValue(SettingNames.DEVICES_UCBPORT, "/nonexistent/ucb");
+            }, (s, b) => Until(() => b.Received("events").Any(x => (string)x["Body"] == "UCB failed to initialize"), "the UCB alert"));
+        }
+
+        [Fact]
         public void HeartbeatCommandsRunADataSyncAndAskForASoftRebootOrAReboot()
         {
             Run((s, b) => s.Configuration.SetValue(SettingNames.MIDDLEWARE_SENDHEARTBEAT, 1), (s, b) =>
@@ -328,6 +341,7 @@ namespace Kiosk.Tests
 
                 b.Post("/stub/command/DataSync");
                 Until(() => s.Repository.GetProducts().Count == 8 && s.Repository.GetAdvertisements().Count == 3, "the DataSync");
+                Until(() => (string)JObject.FromObject(s.Middleware.Weather ?? new object())["Location"] == "Springfield", "the weather");
                 Assert.False(softReboot || reboot);
 
                 b.Post("/stub/command/SoftReboot");

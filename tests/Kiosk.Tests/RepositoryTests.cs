@@ -83,6 +83,7 @@ namespace Kiosk.Tests
                 repository.MarkPendingCollectionsCollected();
                 var collections = repository.GetPendingCollections();
                 Assert.Equal(15, collections.Sum(x => x.Denomination));
+                Assert.Single(collections.Select(x => x.CollectionDate).Distinct());
                 repository.MarkPendingCollectionsComplete(collections);
                 Assert.Empty(repository.GetPendingCollections());
             }

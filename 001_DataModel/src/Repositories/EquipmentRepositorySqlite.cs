@@ -357,11 +357,12 @@ namespace DataModel.Repositories
                     // Every bill without a CollectionDate is stamped with the current time, which
                     // closes the current collection.
                     var bills = context.Bills.Where(x => x.CollectionDate == null).ToList();
+                    var collectionDate = DateTime.Now;
 
                     bills.ForEach(x => {
                         if (x.CollectionDate == null)
                         {
-                            x.CollectionDate = DateTime.Now;
+                            x.CollectionDate = collectionDate;
                         }
                     });
 
@@ -1202,6 +1203,11 @@ namespace DataModel.Repositories
                     if (productDto.Area != product.Area)
                     {
                         productDto.Area = product.Area;
+                    }
+
+                    if (productDto.Cost != product.Cost)
+                    {
+                        productDto.Cost = product.Cost;
                     }
 
                     if (productDto.Deposit != product.Deposit)

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
 namespace Service.Middleware
 {
     /// <summary>
@@ -6,5 +10,10 @@ namespace Service.Middleware
     /// </summary>
     public class WeatherDTO
     {
+        /// <summary>
+        /// Every field the back office sends, by its name.
+        /// </summary>
+        [JsonExtensionData]
+        public IDictionary<string, JToken> Fields { get; set; }
     }
 }
