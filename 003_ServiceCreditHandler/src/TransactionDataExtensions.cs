@@ -22,9 +22,9 @@ namespace Service.CreditHandler
         static Logger logger = LogManager.GetCurrentClassLogger();
 
         /// <summary>
-        /// Process-wide value shared by every transaction and thread. ApplyTieredPricing sets it
-        /// and GetSaleTotal adds it to TotalTaxes for whatever transaction it totals next. It must
-        /// be reset before a new sale is priced.
+        /// Process-wide value shared by every transaction and thread. GetSaleTotal adds it to
+        /// TotalTaxes; ApplyTieredPricing only clears it, since the tiered fee it adds to each
+        /// line's Fee is taxed with the line.
         /// </summary>
         static decimal TieredTaxTotalForTransaction = 0.00M;
 
@@ -290,10 +290,6 @@ namespace Service.CreditHandler
                                     transactionToReturn.TieredFeeTaxes += (tieredPricingFee * x.TaxRate1 * x.Quantity) + (tieredPricingFee * x.TaxRate2 * x.Quantity) + (tieredPricingFee * x.TaxRate3 * x.Quantity) + (tieredPricingFee * x.TaxRate4 * x.Quantity);
                                 });
                             }
-
-                            // Only this credit surcharge path sets the static value. Every other
-                            // path leaves it at 0 after the reset above.
-                            TieredTaxTotalForTransaction = transactionToReturn.TieredFeeTaxes;
                         }
                     }
 

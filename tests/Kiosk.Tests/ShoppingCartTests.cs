@@ -17,10 +17,8 @@ namespace Kiosk.Tests
 {
     /// <summary>
     /// The shopping cart, built as the program's start builds it, on products and promotions in
-    /// the program's database. In the credit handler's collection: applying tiered pricing to a
-    /// sale sets a process-wide value that the credit tests' sale totals read.
+    /// the program's database.
     /// </summary>
-    [Collection("CreditHandler")]
     public class ShoppingCartTests
     {
         #region Helpers
@@ -274,18 +272,19 @@ namespace Kiosk.Tests
 
         /// <summary>
         /// Two chips (4.00 and 0.40 tax), with each tiered pricing; the sale lines of a card sale
-        /// (Fee) or a cash sale (Discount), priced by the credit handler, carry what the cart shows.
+        /// (Fee) or a cash sale (Discount), priced by the credit handler, carry what the cart shows,
+        /// and the sale comes to the cart's total, less the discount and its tax.
         /// </summary>
         [Theory]
-        [InlineData(tieredPricingTypes.None, tieredPricingFeeTypes.Fixed, 0.25, 0.00, 0.00, 4.40)]
+        [InlineData(tieredPricingTypes.None, tieredPricingFeeTypes.Fixed, 0.25, 0.00, 0.00, 4.40, 4.40)]
         // 0.25 a unit, taxed at 10%.
-        [InlineData(tieredPricingTypes.Fee, tieredPricingFeeTypes.Fixed, 0.25, 0.50, 0.00, 4.95)]
+        [InlineData(tieredPricingTypes.Fee, tieredPricingFeeTypes.Fixed, 0.25, 0.50, 0.00, 4.95, 4.95)]
         // 3% of 2.00 a unit; the tax 0.412 is rounded.
-        [InlineData(tieredPricingTypes.Fee, tieredPricingFeeTypes.Percentage, 3, 0.12, 0.00, 4.53)]
+        [InlineData(tieredPricingTypes.Fee, tieredPricingFeeTypes.Percentage, 3, 0.12, 0.00, 4.53, 4.53)]
         // The discount is shown, not taken off the total.
-        [InlineData(tieredPricingTypes.Discount, tieredPricingFeeTypes.Fixed, 0.25, 0.00, 0.50, 4.40)]
-        [InlineData(tieredPricingTypes.Discount, tieredPricingFeeTypes.Percentage, 3, 0.00, 0.12, 4.40)]
-        public void TotalsWithEachTieredPricing(tieredPricingTypes type, tieredPricingFeeTypes feeType, double fee, double tieredFee, double tieredDiscount, double total)
+        [InlineData(tieredPricingTypes.Discount, tieredPricingFeeTypes.Fixed, 0.25, 0.00, 0.50, 4.40, 3.85)]
+        [InlineData(tieredPricingTypes.Discount, tieredPricingFeeTypes.Percentage, 3, 0.00, 0.12, 4.40, 4.27)]
+        public void TotalsWithEachTieredPricing(tieredPricingTypes type, tieredPricingFeeTypes feeType, double fee, double tieredFee, double tieredDiscount, double total, double saleTotal)
         {
             using (var db = new TempDatabase())
             {
@@ -306,17 +305,10 @@ namespace Kiosk.Tests
                     TransactionType = TransactionType.SALE,
                     Sale = new Sale { SaleItems = cart.ToSaleItems(), PaymentTypeId = type == tieredPricingTypes.Fee ? PaymentTypes.CREDIT_CARD : PaymentTypes.CASH }
                 };
-                try
-                {
-                    sale.ApplyTieredPricing(config);
-                    Assert.Equal(totals.TieredFee, sale.Sale.SaleItems.Sum(x => x.Fee * x.Quantity));
-                    Assert.Equal(totals.TieredDiscount, sale.Sale.SaleItems.Sum(x => x.Discount * x.Quantity));
-                }
-                finally
-                {
-                    // Clears the card fee's tax that ApplyTieredPricing keeps for the next total.
-                    new TransactionData { Sale = new Sale { SaleItems = new List<SaleItem>() } }.ApplyTieredPricing(config);
-                }
+                sale.ApplyTieredPricing(config);
+                Assert.Equal(totals.TieredFee, sale.Sale.SaleItems.Sum(x => x.Fee * x.Quantity));
+                Assert.Equal(totals.TieredDiscount, sale.Sale.SaleItems.Sum(x => x.Discount * x.Quantity));
+                Assert.Equal((decimal)saleTotal, sale.GetGrandTotal());
             }
         }
 
