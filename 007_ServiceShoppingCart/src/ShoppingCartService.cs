@@ -523,6 +523,7 @@ namespace Service.ShoppingCart
                                                 decimal adjustedPrice = ((productprice) * ((promotion.Adjustment ?? 0) / 100));
                                                 Trace.WriteLine("Is Adjustment " + adjustedPrice.ToString("c") + " >  Product " + productprice.ToString("c") + "?");
                                                 promoItem.Discount = adjustedPrice > productprice ? productprice : adjustedPrice;
+                                                promoItem.Discount = Math.Round(promoItem.Discount, 2);
                                                 Trace.WriteLine("Final Adjustment Price: " + adjustedPrice.ToString("c"));
                                             }
                                             else

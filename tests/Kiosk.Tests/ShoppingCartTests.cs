@@ -227,6 +227,8 @@ namespace Kiosk.Tests
         [InlineData(PromotionTypes.BOGO, "Amount", 0, null, "C", "CCC", 2.00)]
         // Ice cream: half the price off one for each two.
         [InlineData(PromotionTypes.BuyOneGetOneDiscounted, "Percentage", 50, null, "B", "BB", 4.50)]
+        // An eighth off: 0.375, rounded to cents.
+        [InlineData(PromotionTypes.BuyOneGetOneDiscounted, "Percentage", 12.5, null, "B", "BB", 5.62)]
         // Ice cream and water together for 3.50, taken off the ice cream.
         [InlineData(PromotionTypes.DiscountedBundle, "Amount", 3.50, null, "BC", "BC", 3.50)]
         // 10% off each frozen unit.
