@@ -776,13 +776,12 @@ namespace Service.ShoppingCart
                                     //Adding Existing ProductCode Discounts
                                     else if (promotion.PromotionTypeId == DataModel.PromotionTypes.MarketCategoryDiscount)
                                     {
-                                        // Only existing promotion lines with the same product code
-                                        // are counted here. A line with that code from another
-                                        // promotion would also be incremented.
-                                        bool existingproductCode = ShoppingCartPromotions.Where(x => x.Product.Code == promoItem.Code).Any();
+                                        // Only this promotion's existing line with the same
+                                        // product code is counted here.
+                                        bool existingproductCode = ShoppingCartPromotions.Where(x => x.Promotion.Id == promotion.Id && x.Product.Code == promoItem.Code).Any();
                                         if (existingproductCode)
                                         {
-                                            ShoppingCartPromotions.Where(x => x.Product.Code == promoItem.Code).First().Quantity++;
+                                            ShoppingCartPromotions.Where(x => x.Promotion.Id == promotion.Id && x.Product.Code == promoItem.Code).First().Quantity++;
                                         }
                                         else
                                         {

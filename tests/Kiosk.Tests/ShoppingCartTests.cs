@@ -247,6 +247,20 @@ namespace Kiosk.Tests
         }
 
         [Fact]
+        public void CategoryDiscountAddsToItsOwnLineOnly()
+        {
+            using (var db = new TempDatabase())
+            {
+                // Ice cream and water for 3.50 once, then 10% off each other ice cream.
+                var cart = StartCart(db, Promo(502, PromotionTypes.DiscountedBundle, "Amount", 3.50M, null, "B", "C"),
+                    Promo(503, PromotionTypes.MarketCategoryDiscount, "Percentage", 10, "[\"Frozen\"]"));
+                Add(db, cart, "BBBC");
+
+                Assert.Equal(8.90M, cart.GetShoppingCartTotal().Total);
+            }
+        }
+
+        [Fact]
         public void DineInExemptsTheCategoriesTaxesOnceChosen()
         {
             using (var db = new TempDatabase())
