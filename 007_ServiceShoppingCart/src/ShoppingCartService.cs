@@ -263,6 +263,7 @@ namespace Service.ShoppingCart
                     }
                 }
             } 
+            UpdateCartPromos();
             if(IsCustomerMadeSelection)
             {
                 IsCustomerMadeSelection = false;

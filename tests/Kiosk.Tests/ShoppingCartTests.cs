@@ -266,15 +266,15 @@ namespace Kiosk.Tests
             using (var db = new TempDatabase())
             {
                 db.Services.Configuration.SetValue(SettingNames.SHOPPINGCART_DINEINOUT_TAXTYPE, "Deli");
-                var cart = StartCart(db);
+                var cart = StartCart(db, Promo(504, PromotionTypes.SingleItemDiscount, "Amount", 1.00M, null, "D"));
                 int asked = 0, taxChanged = 0;
                 cart.DineInOutOn += (s, e) => asked++;
                 cart.TaxChanged += (s, e) => taxChanged++;
 
                 Add(db, cart, "DA");
                 Assert.Equal(1, asked);
-                // 5.00 at 8% and 2.00 at 10%.
-                Assert.Equal(0.60M, cart.GetShoppingCartTotal().TotalTaxes);
+                // The soup, 1.00 off, at 8% and 2.00 at 10%.
+                Assert.Equal(0.52M, cart.GetShoppingCartTotal().TotalTaxes);
 
                 cart.DineInOutTaxExamptOn = true;
                 cart.IsCustomerMadeSelection = true;
@@ -282,7 +282,7 @@ namespace Kiosk.Tests
                 Assert.Equal(1, taxChanged);
 
                 cart.DineInOutTaxExamptOn = false;
-                Assert.Equal(0.60M, cart.GetShoppingCartTotal().TotalTaxes);
+                Assert.Equal(0.52M, cart.GetShoppingCartTotal().TotalTaxes);
             }
         }
 
