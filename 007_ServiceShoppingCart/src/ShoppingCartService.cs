@@ -263,6 +263,7 @@ namespace Service.ShoppingCart
                     }
                 }
             } 
+            UpdateCartPromos();
             if(IsCustomerMadeSelection)
             {
                 IsCustomerMadeSelection = false;
@@ -523,6 +524,7 @@ namespace Service.ShoppingCart
                                                 decimal adjustedPrice = ((productprice) * ((promotion.Adjustment ?? 0) / 100));
                                                 Trace.WriteLine("Is Adjustment " + adjustedPrice.ToString("c") + " >  Product " + productprice.ToString("c") + "?");
                                                 promoItem.Discount = adjustedPrice > productprice ? productprice : adjustedPrice;
+                                                promoItem.Discount = Math.Round(promoItem.Discount, 2);
                                                 Trace.WriteLine("Final Adjustment Price: " + adjustedPrice.ToString("c"));
                                             }
                                             else
@@ -775,13 +777,12 @@ namespace Service.ShoppingCart
                                     //Adding Existing ProductCode Discounts
                                     else if (promotion.PromotionTypeId == DataModel.PromotionTypes.MarketCategoryDiscount)
                                     {
-                                        // Only existing promotion lines with the same product code
-                                        // are counted here. A line with that code from another
-                                        // promotion would also be incremented.
-                                        bool existingproductCode = ShoppingCartPromotions.Where(x => x.Product.Code == promoItem.Code).Any();
+                                        // Only this promotion's existing line with the same
+                                        // product code is counted here.
+                                        bool existingproductCode = ShoppingCartPromotions.Where(x => x.Promotion.Id == promotion.Id && x.Product.Code == promoItem.Code).Any();
                                         if (existingproductCode)
                                         {
-                                            ShoppingCartPromotions.Where(x => x.Product.Code == promoItem.Code).First().Quantity++;
+                                            ShoppingCartPromotions.Where(x => x.Promotion.Id == promotion.Id && x.Product.Code == promoItem.Code).First().Quantity++;
                                         }
                                         else
                                         {

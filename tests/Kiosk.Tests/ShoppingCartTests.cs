@@ -17,10 +17,8 @@ namespace Kiosk.Tests
 {
     /// <summary>
     /// The shopping cart, built as the program's start builds it, on products and promotions in
-    /// the program's database. In the credit handler's collection: applying tiered pricing to a
-    /// sale sets a process-wide value that the credit tests' sale totals read.
+    /// the program's database.
     /// </summary>
-    [Collection("CreditHandler")]
     public class ShoppingCartTests
     {
         #region Helpers
@@ -229,6 +227,8 @@ namespace Kiosk.Tests
         [InlineData(PromotionTypes.BOGO, "Amount", 0, null, "C", "CCC", 2.00)]
         // Ice cream: half the price off one for each two.
         [InlineData(PromotionTypes.BuyOneGetOneDiscounted, "Percentage", 50, null, "B", "BB", 4.50)]
+        // An eighth off: 0.375, rounded to cents.
+        [InlineData(PromotionTypes.BuyOneGetOneDiscounted, "Percentage", 12.5, null, "B", "BB", 5.62)]
         // Ice cream and water together for 3.50, taken off the ice cream.
         [InlineData(PromotionTypes.DiscountedBundle, "Amount", 3.50, null, "BC", "BC", 3.50)]
         // 10% off each frozen unit.
@@ -247,20 +247,34 @@ namespace Kiosk.Tests
         }
 
         [Fact]
+        public void CategoryDiscountAddsToItsOwnLineOnly()
+        {
+            using (var db = new TempDatabase())
+            {
+                // Ice cream and water for 3.50 once, then 10% off each other ice cream.
+                var cart = StartCart(db, Promo(502, PromotionTypes.DiscountedBundle, "Amount", 3.50M, null, "B", "C"),
+                    Promo(503, PromotionTypes.MarketCategoryDiscount, "Percentage", 10, "[\"Frozen\"]"));
+                Add(db, cart, "BBBC");
+
+                Assert.Equal(8.90M, cart.GetShoppingCartTotal().Total);
+            }
+        }
+
+        [Fact]
         public void DineInExemptsTheCategoriesTaxesOnceChosen()
         {
             using (var db = new TempDatabase())
             {
                 db.Services.Configuration.SetValue(SettingNames.SHOPPINGCART_DINEINOUT_TAXTYPE, "Deli");
-                var cart = StartCart(db);
+                var cart = StartCart(db, Promo(504, PromotionTypes.SingleItemDiscount, "Amount", 1.00M, null, "D"));
                 int asked = 0, taxChanged = 0;
                 cart.DineInOutOn += (s, e) => asked++;
                 cart.TaxChanged += (s, e) => taxChanged++;
 
                 Add(db, cart, "DA");
                 Assert.Equal(1, asked);
-                // 5.00 at 8% and 2.00 at 10%.
-                Assert.Equal(0.60M, cart.GetShoppingCartTotal().TotalTaxes);
+                // The soup, 1.00 off, at 8% and 2.00 at 10%.
+                Assert.Equal(0.52M, cart.GetShoppingCartTotal().TotalTaxes);
 
                 cart.DineInOutTaxExamptOn = true;
                 cart.IsCustomerMadeSelection = true;
@@ -268,24 +282,25 @@ namespace Kiosk.Tests
                 Assert.Equal(1, taxChanged);
 
                 cart.DineInOutTaxExamptOn = false;
-                Assert.Equal(0.60M, cart.GetShoppingCartTotal().TotalTaxes);
+                Assert.Equal(0.52M, cart.GetShoppingCartTotal().TotalTaxes);
             }
         }
 
         /// <summary>
         /// Two chips (4.00 and 0.40 tax), with each tiered pricing; the sale lines of a card sale
-        /// (Fee) or a cash sale (Discount), priced by the credit handler, carry what the cart shows.
+        /// (Fee) or a cash sale (Discount), priced by the credit handler, carry what the cart shows,
+        /// and the sale comes to the cart's total, less the discount and its tax.
         /// </summary>
         [Theory]
-        [InlineData(tieredPricingTypes.None, tieredPricingFeeTypes.Fixed, 0.25, 0.00, 0.00, 4.40)]
+        [InlineData(tieredPricingTypes.None, tieredPricingFeeTypes.Fixed, 0.25, 0.00, 0.00, 4.40, 4.40)]
         // 0.25 a unit, taxed at 10%.
-        [InlineData(tieredPricingTypes.Fee, tieredPricingFeeTypes.Fixed, 0.25, 0.50, 0.00, 4.95)]
+        [InlineData(tieredPricingTypes.Fee, tieredPricingFeeTypes.Fixed, 0.25, 0.50, 0.00, 4.95, 4.95)]
         // 3% of 2.00 a unit; the tax 0.412 is rounded.
-        [InlineData(tieredPricingTypes.Fee, tieredPricingFeeTypes.Percentage, 3, 0.12, 0.00, 4.53)]
+        [InlineData(tieredPricingTypes.Fee, tieredPricingFeeTypes.Percentage, 3, 0.12, 0.00, 4.53, 4.53)]
         // The discount is shown, not taken off the total.
-        [InlineData(tieredPricingTypes.Discount, tieredPricingFeeTypes.Fixed, 0.25, 0.00, 0.50, 4.40)]
-        [InlineData(tieredPricingTypes.Discount, tieredPricingFeeTypes.Percentage, 3, 0.00, 0.12, 4.40)]
-        public void TotalsWithEachTieredPricing(tieredPricingTypes type, tieredPricingFeeTypes feeType, double fee, double tieredFee, double tieredDiscount, double total)
+        [InlineData(tieredPricingTypes.Discount, tieredPricingFeeTypes.Fixed, 0.25, 0.00, 0.50, 4.40, 3.85)]
+        [InlineData(tieredPricingTypes.Discount, tieredPricingFeeTypes.Percentage, 3, 0.00, 0.12, 4.40, 4.27)]
+        public void TotalsWithEachTieredPricing(tieredPricingTypes type, tieredPricingFeeTypes feeType, double fee, double tieredFee, double tieredDiscount, double total, double saleTotal)
         {
             using (var db = new TempDatabase())
             {
@@ -306,17 +321,10 @@ namespace Kiosk.Tests
                     TransactionType = TransactionType.SALE,
                     Sale = new Sale { SaleItems = cart.ToSaleItems(), PaymentTypeId = type == tieredPricingTypes.Fee ? PaymentTypes.CREDIT_CARD : PaymentTypes.CASH }
                 };
-                try
-                {
-                    sale.ApplyTieredPricing(config);
-                    Assert.Equal(totals.TieredFee, sale.Sale.SaleItems.Sum(x => x.Fee * x.Quantity));
-                    Assert.Equal(totals.TieredDiscount, sale.Sale.SaleItems.Sum(x => x.Discount * x.Quantity));
-                }
-                finally
-                {
-                    // Clears the card fee's tax that ApplyTieredPricing keeps for the next total.
-                    new TransactionData { Sale = new Sale { SaleItems = new List<SaleItem>() } }.ApplyTieredPricing(config);
-                }
+                sale.ApplyTieredPricing(config);
+                Assert.Equal(totals.TieredFee, sale.Sale.SaleItems.Sum(x => x.Fee * x.Quantity));
+                Assert.Equal(totals.TieredDiscount, sale.Sale.SaleItems.Sum(x => x.Discount * x.Quantity));
+                Assert.Equal((decimal)saleTotal, sale.GetGrandTotal());
             }
         }
 
