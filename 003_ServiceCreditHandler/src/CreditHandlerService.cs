@@ -767,7 +767,8 @@ namespace Service.CreditHandler
 
         /// <summary>
         /// This returns the id from the repository upsert, or 0 if serialising or saving throws,
-        /// since the exception is logged and swallowed.
+        /// since the exception is logged and swallowed. The id is kept on the transaction, so its
+        /// later saves update the same row.
         /// </summary>
         public int SaveToDB(TransactionData transaction)
         {
@@ -854,6 +855,7 @@ namespace Service.CreditHandler
                 };
 
                 result = repository.UpsertTransaction(data);
+                transaction.Id = result;
             }
             catch (Exception e)
             {

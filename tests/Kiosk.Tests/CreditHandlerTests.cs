@@ -515,7 +515,13 @@ namespace Kiosk.Tests
                     {
                         x.Id = s.CreditHandler.SaveToDB(x);
                     }
-                });
+
+                    // The loyalty client saves its reload itself: one row, finished, not replayed.
+                    var loyalty = StoredValue("SV-L", reload: 5.00m);
+                    s.LoyaltyHandler.SendReload(loyalty, null);
+                    Assert.Equal(new[] { pending.Id, stale.Id }, s.Repository.GetOfflineReloads().Select(x => x.Id));
+                    Assert.Equal("SUCCESS", s.Repository.GetTransaction(loyalty.Id).Status);
+                }, c => c.SetValue(SettingNames.LOYALTYHANDLER_CLIENT, loyaltyClientTypes.TradeShow));
 
                 // The program starts again on the same file.
                 Run(new Services(db.File), creditHandlerClientTypes.TradeShow, s =>
