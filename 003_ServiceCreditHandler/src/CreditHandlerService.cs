@@ -123,10 +123,9 @@ namespace Service.CreditHandler
                             ForEach(x => { sb.Append(x.ToString("x2")); });
                         string hash = sb.ToString();
 
-                        // The local balance is overwritten only when the processor returned
-                        // stored-value attributes, taking its reported balance as the new local
-                        // figure.
-                        if (transaction.StoredValueInfo?.Attributes != null)
+                        // The local balance is overwritten only when the processor approved the
+                        // transaction, taking its reported balance as the new local figure.
+                        if (transaction.Status == CreditHandlerTransactionStatus.SUCCESS && transaction.StoredValueInfo != null)
                         {
                             string attributes = JsonConvert.SerializeObject(transaction.StoredValueInfo.Attributes);
 

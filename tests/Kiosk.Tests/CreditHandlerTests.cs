@@ -396,7 +396,7 @@ namespace Kiosk.Tests
         #region Offline balance
 
         [Fact]
-        public void OfflineSalesAndReloadsMoveTheLocalBalanceThatAFinishedTransactionResets()
+        public void OfflineSalesAndReloadsMoveTheLocalBalanceThatAnApprovedTransactionResets()
         {
             WithServices(creditHandlerClientTypes.TradeShow, s =>
             {
@@ -429,12 +429,22 @@ namespace Kiosk.Tests
                 Assert.True(handler.CanRunOffline(next));
                 Assert.False(next.InsufficientFunds);
 
-                // A finished transaction carrying the processor's balance replaces the local one.
+                // An approved transaction carrying the processor's balance replaces the local one.
                 var online = StoredValue("SV-A", 1.00m);
                 online.StoredValueInfo = new AccountInfo { AccountId = "ACC-A", Balance = 42.50m, Attributes = { { "tier", "gold" } } };
                 Assert.Equal("SUCCESS", Outcome(s, Submit(s, online)));
                 Assert.True(WaitUntil(() => repository.GetBalanceByHash(Hash("SV-A")).Amount == 42.50m));
                 Assert.Equal(42.50m, handler.GetOfflineBalance("SV-A").Amount);
+
+                // A declined one leaves it, whatever balance it carries.
+                var failures = new ConcurrentQueue<string>();
+                handler.TransactionFailure += (o, e) => failures.Enqueue(e);
+                ((MockCreditHandlerClient)handler.Client).SetTransactionOutputStatus(CreditHandlerTransactionStatus.FAILURE);
+                var declined = StoredValue("SV-A", 30.00m);
+                declined.StoredValueInfo = new AccountInfo { AccountId = "ACC-A" };
+                Submit(s, declined);
+                Assert.True(WaitUntil(() => failures.Any()));
+                Assert.Equal(42.50m, repository.GetBalanceByHash(Hash("SV-A")).Amount);
 
                 // A negative default seeds nothing; with offline sales off there is no balance.
                 s.Configuration.SetValue(SettingNames.CREDITHANDLER_OFFLINESALESDEFAULTBALANCE, -1m);
