@@ -477,14 +477,13 @@ namespace Service.CreditHandler
                         finishedTrans.ForEach(x => transactions.Remove(x));
                     }
 
+                    // The offline transactions still in the list are counted at each pass, for the
+                    // batch loop to report.
+                    pendingProcessingCount = transactions.Where(x => x.Offline).Count();
                     completedTransactions = GetPendingTransactions();
                     if (completedTransactions.Any())
                     {
                         logger.Info(string.Format("{0} - TransactionProcessor - There are {1} submitted transactions that are pending processing", SERVICE_NAME, transactions.Count));
-                        // The pending offline count is only refreshed when something is due. When
-                        // nothing is pending, the last value stays and the batch loop keeps
-                        // reporting it.
-                        pendingProcessingCount = completedTransactions.Where(x => x.Offline).Count();
                         completedTransactions.ForEach(x => logger.Info(string.Format("{0} - Transaction Id: {1} Type: {2}", SERVICE_NAME, x.Id, x.TransactionType.ToString())));
                         completedTransactions.ForEach(x => Client.ProcessTransaction(x));
                     }

@@ -391,6 +391,33 @@ namespace Kiosk.Tests
             });
         }
 
+        [Fact]
+        public void TheBatchLoopReportsTheOfflineWorkStillPendingNotWhatWasLastDue()
+        {
+            WithServices(creditHandlerClientTypes.TradeShow, s =>
+            {
+                var reports = new ConcurrentQueue<string>();
+                s.CreditHandler.PendingOfflineTransactions += (o, e) => reports.Enqueue(e);
+                var done = StoredValue("SV-P", 1.00m);
+                var held = new[] { StoredValue("SV-Q", 2.00m), StoredValue("SV-R", 3.00m) };
+                foreach (var x in held.Append(done))
+                {
+                    x.Offline = true;
+                    x.LastAttempt = x == done ? DateTime.MinValue : DateTime.Now;
+                    Submit(s, x);
+                }
+                Assert.Equal("SUCCESS", Outcome(s, done));
+                Thread.Sleep(1000);
+
+                // Started again, the batch loop reports at once the count the transaction loop left.
+                s.CreditHandler.Stop();
+                Thread.Sleep(300);
+                s.CreditHandler.Start();
+                Assert.True(WaitUntil(() => reports.Any()));
+                Assert.Equal("There are 2 offline transactions pending", reports.Single());
+            });
+        }
+
         #endregion Queue rules
 
         #region Offline balance
