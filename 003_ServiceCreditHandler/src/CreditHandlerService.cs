@@ -272,7 +272,7 @@ namespace Service.CreditHandler
         /// At startup, stored offline work is re-queued. First, transactions past their maximum
         /// lifetime are marked abandoned. Then card reloads, if offline card sales are enabled,
         /// cash reloads, and, if offline sales are enabled, offline sales are loaded and flagged
-        /// Offline.
+        /// Offline. Open auths go back into the list as they are, for the batch loop.
         /// </summary>
         private void InitTransactions()
         {
@@ -319,6 +319,10 @@ namespace Service.CreditHandler
                     reloads.AddRange(offlineReloads);
                 }
             }
+
+            //open auths, back as OPENAUTH for the batch loop; those still held are not added twice
+            transactions.AddRange(TransactionDataExtensions.LoadFromData(repository.GetOpenAuthSales())
+                .Where(x => !transactions.Any(y => y.Id == x.Id)).ToList());
 
             if (reloads.Any())
             {

@@ -583,6 +583,18 @@ namespace Kiosk.Tests
         }
 
         [Fact]
+        public void AnOpenAprivaAuthIsCapturedAfterTheProgramStartsAgain()
+        {
+            using (var db = new TempDatabase())
+            {
+                TransactionData auth = null;
+                Run(db.Services, creditHandlerClientTypes.Apriva, s => Assert.Equal("OPENAUTH", Outcome(s, auth = Submit(s, Card(TransactionType.AUTH, 24.00m)))));
+                Run(new Services(db.File), creditHandlerClientTypes.Apriva, s =>
+                    Assert.Contains("CAPTURED", WaitFor(s, auth.Id, x => x.Status == "SUCCESS").TransactionResult));
+            }
+        }
+
+        [Fact]
         public void AfterASoftRebootTheStoppedServiceSendsNothingMore()
         {
             using (var db = new TempDatabase())
