@@ -123,10 +123,9 @@ namespace Service.CreditHandler
                             ForEach(x => { sb.Append(x.ToString("x2")); });
                         string hash = sb.ToString();
 
-                        // The local balance is overwritten only when the processor returned
-                        // stored-value attributes, taking its reported balance as the new local
-                        // figure.
-                        if (transaction.StoredValueInfo?.Attributes != null)
+                        // The local balance is overwritten only when the processor approved the
+                        // transaction, taking its reported balance as the new local figure.
+                        if (transaction.Status == CreditHandlerTransactionStatus.SUCCESS && transaction.StoredValueInfo != null)
                         {
                             string attributes = JsonConvert.SerializeObject(transaction.StoredValueInfo.Attributes);
 
@@ -273,7 +272,7 @@ namespace Service.CreditHandler
         /// At startup, stored offline work is re-queued. First, transactions past their maximum
         /// lifetime are marked abandoned. Then card reloads, if offline card sales are enabled,
         /// cash reloads, and, if offline sales are enabled, offline sales are loaded and flagged
-        /// Offline.
+        /// Offline. Open auths go back into the list as they are, for the batch loop.
         /// </summary>
         private void InitTransactions()
         {
@@ -320,6 +319,10 @@ namespace Service.CreditHandler
                     reloads.AddRange(offlineReloads);
                 }
             }
+
+            //open auths, back as OPENAUTH for the batch loop; those still held are not added twice
+            transactions.AddRange(TransactionDataExtensions.LoadFromData(repository.GetOpenAuthSales())
+                .Where(x => !transactions.Any(y => y.Id == x.Id)).ToList());
 
             if (reloads.Any())
             {
@@ -478,14 +481,13 @@ namespace Service.CreditHandler
                         finishedTrans.ForEach(x => transactions.Remove(x));
                     }
 
+                    // The offline transactions still in the list are counted at each pass, for the
+                    // batch loop to report.
+                    pendingProcessingCount = transactions.Where(x => x.Offline).Count();
                     completedTransactions = GetPendingTransactions();
                     if (completedTransactions.Any())
                     {
                         logger.Info(string.Format("{0} - TransactionProcessor - There are {1} submitted transactions that are pending processing", SERVICE_NAME, transactions.Count));
-                        // The pending offline count is only refreshed when something is due. When
-                        // nothing is pending, the last value stays and the batch loop keeps
-                        // reporting it.
-                        pendingProcessingCount = completedTransactions.Where(x => x.Offline).Count();
                         completedTransactions.ForEach(x => logger.Info(string.Format("{0} - Transaction Id: {1} Type: {2}", SERVICE_NAME, x.Id, x.TransactionType.ToString())));
                         completedTransactions.ForEach(x => Client.ProcessTransaction(x));
                     }
@@ -767,7 +769,8 @@ namespace Service.CreditHandler
 
         /// <summary>
         /// This returns the id from the repository upsert, or 0 if serialising or saving throws,
-        /// since the exception is logged and swallowed.
+        /// since the exception is logged and swallowed. The id is kept on the transaction, so its
+        /// later saves update the same row.
         /// </summary>
         public int SaveToDB(TransactionData transaction)
         {
@@ -854,6 +857,7 @@ namespace Service.CreditHandler
                 };
 
                 result = repository.UpsertTransaction(data);
+                transaction.Id = result;
             }
             catch (Exception e)
             {

@@ -391,12 +391,39 @@ namespace Kiosk.Tests
             });
         }
 
+        [Fact]
+        public void TheBatchLoopReportsTheOfflineWorkStillPendingNotWhatWasLastDue()
+        {
+            WithServices(creditHandlerClientTypes.TradeShow, s =>
+            {
+                var reports = new ConcurrentQueue<string>();
+                s.CreditHandler.PendingOfflineTransactions += (o, e) => reports.Enqueue(e);
+                var done = StoredValue("SV-P", 1.00m);
+                var held = new[] { StoredValue("SV-Q", 2.00m), StoredValue("SV-R", 3.00m) };
+                foreach (var x in held.Append(done))
+                {
+                    x.Offline = true;
+                    x.LastAttempt = x == done ? DateTime.MinValue : DateTime.Now;
+                    Submit(s, x);
+                }
+                Assert.Equal("SUCCESS", Outcome(s, done));
+                Thread.Sleep(1000);
+
+                // Started again, the batch loop reports at once the count the transaction loop left.
+                s.CreditHandler.Stop();
+                Thread.Sleep(300);
+                s.CreditHandler.Start();
+                Assert.True(WaitUntil(() => reports.Any()));
+                Assert.Equal("There are 2 offline transactions pending", reports.Single());
+            });
+        }
+
         #endregion Queue rules
 
         #region Offline balance
 
         [Fact]
-        public void OfflineSalesAndReloadsMoveTheLocalBalanceThatAFinishedTransactionResets()
+        public void OfflineSalesAndReloadsMoveTheLocalBalanceThatAnApprovedTransactionResets()
         {
             WithServices(creditHandlerClientTypes.TradeShow, s =>
             {
@@ -429,12 +456,22 @@ namespace Kiosk.Tests
                 Assert.True(handler.CanRunOffline(next));
                 Assert.False(next.InsufficientFunds);
 
-                // A finished transaction carrying the processor's balance replaces the local one.
+                // An approved transaction carrying the processor's balance replaces the local one.
                 var online = StoredValue("SV-A", 1.00m);
                 online.StoredValueInfo = new AccountInfo { AccountId = "ACC-A", Balance = 42.50m, Attributes = { { "tier", "gold" } } };
                 Assert.Equal("SUCCESS", Outcome(s, Submit(s, online)));
                 Assert.True(WaitUntil(() => repository.GetBalanceByHash(Hash("SV-A")).Amount == 42.50m));
                 Assert.Equal(42.50m, handler.GetOfflineBalance("SV-A").Amount);
+
+                // A declined one leaves it, whatever balance it carries.
+                var failures = new ConcurrentQueue<string>();
+                handler.TransactionFailure += (o, e) => failures.Enqueue(e);
+                ((MockCreditHandlerClient)handler.Client).SetTransactionOutputStatus(CreditHandlerTransactionStatus.FAILURE);
+                var declined = StoredValue("SV-A", 30.00m);
+                declined.StoredValueInfo = new AccountInfo { AccountId = "ACC-A" };
+                Submit(s, declined);
+                Assert.True(WaitUntil(() => failures.Any()));
+                Assert.Equal(42.50m, repository.GetBalanceByHash(Hash("SV-A")).Amount);
 
                 // A negative default seeds nothing; with offline sales off there is no balance.
                 s.Configuration.SetValue(SettingNames.CREDITHANDLER_OFFLINESALESDEFAULTBALANCE, -1m);
@@ -515,7 +552,13 @@ namespace Kiosk.Tests
                     {
                         x.Id = s.CreditHandler.SaveToDB(x);
                     }
-                });
+
+                    // The loyalty client saves its reload itself: one row, finished, not replayed.
+                    var loyalty = StoredValue("SV-L", reload: 5.00m);
+                    s.LoyaltyHandler.SendReload(loyalty, null);
+                    Assert.Equal(new[] { pending.Id, stale.Id }, s.Repository.GetOfflineReloads().Select(x => x.Id));
+                    Assert.Equal("SUCCESS", s.Repository.GetTransaction(loyalty.Id).Status);
+                }, c => c.SetValue(SettingNames.LOYALTYHANDLER_CLIENT, loyaltyClientTypes.TradeShow));
 
                 // The program starts again on the same file.
                 Run(new Services(db.File), creditHandlerClientTypes.TradeShow, s =>
@@ -536,6 +579,18 @@ namespace Kiosk.Tests
                     // With offline sales off, a pending sale is not replayed.
                     Assert.Equal("SUBMITTED", s.Repository.GetTransaction(sale.Id).Status);
                 }, c => c.SetValue(SettingNames.CREDITHANDLER_MAXLIFETIME, 30));
+            }
+        }
+
+        [Fact]
+        public void AnOpenAprivaAuthIsCapturedAfterTheProgramStartsAgain()
+        {
+            using (var db = new TempDatabase())
+            {
+                TransactionData auth = null;
+                Run(db.Services, creditHandlerClientTypes.Apriva, s => Assert.Equal("OPENAUTH", Outcome(s, auth = Submit(s, Card(TransactionType.AUTH, 24.00m)))));
+                Run(new Services(db.File), creditHandlerClientTypes.Apriva, s =>
+                    Assert.Contains("CAPTURED", WaitFor(s, auth.Id, x => x.Status == "SUCCESS").TransactionResult));
             }
         }
 
