@@ -320,9 +320,9 @@ namespace Service.CreditHandler
                 }
             }
 
-            //open auths, back as OPENAUTH for the batch loop; those still held are not added twice
+            //open card auths, back as OPENAUTH for the batch loop; a stored-value auth is the loyalty client's, and those still held are not added twice
             transactions.AddRange(TransactionDataExtensions.LoadFromData(repository.GetOpenAuthSales())
-                .Where(x => !transactions.Any(y => y.Id == x.Id)).ToList());
+                .Where(x => !x.IsStoredValue() && !transactions.Any(y => y.Id == x.Id)).ToList());
 
             if (reloads.Any())
             {

@@ -587,10 +587,20 @@ namespace Kiosk.Tests
         {
             using (var db = new TempDatabase())
             {
-                TransactionData auth = null;
-                Run(db.Services, creditHandlerClientTypes.Apriva, s => Assert.Equal("OPENAUTH", Outcome(s, auth = Submit(s, Card(TransactionType.AUTH, 24.00m)))));
+                TransactionData auth = null, loyalty = StoredValue("SV-O", 3.00m);
+                Run(db.Services, creditHandlerClientTypes.Apriva, s =>
+                {
+                    Assert.Equal("OPENAUTH", Outcome(s, auth = Submit(s, Card(TransactionType.AUTH, 24.00m))));
+                    // A loyalty client's stored-value auth, left open: not the credit client's to capture.
+                    loyalty.TransactionType = TransactionType.AUTH;
+                    loyalty.Status = CreditHandlerTransactionStatus.OPENAUTH;
+                    loyalty.Id = s.CreditHandler.SaveToDB(loyalty);
+                });
                 Run(new Services(db.File), creditHandlerClientTypes.Apriva, s =>
-                    Assert.Contains("CAPTURED", WaitFor(s, auth.Id, x => x.Status == "SUCCESS").TransactionResult));
+                {
+                    Assert.Contains("CAPTURED", WaitFor(s, auth.Id, x => x.Status == "SUCCESS").TransactionResult);
+                    Assert.Equal("OPENAUTH", s.Repository.GetTransaction(loyalty.Id).Status);
+                });
             }
         }
 
