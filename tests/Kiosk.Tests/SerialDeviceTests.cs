@@ -11,8 +11,10 @@ namespace Kiosk.Tests
 {
     /// <summary>
     /// The serial devices as their factories make them, against the stand-in devices on the far
-    /// end of a pseudo-terminal pair.
+    /// end of a pseudo-terminal pair. They run alone, after the other classes, so that a busy
+    /// test host does not delay a reply until the next one has come.
     /// </summary>
+    [Collection("SerialDevices")]
     public class SerialDeviceTests
     {
         [Fact]
@@ -115,5 +117,10 @@ namespace Kiosk.Tests
             ucb.SubmitCommand(command);
             return done.Task.Wait(15000) && done.Task.Result;
         }
+    }
+
+    [CollectionDefinition("SerialDevices", DisableParallelization = true)]
+    public class SerialDevicesCollection
+    {
     }
 }
