@@ -327,8 +327,8 @@ namespace Service.CreditHandler
 
         public void CreditReversal(TransactionData transaction)
         {
-            // A reversal identifies the original payment by TransactionId, sent as the unique
-            // request id.
+            // A reversal identifies the original payment by its host id, TransactionId, sent as
+            // host_transaction_id, as the capture sends it.
             string actionPath = "pay/v2/payments/reverse";
 
             try
@@ -348,7 +348,7 @@ namespace Service.CreditHandler
 
                     var reversePayload = new ReverseRequestDto
                     {
-                        UniqueRequestId = transaction.TransactionId,
+                        HostTransactionId = transaction.TransactionId,
                     };
 
                     string json = JsonConvert.SerializeObject(reversePayload,

@@ -16,9 +16,9 @@
 //   - any other amount is approved: response_code "0", APPROVED.
 // Every charge gets a host_transaction_id ("H" and a number). A repeated unique_request_id with the
 // same body answers the first result again. Capture takes the host_transaction_id of an approved
-// charge made with capture false; reverse takes host_transaction_id, or, as Apriva.cs sends it,
-// the host id in unique_request_id. An unknown id answers 404 with response_code "25"; a known id
-// that cannot be captured or reversed (declined, captured, reversed) answers 409 with "12".
+// charge made with capture false; reverse takes it too. An unknown id answers 404 with
+// response_code "25"; a known id that cannot be captured or reversed (declined, captured,
+// reversed) answers 409 with "12".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -252,8 +252,7 @@ namespace Stubs.Servers
                 return Log("reverse", refused);
             }
 
-            // Apriva.cs sends the host id of the charge as unique_request_id.
-            string id = (string)json["host_transaction_id"] ?? (string)json["unique_request_id"];
+            string id = (string)json["host_transaction_id"];
             lock (sync)
             {
                 if (string.IsNullOrEmpty(id) || !charges.TryGetValue(id, out Charge charge))
