@@ -88,9 +88,9 @@ namespace Service.CreditHandler
             string values = configurationService.GetValue(SettingNames.CREDITHANDLER_USAT_LOYALTY_PREFIX);
             string veValue = configurationService.GetValue(SettingNames.CREDITHANDLER_CASHCARD_MAGNET_PREFIX);
             // Both settings are split on commas and trimmed, for example "12, 34" gives "12" and
-            // "34". A missing setting throws here if GetValue returns null. An empty setting
-            // yields one empty prefix, and every barcode starts with the empty string.
-            StoredValuePrefixes = values.Split(',').Select(x => x.Trim()).Concat(veValue.Split(',').ToList().Select(x => x.Trim())).ToList();
+            // "34". A missing setting throws here if GetValue returns null. Empty entries are
+            // dropped, so an empty setting adds no prefix.
+            StoredValuePrefixes = values.Split(',').Select(x => x.Trim()).Concat(veValue.Split(',').ToList().Select(x => x.Trim())).Where(x => x.Length > 0).ToList();
 
             logger.Info($"Bring Any Card Feature=> {configurationService.GetValue(SettingNames.CREDITHANDLER_CASHCARD_TOKENIZATION, true)}");
 
@@ -851,8 +851,9 @@ namespace Service.CreditHandler
                     ValidationText = transaction.StoredValueInfo.CardID
                 };
                 request.Content = new StringContent(JsonConvert.SerializeObject(tokenDetails), Encoding.UTF8, "application/json");
-                // The serialized request includes the PIN in plain form in TransactionRequest, and
-                // that value is saved with the transaction.
+                // The PIN is masked in the copy kept in TransactionRequest, which is saved with
+                // the transaction.
+                tokenDetails.Password = "****";
                 transaction.TransactionRequest = JsonConvert.SerializeObject(tokenDetails);
                 var responseTask = client.SendAsync(request, HttpCompletionOption.ResponseContentRead);
                 responseTask.Wait();
@@ -945,6 +946,7 @@ namespace Service.CreditHandler
                     cardDetails.CurrentBalance = 0.00;
                 }
                 request.Content = new StringContent(JsonConvert.SerializeObject(cardDetails), Encoding.UTF8, "application/json");
+                cardDetails.Password = "****";
                 transactionData.TransactionRequest = JsonConvert.SerializeObject(cardDetails);
                 // The PIN is written as a fixed mask. Only token and balance reach the log.
                 logger.Debug(string.Format("VeCashCard_CreateAccount{0} - {1} -  {2}", cardDetails.Token, "****", cardDetails.CurrentBalance));
@@ -1060,6 +1062,7 @@ namespace Service.CreditHandler
                     Active = true,
                 };
                 request.Content = new StringContent(JsonConvert.SerializeObject(updateInfoDTO), Encoding.UTF8, "application/json");
+                updateInfoDTO.Password = "****";
                 transactionData.TransactionRequest = JsonConvert.SerializeObject(updateInfoDTO);
                 var responseTask = client.SendAsync(request, HttpCompletionOption.ResponseContentRead);
                 responseTask.Wait();
@@ -1317,6 +1320,8 @@ namespace Service.CreditHandler
                     details.token = transactionData.Token;
                 }
                 request.Content = new StringContent(JsonConvert.SerializeObject(details), Encoding.UTF8, "application/json");
+                details.sourcePassword = "****";
+                details.targetPassword = "****";
                 transactionData.TransactionRequest = JsonConvert.SerializeObject(details);
                 var responseTask = client.SendAsync(request, HttpCompletionOption.ResponseContentRead);
                 responseTask.Wait();

@@ -405,6 +405,22 @@ namespace Kiosk.Tests
         }
 
         [Fact]
+        public void BiteBucksTakesABarcodeOfItsPrefixesAndWithoutTokenizationNoOtherEvenWithAnEmptyPrefix()
+        {
+            With(s =>
+            {
+                s.Configuration.SetValue(SettingNames.CREDITHANDLER_USAT_LOYALTY_PREFIX, "");
+                s.Configuration.SetValue(SettingNames.CREDITHANDLER_CASHCARD_TOKENIZATION, false);
+                return CashCardClient(s);
+            }, (s, client) =>
+            {
+                Assert.True(client.IsBarcodePayment("CC0000000001"));
+                Assert.True(client.IsBarcodePayment("6396000000000001"));
+                Assert.False(client.IsBarcodePayment("4111111111111111"));
+            });
+        }
+
+        [Fact]
         public void BiteBucksLooksUpACardsHolderAndAsksToRegisterAnUnknownCard()
         {
             With(CashCardClient, (s, client) =>
