@@ -415,7 +415,10 @@ namespace Service.CreditHandler
                 {
                     // Every OPENAUTH transaction in memory goes to the client in one batch call,
                     // repeated every 10 minutes until cancelled.
-                    openBatches = transactions.Where(x => x != null && (x.Status == CreditHandlerTransactionStatus.OPENAUTH)).ToList();
+                    lock (transactions)
+                    {
+                        openBatches = transactions.Where(x => x != null && (x.Status == CreditHandlerTransactionStatus.OPENAUTH)).ToList();
+                    }
                     if (openBatches.Any())
                     {
                         Client.BatchTransactions(openBatches);
@@ -426,13 +429,14 @@ namespace Service.CreditHandler
                     {
                         PendingOfflineTransactions?.Invoke(this, string.Format("There are {0} offline transactions pending", pendingProcessingCount));
                     }
-                    // This wait is inside the try, so a throwing batch call is retried
-                    // immediately, with no 10-minute pause.
+                    // A throwing batch call skips this wait, and the catch waits the same
+                    // 10 minutes before retrying.
                     cts.Token.WaitHandle.WaitOne(TimeSpan.FromMinutes(10));
                 }
                 catch (Exception e)
                 {
                     logger.Error(e, "Close Batches - An unhandled exception has occurred");
+                    cts.Token.WaitHandle.WaitOne(TimeSpan.FromMinutes(10));
                 }
             }
         }
@@ -448,9 +452,15 @@ namespace Service.CreditHandler
             while (!cts.IsCancellationRequested)
             {
                 //Pickup any inbound transactions
-                if (inboundTransactions.Count() > 0)
+                lock (inboundTransactions)
                 {
-                    transactions.Add(inboundTransactions.Pop());
+                    if (inboundTransactions.Count() > 0)
+                    {
+                        lock (transactions)
+                        {
+                            transactions.Add(inboundTransactions.Pop());
+                        }
+                    }
                 }
 
                 if (transactions.Any())
@@ -478,7 +488,10 @@ namespace Service.CreditHandler
                                 x.Id, x.TransactionType.ToString(), x.NumberOfAttempts, x.Offline ? "Yes" : "No", x.TransactionMethod.ToString(), x.StoredValueInfo?.AccountId, x.InsufficientFunds ? "Yes" : "No", x.TransactionResult)));
                         }
 
-                        finishedTrans.ForEach(x => transactions.Remove(x));
+                        lock (transactions)
+                        {
+                            finishedTrans.ForEach(x => transactions.Remove(x));
+                        }
                     }
 
                     // The offline transactions still in the list are counted at each pass, for the
@@ -507,7 +520,10 @@ namespace Service.CreditHandler
             transaction.Id = SaveToDB(transaction);
             // A stack is used as the hand-off queue, so the most recently submitted item is picked
             // up first. The processor moves one item per 250 ms pass.
-            inboundTransactions.Push(transaction);
+            lock (inboundTransactions)
+            {
+                inboundTransactions.Push(transaction);
+            }
         }
 
         public bool IsBarcodePayment(string barcode)
@@ -561,6 +577,7 @@ namespace Service.CreditHandler
             // Only SUBMITTED transactions are looked at, oldest TransactionDate first. Every call
             // may change status and write to the database as a side effect, including calls made
             // by GetPendingTransactionsCount.
+            lock (transactions)
             foreach (TransactionData transaction in transactions.Where(x => x.Status == CreditHandlerTransactionStatus.SUBMITTED).OrderBy(x => x.TransactionDate))
             {
                 // A maximum of zero means unlimited retries. Otherwise the check is inclusive, so
