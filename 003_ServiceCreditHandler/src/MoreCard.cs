@@ -347,10 +347,9 @@ namespace Service.CreditHandler
                             // Converts the grand total to the network's integer currency unit
                             // before it is sent to chargePlain.
                             long amount =  transaction.GetGrandTotal().ToIntegerCurrency();
-                            // Unlike GetAccountInfo, this takes the first swipe whatever its card
-                            // type. CardSwipes must be non-null here, or the outer catch handles
-                            // the exception.
-                            CardData storedValueCard = transaction.CardSwipes.FirstOrDefault();
+                            // Like GetAccountInfo, this takes the first stored-value swipe. A
+                            // missing swipes list leaves the card null, so the token is used.
+                            CardData storedValueCard = transaction.CardSwipes?.FirstOrDefault(cd => cd != null && cd.CardType == CardType.STORED_VALUE);
 
                             string token = transaction.Token;
                      
