@@ -668,12 +668,12 @@ namespace Service.CreditHandler
                             }
                             else
                             {
-                                // With offline card sales enabled, the dependent card sale is only
-                                // marked offline. continueReload stays false, so no reload request
-                                // goes out on this path.
-                                if (offlineCC)
+                                // With offline card sales enabled, the dependent card sale is
+                                // marked offline and the reload request goes out now.
+                                if (offlineCC && transaction.ReloadTransaction != null)
                                 {
                                     transaction.ReloadTransaction.Offline = true;
+                                    continueReload = true;
                                     // We will reload offline and process the CC transaction when we can later before upload
                                 }
                             }
@@ -1110,6 +1110,7 @@ namespace Service.CreditHandler
                     ValidationText = transaction.StoredValueInfo.CardID
                 };
                 request.Content = new StringContent(JsonConvert.SerializeObject(checkvaluecardclaim), Encoding.UTF8, "application/json");
+                checkvaluecardclaim.Password = "****";
                 transaction.TransactionRequest = JsonConvert.SerializeObject(checkvaluecardclaim);
 
                 Task<HttpResponseMessage> results = client.SendAsync(request, HttpCompletionOption.ResponseContentRead);
@@ -1222,6 +1223,7 @@ namespace Service.CreditHandler
 
 
                 request.Content = new StringContent(JsonConvert.SerializeObject(accountDetailsDto), Encoding.UTF8, "application/json");
+                accountDetailsDto.Password = "****";
                 transactionData.TransactionRequest = JsonConvert.SerializeObject(accountDetailsDto);
 
                 logger.Debug($"VeCashCard_CreateAccount{accountDetailsDto.Token} - **** -  {accountDetailsDto.CurrentBalance}");
@@ -1350,6 +1352,7 @@ namespace Service.CreditHandler
 
 
                 request.Content = new StringContent(JsonConvert.SerializeObject(accountDetailsDto), Encoding.UTF8, "application/json");
+                accountDetailsDto.Password = "****";
                 transactionData.TransactionRequest = JsonConvert.SerializeObject(accountDetailsDto);
 
                 Task<HttpResponseMessage> results = client.SendAsync(request, HttpCompletionOption.ResponseContentRead);
@@ -1633,6 +1636,8 @@ namespace Service.CreditHandler
 
 
                 request.Content = new StringContent(JsonConvert.SerializeObject(mergeVECashAccounts), Encoding.UTF8, "application/json");
+                mergeVECashAccounts.sourcePassword = "****";
+                mergeVECashAccounts.targetPassword = "****";
                 transactionData.TransactionRequest = JsonConvert.SerializeObject(mergeVECashAccounts);
 
                 Task<HttpResponseMessage> results = client.SendAsync(request, HttpCompletionOption.ResponseContentRead);
