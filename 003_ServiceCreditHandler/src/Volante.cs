@@ -778,6 +778,7 @@ namespace Service.CreditHandler
                 }
                 else
                 {
+                    transaction.Status = CreditHandlerTransactionStatus.FAILURE;
                     logger.Error("Volante SetCustomerId Failure");
                 }
 
@@ -788,6 +789,11 @@ namespace Service.CreditHandler
             catch (Exception ex)
             {
                 logger.Error(CommonValues.UNHANDLED_EXCEPTION_MSG, ex);
+                if (transaction.Status != CreditHandlerTransactionStatus.SUCCESS)
+                {
+                    transaction.Status = CreditHandlerTransactionStatus.FAILURE;
+                }
+                creditHandlerService.SaveToDB(transaction);
             }
 
         }

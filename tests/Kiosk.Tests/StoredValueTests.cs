@@ -241,6 +241,11 @@ namespace Kiosk.Tests
                 client.StoredValueSale(unknown);
                 Declined(s, unknown, () => VolanteBalance("VL0000000002"), before);
                 Assert.Contains("Customer not found", unknown.TransactionResult);
+
+                s.Configuration.SetValue(SettingNames.CREDITHANDLER_VOLANTE_URL, "http://127.0.0.1:9/");
+                var unreachable = Stored(s, Sale("VL0000000002", 1.00m));
+                VolanteClient(s).StoredValueSale(unreachable);
+                Declined(s, unreachable, () => VolanteBalance("VL0000000002"), before);
             });
         }
 
