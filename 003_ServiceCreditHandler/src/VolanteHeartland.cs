@@ -110,7 +110,7 @@ namespace Service.CreditHandler
         }
 
         /// <summary>
-        /// Entry point for every transaction. The transaction is marked offline before dispatch.
+        /// Entry point for every transaction. The offline flag is set from configuration before dispatch.
         /// Any path that leaves the status at PROCESSING is promoted to SUBMITTED and saved at the
         /// end.
         /// </summary>
@@ -119,7 +119,7 @@ namespace Service.CreditHandler
             creditHandlerService.NewAttempt(transaction);
             // Set before the handlers run so that everything they save, success or failure,
             // carries the offline flag.
-            transaction.Offline = true;
+            transaction.Offline = offlineCC;
             switch (transaction.TransactionType)
             {
                 case TransactionType.Debit:
@@ -300,8 +300,9 @@ namespace Service.CreditHandler
                 // The body is XML even though the content type is labelled as JSON.
                 clientRequest.Content = new StringContent(content, Encoding.UTF8, "application/json");
                 // Request and response bodies are added to the transaction, so its stored text
-                // grows with each step in the chain. The login body includes the password.
-                transaction.TransactionRequest += content;
+                // grows with each step in the chain. The stored login body has the password masked.
+                volanteRequest.parameters.password.value = "********";
+                transaction.TransactionRequest += volanteRequest.ToXml();
 
                 var response = client.SendAsync(clientRequest);
                 response.Wait();
@@ -420,6 +421,7 @@ namespace Service.CreditHandler
                 }
                 else
                 {
+                    transaction.Status = CreditHandlerTransactionStatus.FAILURE;
                     logger.Error("Volante GetSession Failure");
                 }
                 // Saved on every path, so partial progress and error text are persisted even when
