@@ -202,8 +202,9 @@ namespace Service.Device
         /// </summary>
         public override void Start()
         {
-            // The handler is added before the connection check, so every Start call adds it again;
-            // calling Start twice without Stop raises BillInserted twice for each bill.
+            // The handler is removed and added again before the connection check, so it stays
+            // subscribed once even when Start is called twice without Stop.
+            validator.OnStackedWithDocInfo -= Validator_OnStackedWithDocInfo;
             validator.OnStackedWithDocInfo += Validator_OnStackedWithDocInfo;
 
             if (!validator.Connected)

@@ -70,9 +70,12 @@ namespace Kiosk.Tests
                 var bills = new BlockingCollection<int>();
                 var validator = StartBillValidator(db.Services.Configuration, port, bills);
                 Assert.True(validator.Status());
+                // A second start, as a retry makes it, still reports each bill once.
+                validator.Start();
 
                 File.AppendAllText(port, "20\n");
                 Assert.True(bills.TryTake(out int bill, 5000));
+                Assert.False(bills.TryTake(out _, 500));
                 validator.Stop();
                 File.Delete(port);
                 Assert.Equal(20, bill);
