@@ -10,6 +10,7 @@ namespace Service.Device
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
 
         public FundsResult result { get; set; }
+        private byte[] pending = new byte[0];
         public Funds()
         {
             timeout = 15000;
@@ -21,12 +22,23 @@ namespace Service.Device
         {
             base.Initialize();
             result = new FundsResult();
+            pending = new byte[0];
         }
 
         public override void SetResponse(byte[] response)
         {
             if (response != null)
             {
+                byte[] joined = new byte[pending.Length + response.Length];
+                Buffer.BlockCopy(pending, 0, joined, 0, pending.Length);
+                Buffer.BlockCopy(response, 0, joined, pending.Length, response.Length);
+                if (joined.Length < 10 || joined[joined.Length - 2] != 0x0D || joined[joined.Length - 1] != 0x0A)
+                {
+                    pending = joined;
+                    return;
+                }
+                pending = new byte[0];
+                response = joined;
                 try
                 {
                     //get the string

@@ -83,6 +83,16 @@ namespace Kiosk.Tests
         }
 
         [Fact]
+        public void FundsReadsCashAndCashlessFromAReplySplitAcrossReads()
+        {
+            var funds = new Funds();
+            byte[] reply = Frame("Funds?=150;275");
+            Assert.Equal(new[] { true }, Run(funds, reply[..5], reply[5..]));
+            Assert.Equal(1.50m, funds.result.Cash);
+            Assert.Equal(2.75m, funds.result.Cashless);
+        }
+
+        [Fact]
         public void AWeightSplitAcrossReadsIsReadWhole()
         {
             var read = new ReadWeightCommand();
