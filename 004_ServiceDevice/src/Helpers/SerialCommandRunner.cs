@@ -45,7 +45,8 @@ namespace Service.Device.Helpers
                 {
                     if (commandQueue.Count > 0)
                     {
-                        var command = commandQueue.Dequeue();
+                        iSerialCommand command;
+                        lock (commandQueue) command = commandQueue.Dequeue();
                         serialLogger.Debug($"CommandRunner => {command.GetType()} Queue {commandQueue.Count}");
                         ExecuteCommand(command);
                     }
@@ -86,7 +87,7 @@ namespace Service.Device.Helpers
                 currentCommand.CommandComplete -= CurrentCommand_CommandComplete;
                 commandTimeout.Set();
             }
-            commandQueue.Clear();
+            lock (commandQueue) commandQueue.Clear();
             runners.Clear();
         }
 
@@ -102,7 +103,7 @@ namespace Service.Device.Helpers
                 currentCommand.Complete(false);
             }
 
-            commandQueue.Enqueue(command);
+            lock (commandQueue) commandQueue.Enqueue(command);
         }
 
         public void AddRunnerCommand(string name, RunnerCommand runnerCommand)
