@@ -382,7 +382,7 @@ namespace Service.Device
                                         int find = cardData.Track2Masked.IndexOf("=");
                                         if (find > -1)
                                         {
-                                            if (cardData.Track2Masked.Length >= (find + 7))
+                                            if (cardData.Track2Masked.Length >= (find + 8))
                                             {
                                                 var serviceCode = cardData.Track2Masked.Substring(find + 5, 3);
                                                 // Fallback stays NONE until a chip read has failed.
@@ -411,7 +411,7 @@ namespace Service.Device
                                             else
                                             {
                                                 CardReadError?.Invoke(this, CardReadErrorTypes.MSR_READ_FAILURE);
-                                                ingenicoLogger.Warn($"CardReadError - Track2 length too small - Length:{find + 7}");
+                                                ingenicoLogger.Warn($"CardReadError - Track2 length too small - Length:{find + 8}");
                                             }
                                         }
                                         else
@@ -463,7 +463,7 @@ namespace Service.Device
                                         int find = cardData.Track2.IndexOf("=");
                                         if (find > -1)
                                         {
-                                            if (cardData.Track2.Length >= (find + 7))
+                                            if (cardData.Track2.Length >= (find + 8))
                                             {
                                                 var serviceCode = cardData.Track2.Substring(find + 5, 3);
                                                 // Sentinels are added before the event is raised so
@@ -491,7 +491,7 @@ namespace Service.Device
                                             else
                                             {
                                                 CardReadError?.Invoke(this, CardReadErrorTypes.MSR_READ_FAILURE);
-                                                ingenicoLogger.Warn($"CardReadError - Track2 length too small - Length:{find + 7}");
+                                                ingenicoLogger.Warn($"CardReadError - Track2 length too small - Length:{find + 8}");
                                             }
                                         }
                                         else
