@@ -48,8 +48,8 @@ namespace Service.Device
                 var END = new byte[] { 0x0D, 0x0A };
                 var Test = new byte[] { 0x3B, 0x30 };
                 // With no parameters (or more than two), both values are sent as 0. The prefix
-                // already ends in ';', so the payload reads ";0;0".
-                var TEST_CMD = STATUS.Concat(Test).Concat(Test).Concat(END).ToArray();
+                // already ends in ';', so the payload reads "0;0".
+                var TEST_CMD = STATUS.Concat(Test.Skip(1)).Concat(Test).Concat(END).ToArray();
                 this.command = TEST_CMD;
             }
         }

@@ -80,6 +80,7 @@ namespace Kiosk.Tests
         {
             var setting = new UcbSetting(new object[] { "name", "7" });
             Assert.Equal(new[] { true }, Run(setting, Frame("name;7;OK")));
+            Assert.Equal(Frame("MAXCREDIT;0;0"), new MaxCredit(new object[0]).GetCommand());
         }
 
         [Fact]
