@@ -187,8 +187,9 @@ namespace Service.Device
         /// </summary>
         public override void Start()
         {
-            // The handler is added on each call; calling Start twice without Stop doubles
-            // BillInserted for every bill.
+            // The handler is removed before being added, so calling Start twice without Stop
+            // keeps a single subscription.
+            validator.OnStackedWithDocInfo -= Validator_OnStackedWithDocInfo;
             validator.OnStackedWithDocInfo += Validator_OnStackedWithDocInfo;
 
             if (!validator.Connected)
