@@ -168,6 +168,13 @@ namespace Service.Device
                 try
                 {
                     sp.Open();
+                    if (poller.Status != TaskStatus.Created)
+                    {
+                        if (!poller.IsCompleted)
+                            poller.Wait();
+                        cts = new CancellationTokenSource();
+                        poller = new Task((x) => { SensorBoardPoller(); }, cts.Token, TaskCreationOptions.LongRunning);
+                    }
                     poller.Start();
                 }
                 catch (UnauthorizedAccessException e)

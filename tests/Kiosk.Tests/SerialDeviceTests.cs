@@ -73,6 +73,12 @@ namespace Kiosk.Tests
                 standIn.DoorOpen = false;
                 Assert.True(SpinWait.SpinUntil(() => board.CurrentDoorState, 10000));
                 devices.StopAll();
+
+                // Started again, the board is polled again.
+                standIn.SetTemperature(1, 6.5m);
+                devices.StartAll();
+                Assert.True(SpinWait.SpinUntil(() => board.GetTemperatures(offsets)[1] == 7.0m, 10000));
+                devices.StopAll();
                 standIn.Stop();
             }
         }
