@@ -90,7 +90,7 @@ namespace Service.Device
     public enum MotionSensorStatus
     {
         ENABLED = 0,
-        DISABLED = 0,
+        DISABLED = 2,
         UNKNOWN = 1
     }
     public enum CoffeeSize
