@@ -232,11 +232,11 @@ namespace Service.Middleware
 			while (!cts.IsCancellationRequested)
 			{
 				//Skip the heartbeat while a GET_HEARTBEAT error is still within its pause duration
-				ServerError elevenSeconds = client.Errors.Where(x => x.ServerErrorName == "GET_HEARTBEAT").FirstOrDefault();
+				ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "GET_HEARTBEAT").FirstOrDefault();
 				// A GET_HEARTBEAT error pauses heartbeats for SendingThreadsPauseDuration minutes
 				// from its start time; with 5, an error at 10:00 suppresses sends until just after
 				// 10:05.
-				if (elevenSeconds == null || elevenSeconds.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
+				if (serverError == null || serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
 				{
 					string response;
 					if (!client.Heartbeat(httpClient, name, out response))
@@ -430,11 +430,11 @@ namespace Service.Middleware
 				provisionRequestDTO.teamViewerId = teamViewerId;
 				provisionRequestDTO.tag = macAddress;
 
-				ServerError elevenSeconds = client.Errors.Where(x => x.ServerErrorName == "POST_PROVISION").FirstOrDefault();
+				ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "POST_PROVISION").FirstOrDefault();
 				// Provisioning runs only while no API key is set. Once a key is returned, the key
 				// and name are saved and a soft reboot restarts the service with the regular
 				// workers.
-				if (elevenSeconds == null || elevenSeconds.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
+				if (serverError == null || serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
 				{
 					var response = client.PostProvision(httpClient, provisionRequestDTO);
 					if (response != null)
@@ -475,8 +475,8 @@ namespace Service.Middleware
 		{
 			List<DataModel.Product> products = null;
 			List<DataModel.Product> updated_products = new List<DataModel.Product>();
-			ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "GET_PRODUCTS").FirstOrDefault();
-			if (twoHundredThirtyEightMinutes == null || twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
+			ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "GET_PRODUCTS").FirstOrDefault();
+			if (serverError == null || serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
 			{
 				try
 				{
@@ -571,9 +571,9 @@ namespace Service.Middleware
 		public List<DataModel.PlanogramSlot> UpdatePlanograms()
 		{
 			List<DataModel.PlanogramSlot> planogramSlots = new List<DataModel.PlanogramSlot>();
-			ServerError elevenSeconds = client.Errors.Where(x => x.ServerErrorName == "GET_PLANOGRAMS").FirstOrDefault();
+			ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "GET_PLANOGRAMS").FirstOrDefault();
 			// Planograms use a fixed twelve-minute pause rather than SendingThreadsPauseDuration.
-			if (elevenSeconds == null || elevenSeconds.ServerErrorStartTime.AddMinutes(12) < DateTime.Now)
+			if (serverError == null || serverError.ServerErrorStartTime.AddMinutes(12) < DateTime.Now)
 			{
 				try
 				{
@@ -692,8 +692,8 @@ namespace Service.Middleware
 		public List<DataModel.ProductImage> UpdateProductImages()
 		{
 			List<DataModel.ProductImage> productImages = null;
-			ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "GET_PRODUCT_IMAGES").FirstOrDefault();
-			if (twoHundredThirtyEightMinutes == null || twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
+			ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "GET_PRODUCT_IMAGES").FirstOrDefault();
+			if (serverError == null || serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
 			{
 				try
 				{
@@ -824,11 +824,11 @@ namespace Service.Middleware
 							};
 
 
-							ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "POST_SALES").FirstOrDefault();
+							ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "POST_SALES").FirstOrDefault();
 							// The pause is checked for each sale, so a failure partway through the
 							// loop holds back the remaining sales in this pass.
-							if ((twoHundredThirtyEightMinutes != null && twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now) 
-								|| twoHundredThirtyEightMinutes == null)
+							if ((serverError != null && serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now) 
+								|| serverError == null)
 							{
 
 
@@ -889,10 +889,10 @@ namespace Service.Middleware
 								PaymentTypeId = (int)x.PaymentTypeId
 							}).ToList();
 
-							ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "POST_RELOADS").FirstOrDefault();
-							if (twoHundredThirtyEightMinutes != null)
+							ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "POST_RELOADS").FirstOrDefault();
+							if (serverError != null)
 							{
-								if (!(twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now))
+								if (!(serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now))
 								{
 									// While POST_RELOADS is still paused, each batch is skipped,
 									// and the reloads stay pending for the next interval.
@@ -948,8 +948,8 @@ namespace Service.Middleware
 							}).ToList()
 						}).ToList();
 
-						ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "POST_CASH_COLLECTION").FirstOrDefault();
-						if (twoHundredThirtyEightMinutes == null || twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
+						ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "POST_CASH_COLLECTION").FirstOrDefault();
+						if (serverError == null || serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
 						{
 							foreach (var cashCollection in collectionDTOs)
 							{
@@ -1014,10 +1014,10 @@ namespace Service.Middleware
 							messageDTOs.Add(md);
 						}
 
-						ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "POST_MESSAGES").FirstOrDefault();
-						if (twoHundredThirtyEightMinutes != null)
+						ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "POST_MESSAGES").FirstOrDefault();
+						if (serverError != null)
 						{
-							if (!(twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now))
+							if (!(serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now))
 							{
 								continue;
 							}
@@ -1081,10 +1081,10 @@ namespace Service.Middleware
 							eventDTOs.Add(md);
 						}
 
-						ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "POST_EVENTS").FirstOrDefault();
-						if (twoHundredThirtyEightMinutes != null)
+						ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "POST_EVENTS").FirstOrDefault();
+						if (serverError != null)
 						{
-							if (!(twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now))
+							if (!(serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now))
 							{
 								continue;
 							}
@@ -1138,8 +1138,8 @@ namespace Service.Middleware
 		public WeatherDTO UpdateWeather()
 		{
 			WeatherDTO weatherDTO = null;
-			ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "GET_WEATHER").FirstOrDefault();
-			if (twoHundredThirtyEightMinutes == null || twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
+			ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "GET_WEATHER").FirstOrDefault();
+			if (serverError == null || serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
 			{
 				try
 				{
@@ -1159,8 +1159,8 @@ namespace Service.Middleware
 
 		public void UpdateAdvertisements()
 		{
-			ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "GET_ADVERTISEMENTS").FirstOrDefault();
-			if (twoHundredThirtyEightMinutes == null || twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
+			ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "GET_ADVERTISEMENTS").FirstOrDefault();
+			if (serverError == null || serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
 			{
 				try
 				{
@@ -1240,9 +1240,9 @@ namespace Service.Middleware
 
 		public void UpdatePromotions()
 		{
-			ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "GET_PROMOTIONS").FirstOrDefault();
+			ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "GET_PROMOTIONS").FirstOrDefault();
 			// Promotions skip the call for twelve minutes after a GET_PROMOTIONS error.
-			if (twoHundredThirtyEightMinutes != null && (twoHundredThirtyEightMinutes?.ServerErrorStartTime.AddMinutes(12)) >= DateTime.Now)
+			if (serverError != null && (serverError?.ServerErrorStartTime.AddMinutes(12)) >= DateTime.Now)
 			{
 				return;
 			}
@@ -1366,8 +1366,8 @@ namespace Service.Middleware
 			{
 				var dataFileDownloadList = repository.GetDataFileDownloadList(dataFileGuids).ToList();
 
-				ServerError twoHundredThirtyEightMinutes = client.Errors.Where(x => x.ServerErrorName == "GET_FILE").FirstOrDefault();
-				if (twoHundredThirtyEightMinutes == null || twoHundredThirtyEightMinutes.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
+				ServerError serverError = client.Errors.Where(x => x.ServerErrorName == "GET_FILE").FirstOrDefault();
+				if (serverError == null || serverError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now)
 				{
 					foreach (var guid in dataFileDownloadList)
 					{
