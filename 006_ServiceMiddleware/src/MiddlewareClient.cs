@@ -1868,23 +1868,19 @@ namespace Service.Middleware
             return output;
         }
 
-        /// <summary>
-        /// Its pause entry is named GET_NETWORK_USAGE, although the local variable is called
-        /// getFileServerError.
-        /// </summary>
         public List<Model.StatsDTO> GetNetworkUsage(HttpClient httpClient, string equipmentName)
         {
 
             List<Model.StatsDTO> output = null;
 
-            var getFileServerError = Errors.Where(x => x.ServerErrorName == "GET_NETWORK_USAGE").FirstOrDefault();
-            if ((getFileServerError == null) || (getFileServerError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now))
+            var getNetworkUsageServerError = Errors.Where(x => x.ServerErrorName == "GET_NETWORK_USAGE").FirstOrDefault();
+            if ((getNetworkUsageServerError == null) || (getNetworkUsageServerError.ServerErrorStartTime.AddMinutes(SendingThreadsPauseDuration) < DateTime.Now))
             {
-                if (!string.IsNullOrEmpty(getFileServerError?.ServerErrorName) && getFileServerError.ServerErrorCount == MiddlewareErrorCountToReboot)
+                if (!string.IsNullOrEmpty(getNetworkUsageServerError?.ServerErrorName) && getNetworkUsageServerError.ServerErrorCount == MiddlewareErrorCountToReboot)
                 {
-                    Errors.Remove(getFileServerError);
+                    Errors.Remove(getNetworkUsageServerError);
                     Reboot();
-                    middlewareLogger.Debug("Pause @" + getFileServerError.ServerErrorName + " has been cleared, resuming GET_NETWORK_USAGE");
+                    middlewareLogger.Debug("Pause @" + getNetworkUsageServerError.ServerErrorName + " has been cleared, resuming GET_NETWORK_USAGE");
                 }
                 try
                 {
@@ -1916,7 +1912,7 @@ namespace Service.Middleware
                         {
                             Task<string> contentTask = response.Content.ReadAsStringAsync();
                             contentTask.Wait();
-                            Errors.Remove(getFileServerError);
+                            Errors.Remove(getNetworkUsageServerError);
                             output = JsonConvert.DeserializeObject<List<Model.StatsDTO>>(contentTask.Result);
                         }
                         else
