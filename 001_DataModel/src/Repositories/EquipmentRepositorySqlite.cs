@@ -1777,7 +1777,7 @@ namespace DataModel.Repositories
         public DateTime GetLastSalePostedDate()
         {
             // When no sale has been processed, DateTime.MinValue is returned, converted to UTC.
-            DateTime lastCollection = DateTime.MinValue.ToUniversalTime();
+            DateTime lastSalePosted = DateTime.MinValue.ToUniversalTime();
 
             try
             {
@@ -1788,7 +1788,7 @@ namespace DataModel.Repositories
                     var sale = context.Sales.Where(b => b.ProcessedDate != null).OrderByDescending(b => b.ProcessedDate).FirstOrDefault();
                     if (sale != null)
                     {
-                        lastCollection = sale.ProcessedDate.Value;
+                        lastSalePosted = sale.ProcessedDate.Value;
                     }
                 }
             }
@@ -1797,7 +1797,7 @@ namespace DataModel.Repositories
                 logger.Error(ex, CommonValues.UNHANDLED_EXCEPTION_MSG);
             }
 
-            return lastCollection;
+            return lastSalePosted;
         }
 
         /// <summary>
