@@ -2465,7 +2465,7 @@ namespace DataModel.Repositories
             }
             catch (Exception ex)
             {
-                logger.Error(ex, "An unhandled exception has occurred");
+                logger.Error(ex, CommonValues.UNHANDLED_EXCEPTION_MSG);
             }
         } 
         #endregion
@@ -2490,7 +2490,7 @@ namespace DataModel.Repositories
             }
             catch (Exception ex)
             {
-                logger.Error(ex, "An unhandled exception has occurred");
+                logger.Error(ex, CommonValues.UNHANDLED_EXCEPTION_MSG);
             }
 
             return childPromotions;
@@ -2516,7 +2516,7 @@ namespace DataModel.Repositories
                 }
                 catch (Exception ex)
                 {
-                    logger.Error(ex, "An unhandled exception has occurred");
+                    logger.Error(ex, CommonValues.UNHANDLED_EXCEPTION_MSG);
                 }
             }
         }
@@ -2677,7 +2677,7 @@ namespace DataModel.Repositories
             }
             catch (Exception ex)
             {
-                logger.Error(ex, "An unhandled exception has occurred");
+                logger.Error(ex, CommonValues.UNHANDLED_EXCEPTION_MSG);
             }
 
             return promotionProducts;
