@@ -345,7 +345,7 @@ namespace Service.Middleware
 		{
 			// The database is cleared only while the UI shows the idle activity, so a session in
 			// progress is never wiped; either outcome is reported as a message.
-			if (((SessionService)sessionService).CurrentActivity == "Ui.Kiosk.IdleActivity")
+			if (sessionService.CurrentActivity == SessionService.IdleActivity)
 			{
 				repository.ClearContent();
 				SoftReboot?.Invoke(this, EventArgs.Empty);
@@ -562,7 +562,7 @@ namespace Service.Middleware
 			sensorBoard = deviceService.GetDevice<ISensorBoard>();
 			if (sensorBoard != null && !(sensorBoard is MockSensorBoard))
 			{
-				((TemperatureMonitorService)temperatureMonitorService).StartCheckLockout();
+				temperatureMonitorService.StartCheckLockout();
 			}
 
 			return updated_products;
@@ -1278,7 +1278,7 @@ namespace Service.Middleware
 							promotion = new DataModel.Promotion();
 						}
 
-						promotion.Adjustment = import.Adjustment.HasValue ? (decimal)import.Adjustment.Value : 0.00M;
+						promotion.Adjustment = import.Adjustment.HasValue ? import.Adjustment.Value : 0.00M;
 						promotion.Days = import.Days;
 						promotion.EndDate = import.EndDate;
 						promotion.EndTime = import.EndTime;
@@ -1479,7 +1479,7 @@ namespace Service.Middleware
 			try
 			{
 				//Check for unsent System event log entries since the last checked time for the levels set in Middleware.CheckEvent.LogLevel
-				var configLevel = configurationService.GetValue("Middleware.CheckEvent.LogLevel");
+				var configLevel = configurationService.GetValue(SettingNames.MIDDLEWARE_CHECKEVENT_LOGLEVEL);
 				if (!string.IsNullOrEmpty(configLevel))
 				{
 
