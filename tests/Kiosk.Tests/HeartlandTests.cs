@@ -69,11 +69,11 @@ namespace Kiosk.Tests
                 {
                     var config = db.Services.Configuration;
                     config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_URI, gateway.Url);
-                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_USERNAME, "kiosk");
-                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_PASSWORD, "kiosk-secret");
-                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_LICENSEID, 101);
-                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_SITEID, 102);
-                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_DEVICEID, 103);
+                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_USERNAME, Stubs.Servers.HeartlandServer.UserName);
+                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_PASSWORD, Stubs.Servers.HeartlandServer.Password);
+                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_LICENSEID, Stubs.Servers.HeartlandServer.LicenseId);
+                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_SITEID, Stubs.Servers.HeartlandServer.SiteId);
+                    config.SetValue(SettingNames.CREDITHANDLER_HEARTLAND_DEVICEID, Stubs.Servers.HeartlandServer.DeviceId);
                     config.SetValue(SettingNames.CREDITHANDLER_USAT_CARDSWIPE_PROXIMITY_URI, "https://127.0.0.1:" + port + Stubs.Servers.UsatServer.Path);
                     config.SetValue(SettingNames.CREDITHANDLER_USAT_CARDSWIPE_PROXIMITY_USERNAME, Stubs.Servers.UsatServer.Username);
                     config.SetValue(SettingNames.CREDITHANDLER_USAT_CARDSWIPE_PROXIMITY_PASSWORD, Stubs.Servers.UsatServer.Password);

@@ -1,3 +1,4 @@
+using Service.Configuration.Enums;
 using Service.Device;
 using System;
 using System.Collections.Generic;
@@ -61,8 +62,8 @@ namespace Kiosk.Tests
         private void StartTerminal()
         {
             var config = db.Services.Configuration;
-            config.SetValue("Devices.NayaxTerminal", "VPOS");
-            config.SetValue("Devices.NayaxTerminalPort", pty.KioskEnd);
+            config.SetValue(SettingNames.DEVICES_NAYAXTERMINAL, "VPOS");
+            config.SetValue(SettingNames.DEVICES_NAYAXTERMINALPORT, pty.KioskEnd);
             nayax = NayaxTerminal.Factory(config, new DeviceService());
             Assert.IsType<VPOS>(nayax);
             nayax.SoftReboot += (s, e) => Add("SoftReboot");
