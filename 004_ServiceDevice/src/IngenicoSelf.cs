@@ -480,7 +480,7 @@ namespace Service.Device
                     string ExtAuthResponse = string.Empty;
                     string DFName = string.Empty;
                     string TagsList = string.Empty;
-                    string TSI = string.Empty;
+                    string DedicatedFileName = string.Empty;
                     string TVR = string.Empty;
                     emvCardData = new CardData() { Contactless = contactless };
                     // Tags are read until the SDK reports a length of zero or less. Each call
@@ -561,7 +561,7 @@ namespace Service.Device
                         }
                         if (tagId.ToString("X2") == "84") // Dedicated file name
                         {
-                            TSI = ByteArrayToString(data);
+                            DedicatedFileName = ByteArrayToString(data);
                         }
                         if (tagId.ToString("X2") == "95") // Terminal Verification Results
                         {
@@ -609,7 +609,7 @@ namespace Service.Device
                         CardReadError?.Invoke(this, CardReadErrorTypes.EMVCL_NORMAL_DECLINE);
                         //This isn't an error but for now we will add an notification for it.
                         DeviceAlert?.Invoke(this, new DeviceAlertArgs("Chip Read: Contactless Outcome Decline", "EMV Normal Decline warning: \n Application Label: " + emvCardData.Application + "\n Track 2 Masked: " +
-                            emvCardData.Track2Masked + "\n Dedicated File Name: " + TSI + "\n Terminal Verification Results: " + TVR));
+                            emvCardData.Track2Masked + "\n Dedicated File Name: " + DedicatedFileName + "\n Terminal Verification Results: " + TVR));
                         EnableCardSwipes();
                         break;
                     }

@@ -578,7 +578,7 @@ namespace Service.Device
                         string step = string.Empty;
                         string step_confirm = string.Empty;
                         string approval_code = string.Empty;
-                        string Tag_89 = string.Empty;
+                        string Tag_84 = string.Empty;
                         string Tag_95 = string.Empty;
                         var emvCardData = new CardData { Contactless = contactless };
                         int dataLength;
@@ -587,7 +587,7 @@ namespace Service.Device
                         // value's byte count.
                         while ((dataLength = RBA_API.GetTagParamLen(msgID)) > 0)
                         {
-                            var length = RBA_API.GetTagParam(msgID, out emv_record);
+                            var tagId = RBA_API.GetTagParam(msgID, out emv_record);
 
                             string val = ByteArrayToString(emv_record);
                             // Only tags in this list are copied into EmvTags for the host. Others
@@ -606,31 +606,31 @@ namespace Service.Device
                             // is padding. It is rewritten to swipe format, for example
                             // "4111...D2512201F" becomes ";4111...=2512201?", and '?' is appended
                             // if no 'F' was present.
-                            if (length.ToString("X2") == "57")
+                            if (tagId.ToString("X2") == "57")
                             {
                                 emvCardData.Track2Masked = ByteArrayToString(emv_record);
                                 // Replace chip 'D' and 'F' and add ';' for Host Track2 format
                                 emvCardData.Track2Masked = (";" + emvCardData.Track2Masked.Replace("D","=").Replace("F","?"));
                                 emvCardData.Track2Masked = !emvCardData.Track2Masked.EndsWith("?") ? emvCardData.Track2Masked + "?" : emvCardData.Track2Masked;
                             }
-                            if (length.ToString("X2") == "9F27")
+                            if (tagId.ToString("X2") == "9F27")
                             {
                                 emvCardData.Cid = ByteArrayToString(emv_record);
                                 var cidresult = cidLookup.Where(x => emvCardData.Cid.Equals(x.Key)).Select(x => x.Value).FirstOrDefault();
                                 ingenicoLogger.Info("CID result: " + emvCardData.Cid + " => " + cidresult);
                             }
                             //Extra Data Points
-                            if (length.ToString("X2") == "FF1F")
+                            if (tagId.ToString("X2") == "FF1F")
                             {
                                 // The FF1F, FF20 and FF21 tags carry ASCII text rather than
                                 // binary, so they are decoded as ASCII instead of hex.
                                 emvCardData.Track2 = Encoding.ASCII.GetString(emv_record);
                             }
-                            if (length.ToString("X2") == "FF20")
+                            if (tagId.ToString("X2") == "FF20")
                             {
                                 emvCardData.KeyTransmissionBlock = Encoding.ASCII.GetString(emv_record);
                             }
-                            if (length.ToString("X2") == "FF21")
+                            if (tagId.ToString("X2") == "FF21")
                             {
                                 var temp = Encoding.ASCII.GetString(emv_record);
                                 if (temp.Contains(":"))
@@ -654,35 +654,35 @@ namespace Service.Device
                                     emvCardData.KeySerialNumber = temp;
                             }
 
-                            if (length.ToString("X2") == "1003")
+                            if (tagId.ToString("X2") == "1003")
                             {
                                 step_confirm = Encoding.ASCII.GetString(emv_record);
                             }
-                            if (length.ToString("X2") == "1010")
+                            if (tagId.ToString("X2") == "1010")
                             {
                                 approval_code = Encoding.ASCII.GetString(emv_record);
                             }
-                            if (length.ToString("X2") == "1012")
+                            if (tagId.ToString("X2") == "1012")
                             {
                                 step = Encoding.ASCII.GetString(emv_record);
                             }
-                            // The value of tag 84 is kept in Tag_89 and shown in the decline alert
-                            // under "Dedicated File Name".
-                            if (length.ToString("X2") == "84")
+                            // The value of tag 84 is shown in the decline alert under "Dedicated
+                            // File Name".
+                            if (tagId.ToString("X2") == "84")
                             {
-                                Tag_89 = ByteArrayToString(emv_record);
+                                Tag_84 = ByteArrayToString(emv_record);
                             }
-                            if (length.ToString("X2") == "95")
+                            if (tagId.ToString("X2") == "95")
                             {
                                 Tag_95 = ByteArrayToString(emv_record);
                             }
-                            if (EmvKeyWhiteList.Contains(length.ToString("X2")))
+                            if (EmvKeyWhiteList.Contains(tagId.ToString("X2")))
                             {
-                                if (length.ToString("X2") == "50")
+                                if (tagId.ToString("X2") == "50")
                                 {
                                     emvCardData.Application = Encoding.ASCII.GetString(emv_record);
                                 }
-                                if (length.ToString("X2") == "9F06")
+                                if (tagId.ToString("X2") == "9F06")
                                 {
                                     emvCardData.Aid = ByteArrayToString(emv_record);
                                     emvCardData.Brand = cardBrandLookup.Where(x => emvCardData.Aid.StartsWith(x.Key)).Select(x => x.Value).FirstOrDefault() ?? "UNKNOWN";
@@ -700,12 +700,12 @@ namespace Service.Device
                                 // Each entry is tag hex, then the length as two hex digits, then
                                 // the value hex. For example, tag 9F27 with one byte 0x80 gives
                                 // "9F270180". The two-digit length assumes values under 256 bytes.
-                                emvCardData.EmvTags += length.ToString("X2") + dataLength.ToString("X2") + val;
+                                emvCardData.EmvTags += tagId.ToString("X2") + dataLength.ToString("X2") + val;
                             }
                             else
-                                ingenicoLogger.Debug(length.ToString("X2") + " Excluded");
+                                ingenicoLogger.Debug(tagId.ToString("X2") + " Excluded");
 
-                            ingenicoLogger.Debug("Tag " + length.ToString("X2") + " Length = " + dataLength.ToString() + " TagData = " + val);
+                            ingenicoLogger.Debug("Tag " + tagId.ToString("X2") + " Length = " + dataLength.ToString() + " TagData = " + val);
                         }
 
                         //agent discretion
@@ -713,7 +713,7 @@ namespace Service.Device
                         {
                             ingenicoLogger.Error("Chip Read: Contactless Outcome Decline");
                             CardReadError?.Invoke(this, CardReadErrorTypes.EMVCL_NORMAL_DECLINE);
-                            DeviceAlert?.Invoke(this, new DeviceAlertArgs($"Chip Read: Contactless Outcome Decline", $"EMV Normal Decline warning: \n Application Label: {emvCardData.Application}\n Track 2 Masked: {emvCardData.Track2Masked}\n Dedicated File Name: {Tag_89}\n Terminal Verification Results: {Tag_95}"));
+                            DeviceAlert?.Invoke(this, new DeviceAlertArgs($"Chip Read: Contactless Outcome Decline", $"EMV Normal Decline warning: \n Application Label: {emvCardData.Application}\n Track 2 Masked: {emvCardData.Track2Masked}\n Dedicated File Name: {Tag_84}\n Terminal Verification Results: {Tag_95}"));
                             EnableCardSwipes();
                         }
                         else if (step_confirm.Equals("E"))
