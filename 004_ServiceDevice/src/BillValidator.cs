@@ -21,7 +21,7 @@ namespace Service.Device
         public static IBillValidator Factory(Configuration.IConfigurationService configurationService, IDeviceService deviceService)
         {
             // Every path assigns a device, so this method never returns null.
-            IBillValidator newBillValidogy = null;
+            IBillValidator newBillValidator = null;
 
             var configured = configurationService.GetValue(Configuration.Enums.SettingNames.DEVICES_BILLVALIDATORREADER);
             logger.Info($"{serviceName} loading config, selecting device {configured}");
@@ -33,16 +33,16 @@ namespace Service.Device
                 switch (configurationService.GetValue(Configuration.Enums.SettingNames.DEVICES_BILLVALIDATORREADER, Configuration.Enums.billValidatorTypes.None))
                 {
                     case Configuration.Enums.billValidatorTypes.AE281U5M:
-                        newBillValidogy = new AE281U5M(configurationService);
+                        newBillValidator = new AE281U5M(configurationService);
                         break;
                     case Configuration.Enums.billValidatorTypes.PTI:
-                        newBillValidogy = new PTI(configurationService);
+                        newBillValidator = new PTI(configurationService);
                         break;
                     case Configuration.Enums.billValidatorTypes.None:
-                        newBillValidogy = new MockBillValidator();
+                        newBillValidator = new MockBillValidator();
                         break;
                     default:
-                        newBillValidogy = new MockBillValidator();
+                        newBillValidator = new MockBillValidator();
                         logger.Error(deviceService.CreateDeviceServiceAlert("DeviceAlert", "BillValidator ConfigFailure - Configuration unrecognized " + configured));
                         break;
                 }
@@ -50,12 +50,12 @@ namespace Service.Device
             {
                 // Constructor failures, such as no device or no port found, fall back to the mock,
                 // so the kiosk starts without a physical acceptor.
-                newBillValidogy = new MockBillValidator();
+                newBillValidator = new MockBillValidator();
                 logger.Error(e, deviceService.CreateDeviceServiceAlert("DeviceAlert", "BillValidator Failure - Failed to initialize"));
             }
 
 
-            return newBillValidogy;
+            return newBillValidator;
         }
 
         private static readonly NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();

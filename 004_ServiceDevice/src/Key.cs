@@ -137,10 +137,10 @@ namespace Service.Device
                     // the rest is kept in temp. If STX is at index 0, nothing is appended.
                     if (inSTX > 0)
                     {
-                        var defBuffku = new byte[buffer.Length + inSTX];
-                        Buffer.BlockCopy(buffer, 0, defBuffku, 0, buffer.Length);
-                        Buffer.BlockCopy(message, 0, defBuffku, buffer.Length, inSTX);
-                        buffer = defBuffku;
+                        var joined = new byte[buffer.Length + inSTX];
+                        Buffer.BlockCopy(buffer, 0, joined, 0, buffer.Length);
+                        Buffer.BlockCopy(message, 0, joined, buffer.Length, inSTX);
+                        buffer = joined;
 
                         // For example, an 8-byte chunk with STX at index 3 adds 3 bytes here and
                         // keeps 5 bytes for the next reply.
@@ -152,19 +152,19 @@ namespace Service.Device
                 }
                 else if (message[message.Length - 1] == ETX || message.Length > 1 && message[message.Length - 2] == CR && message[message.Length - 1] == LF || message.Length == 1 && message[message.Length - 1] == LF)
                 {
-                    var defBuffku = new byte[buffer.Length + message.Length];
-                    Buffer.BlockCopy(buffer, 0, defBuffku, 0, buffer.Length);
-                    Buffer.BlockCopy(message, 0, defBuffku, buffer.Length, message.Length);
-                    buffer = defBuffku;
+                    var joined = new byte[buffer.Length + message.Length];
+                    Buffer.BlockCopy(buffer, 0, joined, 0, buffer.Length);
+                    Buffer.BlockCopy(message, 0, joined, buffer.Length, message.Length);
+                    buffer = joined;
                     complete = true;
                 }
                 else
                 {
                     // Any other chunk is a middle piece and is appended as is.
-                    var defBuffku = new byte[buffer.Length + message.Length];
-                    Buffer.BlockCopy(buffer, 0, defBuffku, 0, buffer.Length);
-                    Buffer.BlockCopy(message, 0, defBuffku, buffer.Length, message.Length);
-                    buffer = defBuffku;
+                    var joined = new byte[buffer.Length + message.Length];
+                    Buffer.BlockCopy(buffer, 0, joined, 0, buffer.Length);
+                    Buffer.BlockCopy(message, 0, joined, buffer.Length, message.Length);
+                    buffer = joined;
                 }
             }
             catch (Exception ex)

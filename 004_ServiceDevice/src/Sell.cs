@@ -164,10 +164,10 @@ namespace Service.Device
                     // STX at index 0 falls through without appending.
                     if (inSTX > 0)
                     {
-                        var defBuffku = new byte[buffer.Length + inSTX];
-                        Buffer.BlockCopy(buffer, 0, defBuffku, 0, buffer.Length);
-                        Buffer.BlockCopy(message, 0, defBuffku, buffer.Length, inSTX);
-                        buffer = defBuffku;
+                        var joined = new byte[buffer.Length + inSTX];
+                        Buffer.BlockCopy(buffer, 0, joined, 0, buffer.Length);
+                        Buffer.BlockCopy(message, 0, joined, buffer.Length, inSTX);
+                        buffer = joined;
 
                         temp = new byte[message.Length - inSTX];
                         Buffer.BlockCopy(message, inSTX, temp, 0, message.Length - inSTX);
@@ -177,18 +177,18 @@ namespace Service.Device
                 }
                 else if (message[message.Length - 1] == ETX || message.Length > 1 && message[message.Length - 2] == CR && message[message.Length - 1] == LF || message.Length == 1 && message[message.Length - 1] == LF)
                 {
-                    var defBuffku = new byte[buffer.Length + message.Length];
-                    Buffer.BlockCopy(buffer, 0, defBuffku, 0, buffer.Length);
-                    Buffer.BlockCopy(message, 0, defBuffku, buffer.Length, message.Length);
-                    buffer = defBuffku;
+                    var joined = new byte[buffer.Length + message.Length];
+                    Buffer.BlockCopy(buffer, 0, joined, 0, buffer.Length);
+                    Buffer.BlockCopy(message, 0, joined, buffer.Length, message.Length);
+                    buffer = joined;
                     complete = true;
                 }
                 else
                 {
-                    var defBuffku = new byte[buffer.Length + message.Length];
-                    Buffer.BlockCopy(buffer, 0, defBuffku, 0, buffer.Length);
-                    Buffer.BlockCopy(message, 0, defBuffku, buffer.Length, message.Length);
-                    buffer = defBuffku;
+                    var joined = new byte[buffer.Length + message.Length];
+                    Buffer.BlockCopy(buffer, 0, joined, 0, buffer.Length);
+                    Buffer.BlockCopy(message, 0, joined, buffer.Length, message.Length);
+                    buffer = joined;
                 }
             }
             catch (Exception ex)
