@@ -62,7 +62,7 @@ namespace Service.Device
             if (!string.IsNullOrEmpty(rfidEntry))  
             {
                 logger.Info("Manual RFID scan: " + rfidEntry);
-                BadgeScanned?.Invoke(this, rfidEntry.ToString());
+                BadgeScanned?.Invoke(this, rfidEntry);
             }
             else
             {

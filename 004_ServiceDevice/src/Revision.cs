@@ -61,7 +61,7 @@ namespace Service.Device
                         result = new RevisionResult()
                         {
                             Response = receivedresult,
-                            MachineId = string.Join(" ", Extensions.UCBCommands.Extensions.SkipLast(revSplitted, 1).Select(c => c.ToString())),
+                            MachineId = string.Join(" ", Extensions.UCBCommands.Extensions.SkipLast(revSplitted, 1)),
                             FirmwareRelease = revSplitted.Last()
                         };
                         Complete(true);

@@ -93,7 +93,7 @@ namespace Service.Device.Helpers
 
             for (int i = 0; i < bytes.Length; i++)
             {   // XOR
-                crc ^= (byte)(bytes[i]);
+                crc ^= bytes[i];
             }
 
             return crc;
