@@ -99,7 +99,7 @@ namespace Service.CreditHandler
                 var ts = new HttpsTransportBindingElement
                 {
                     MaxBufferSize = Int32.MaxValue,
-                    MaxReceivedMessageSize = 2147483647
+                    MaxReceivedMessageSize = Int32.MaxValue
                 };
 
                 var encoding = new MtomMessageEncodingBindingElement { MessageVersion = MessageVersion.Soap12 };

@@ -267,12 +267,12 @@ namespace Service.CreditHandler
                     EC2CardInfo response = cpClient?.getCardInfoPlain(cpUsername, cpPassword, cpSerialNumberPrefix, track2, TRAN_RESULT_SUCCESS, TRAN_ATTR_OFFLINE_FALSE);
                     transaction.TransactionResult += response.ToXml();
 
-                    if (response.returnCode != 1)
+                    if (response.returnCode != (int)USATReturnCodeType.SUCCESS)
                     {
                         // An authentication failure is matched on both returnCode 0 and the exact
                         // message text. It is routed to OnAuthorizationFailure, and any other
                         // failure is only logged.
-                        if (response.returnCode == 0 && response.returnMessage == "Authentication failure")
+                        if (response.returnCode == (int)USATReturnCodeType.AUTH_FAILED && response.returnMessage == "Authentication failure")
                         {
                             logger.Error(creditHandlerService.OnAuthorizationFailure(String.Format("GetAccountInfo getCardInfoPlain: {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)response.returnCode, response.returnCode, response.returnMessage, response.serialNumber)));
                         }
@@ -359,17 +359,17 @@ namespace Service.CreditHandler
                             EC2AuthResponse response = cpClient?.chargePlain(cpUsername, cpPassword, cpSerialNumberPrefix, authId, grandTotalCC, track2, TRAN_RESULT_SUCCESS, ENTRY_TYPE_SWIPE, string.Empty, TRAN_ATTR_OFFLINE_FALSE);
                             transaction.TransactionResult += response.ToXml();
 
-                            if (response.returnCode != 2)
+                            if (response.returnCode != (int)USATReturnCodeType.CHARGE_SUCCEEDED)
                             {
                                 // When the gateway asks for a retry with a new transaction id, the
                                 // id is replaced and the stored-value sale is sent again.
-                                if (response.actionCode == 1 && response.newTranId != 0)
+                                if (response.actionCode == (int)USATActionType.DO_RETRY_NEW_TRANID && response.newTranId != 0)
                                 {
                                     logger.Info(string.Format("USAT actionCode set to 1/TRUE - New transactionId detected, attempting retry using TransactionId: {0}", response.newTranId));
                                     transaction.TransactionId = response.newTranId.ToString();
                                     this.StoredCardCreditSale(transaction);
                                 }
-                                else if (response.returnCode == 0 && response.returnMessage == "Authentication failure")
+                                else if (response.returnCode == (int)USATReturnCodeType.AUTH_FAILED && response.returnMessage == "Authentication failure")
                                 {
                                     logger.Error(creditHandlerService.OnAuthorizationFailure(String.Format("CreditSale chargePlain: {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)response.returnCode, response.returnCode, response.returnMessage, response.serialNumber)));
                                     transaction.Status = CreditHandlerTransactionStatus.FAILURE;
@@ -621,9 +621,9 @@ namespace Service.CreditHandler
                                 EC2ReplenishResponse response = cpClient?.replenishCash(cpUsername, cpPassword, cpSerialNumberPrefix, authId, transaction.ReloadAmount.ToIntegerCurrency(), int.Parse(transaction.StoredValueInfo.AccountId), int.Parse(transaction.StoredValueInfo.Attributes["consumerId"]), TRAN_ATTR_OFFLINE_FALSE);
                                 transaction.TransactionResult += response.ToXml();
 
-                                if (response.returnCode != 2)
+                                if (response.returnCode != (int)USATReturnCodeType.REPLENISH_SUCCEEDED)
                                 {
-                                    if (response.actionCode == 1 && response.newTranId != 0)
+                                    if (response.actionCode == (int)USATActionType.DO_RETRY_NEW_TRANID && response.newTranId != 0)
                                     {
                                         logger.Info(string.Format("USAT Reload - ActionCode set to 1/TRUE - New transactionId detected, attempting retry using TransactionId: {0}", response.newTranId));
                                         transaction.TransactionId = response.newTranId.ToString();
@@ -632,7 +632,7 @@ namespace Service.CreditHandler
                                         // charged again and the reload is resent with the new id.
                                         this.Reload(transaction);
                                     }
-                                    else if (response.returnCode == 0 && response.returnMessage == "Authentication failure")
+                                    else if (response.returnCode == (int)USATReturnCodeType.AUTH_FAILED && response.returnMessage == "Authentication failure")
                                     {
                                         logger.Error(creditHandlerService.OnAuthorizationFailure(String.Format("Reload replenishPlain: {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)response.returnCode, response.returnCode, response.returnMessage, response.serialNumber)));
                                         transaction.Status = CreditHandlerTransactionStatus.FAILURE;
@@ -702,20 +702,20 @@ namespace Service.CreditHandler
                                 EC2ReplenishResponse response = cpClient?.replenishCash(this.cpUsername, this.cpPassword, cpSerialNumberPrefix, authId, transaction.ReloadAmount.ToIntegerCurrency(), int.Parse(transaction.StoredValueInfo.AccountId), int.Parse(transaction.StoredValueInfo.Attributes["consumerId"]), TRAN_ATTR_OFFLINE_FALSE);
                                 transaction.TransactionResult += response.ToXml();
 
-                                if (response.returnCode != 2)
+                                if (response.returnCode != (int)USATReturnCodeType.REPLENISH_SUCCEEDED)
                                 {
-                                    if (response.actionCode == 1 && response.newTranId != 0)
+                                    if (response.actionCode == (int)USATActionType.DO_RETRY_NEW_TRANID && response.newTranId != 0)
                                     {
                                         logger.Info(string.Format("USAT actionCode set to 1/TRUE - New transactionId detected, attempting retry using TransactionId: {0}", response.newTranId));
                                         transaction.TransactionId = response.newTranId.ToString();
                                         this.Reload(transaction);
                                     }
-                                    else if (response.returnCode == 0 && response.returnMessage == "Authentication failure")
+                                    else if (response.returnCode == (int)USATReturnCodeType.AUTH_FAILED && response.returnMessage == "Authentication failure")
                                     {
                                         logger.Error(creditHandlerService.OnAuthorizationFailure(String.Format("Reload replenishCash: {0}({1}) {2}, terminal = {3}", (USATReturnCodeType)response.returnCode, response.returnCode, response.returnMessage, response.serialNumber)));
                                         transaction.Status = CreditHandlerTransactionStatus.FAILURE;
                                     }
-                                    else if (response.returnCode == 0 && response.returnMessage == "Temporary processing issue Please try again")
+                                    else if (response.returnCode == (int)USATReturnCodeType.EC2_ATTEMPT_FAILED && response.returnMessage == "Temporary processing issue Please try again")
                                     {
                                         logger.Warn($"USAT Temporary processing issue. Please try again - TransactionId:{transaction.Id} ReloadAmount:{transaction.ReloadAmount}");
                                     }
@@ -789,7 +789,7 @@ namespace Service.CreditHandler
 
                     EC2Response response = cpClient?.batch(cpUsername, cpPassword, cpSerialNumberPrefix, authId, grandTotal, TRAN_RESULT_SUCCESS, string.Empty, string.Empty);
 
-                    if (response.returnCode != 1)
+                    if (response.returnCode != (int)USATReturnCodeType.SUCCESS)
                     {
                         logger.Error("USAT Batch: RES_FAILED - AddToBatch Failed");
                         transaction.Status = CreditHandlerTransactionStatus.FAILURE;
