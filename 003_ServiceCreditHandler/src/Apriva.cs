@@ -217,7 +217,6 @@ namespace Service.CreditHandler
                         sb.AppendFormat("{0}={1}", Uri.EscapeDataString(qs.Key), Uri.EscapeDataString(qs.Value));
                         firstItem = false;
                     }
-                    var x = sb.ToString();
                 }
                 GetClient();
                 //Ensure last entry is a "/"
