@@ -443,7 +443,7 @@ namespace Service.CreditHandler
 
         public void TransactionProcessor()
         {
-            var completedTransactions = new List<TransactionData>();
+            var pendingTransactions = new List<TransactionData>();
             var completedStatuses = new List<CreditHandlerTransactionStatus>()
                 {
                     CreditHandlerTransactionStatus.FAILURE,
@@ -497,12 +497,12 @@ namespace Service.CreditHandler
                     // The offline transactions still in the list are counted at each pass, for the
                     // batch loop to report.
                     pendingProcessingCount = transactions.Where(x => x.Offline).Count();
-                    completedTransactions = GetPendingTransactions();
-                    if (completedTransactions.Any())
+                    pendingTransactions = GetPendingTransactions();
+                    if (pendingTransactions.Any())
                     {
                         logger.Info(string.Format("{0} - TransactionProcessor - There are {1} submitted transactions that are pending processing", SERVICE_NAME, transactions.Count));
-                        completedTransactions.ForEach(x => logger.Info(string.Format("{0} - Transaction Id: {1} Type: {2}", SERVICE_NAME, x.Id, x.TransactionType.ToString())));
-                        completedTransactions.ForEach(x => Client.ProcessTransaction(x));
+                        pendingTransactions.ForEach(x => logger.Info(string.Format("{0} - Transaction Id: {1} Type: {2}", SERVICE_NAME, x.Id, x.TransactionType.ToString())));
+                        pendingTransactions.ForEach(x => Client.ProcessTransaction(x));
                     }
                 }
                 cts.Token.WaitHandle.WaitOne(TimeSpan.FromMilliseconds(250));

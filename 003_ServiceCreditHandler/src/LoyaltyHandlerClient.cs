@@ -33,9 +33,9 @@ namespace Service.CreditHandler
 
             // Read as a raw string only for the log lines; the switch below reads the same setting
             // again as an enum.
-            var shipTo = configurationService.GetValue(SettingNames.LOYALTYHANDLER_CLIENT);
+            var configuredClient = configurationService.GetValue(SettingNames.LOYALTYHANDLER_CLIENT);
 
-            logger.Info("LoyaltyHandler client loading config, selecting client " + shipTo);
+            logger.Info("LoyaltyHandler client loading config, selecting client " + configuredClient);
 
             // An unset or unparsable setting falls back to default(loyaltyClientTypes), which
             // lands on whichever case that value names, not necessarily the default branch.
@@ -62,7 +62,7 @@ namespace Service.CreditHandler
                 // logged.
                 default:
                     client = new MockCreditHandlerClient(deviceService.GetDevice<IMagneticStripeReader>(), creditHandlerService);
-                    logger.Error(creditHandlerService.OnClientFailure("LoyaltyHandler ConfigFailure - Configuration unrecognized " + shipTo));
+                    logger.Error(creditHandlerService.OnClientFailure("LoyaltyHandler ConfigFailure - Configuration unrecognized " + configuredClient));
                     break;
             }
 

@@ -108,10 +108,10 @@ namespace Service.CreditHandler
 
                 //using the MtomMessageEncodingElement instead of TextMessageEncodingElement
                 //because the latter adds BOM/FEFF to characters that require multi-byte representation in UTF-8
-                MtomMessageEncodingBindingElement textBindingElement = new MtomMessageEncodingBindingElement();
-                textBindingElement.MessageVersion = MessageVersion.Soap12;
+                MtomMessageEncodingBindingElement mtomEncodingElement = new MtomMessageEncodingBindingElement();
+                mtomEncodingElement.MessageVersion = MessageVersion.Soap12;
 
-                CustomBinding binding = new CustomBinding(textBindingElement, httpsbindingElement);
+                CustomBinding binding = new CustomBinding(mtomEncodingElement, httpsbindingElement);
                 // Sets the process-wide TLS protocol to 1.2 only. This setting also affects every
                 // other HTTPS connection made by the process.
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;

@@ -510,9 +510,8 @@ namespace Service.CreditHandler
                 // other response leaves the previous value in place.
                 if (response.IsSuccessStatusCode)
                 {
-                    var termsrequiredfield = JsonConvert.DeserializeObject<VeCashCardRequiredFields>(readTask.Result);
-                    string test=JsonConvert.SerializeObject(termsrequiredfield);
-                    configurationService.SetValue(SettingNames.STOREDVALUE_REQUIRED_FIELDS, test);
+                    var requiredFields = JsonConvert.DeserializeObject<VeCashCardRequiredFields>(readTask.Result);
+                    configurationService.SetValue(SettingNames.STOREDVALUE_REQUIRED_FIELDS, JsonConvert.SerializeObject(requiredFields));
                     configurationService.SaveToDB(true);
                 }
             }
@@ -845,15 +844,15 @@ namespace Service.CreditHandler
                         // tokens counts.
                         if (!string.IsNullOrEmpty(transaction.Barcode))
                         {
-                            string accounttoken = userAccountDetailsDto.Accounts
+                            string accountId = userAccountDetailsDto.Accounts
                                 .Where(a => (a.AccountTokens != null && a.AccountTokens.Any(t => t.Token == transaction.Barcode))
                                     || a.Token == transaction.Barcode)
                                 .Select(a => a.Id)
                                 .FirstOrDefault();
 
-                            if (!string.IsNullOrEmpty(accounttoken))
+                            if (!string.IsNullOrEmpty(accountId))
                             {
-                                transaction.StoredValueInfo.AccountId = accounttoken;
+                                transaction.StoredValueInfo.AccountId = accountId;
                             }
                             else
                             {
@@ -862,15 +861,15 @@ namespace Service.CreditHandler
                         }
                         else if (!string.IsNullOrEmpty(transaction.Token))
                         {
-                            string accounttoken = userAccountDetailsDto.Accounts
+                            string accountId = userAccountDetailsDto.Accounts
                                 .Where(a => (a.AccountTokens != null && a.AccountTokens.Any(t => t.Token == transaction.Token))
                                     || a.Token == transaction.Token)
                                 .Select(a => a.Id)
                                 .FirstOrDefault();
 
-                            if (!string.IsNullOrEmpty(accounttoken))
+                            if (!string.IsNullOrEmpty(accountId))
                             {
-                                transaction.StoredValueInfo.AccountId = accounttoken;
+                                transaction.StoredValueInfo.AccountId = accountId;
                             }
                             else
                             {
