@@ -446,7 +446,7 @@ namespace Service.CreditHandler
                     equipmentId = reloadCashCardDto.equipmentId,
                     saleType = reloadCashCardDto.saleType,
                     fundingUnit = reloadCashCardDto.fundingUnit,
-                    totalAmount = (double)reloadCashCardDto.totalAmount,
+                    totalAmount = reloadCashCardDto.totalAmount,
                     transactionDate = reloadCashCardDto.transactionDate,
                     currentBalance = reloadCashCardDto.currentBalance,
                     salePaymentTypes = new List<SalePaymentTypes>()
@@ -454,7 +454,7 @@ namespace Service.CreditHandler
                         new SalePaymentTypes()
                         {
                           id = Guid.NewGuid(),
-                          Amount = (double)reloadCashCardDto.totalAmount,
+                          Amount = reloadCashCardDto.totalAmount,
                           PaymentType = reloadCashCardDto.load_type == "cash" ?  3 : 2
                         },
                     }
@@ -547,7 +547,7 @@ namespace Service.CreditHandler
                     // StoredValueInfo being replaced below.
                     if (transaction.StoredValueInfo?.StoredValueTransactionType != null)
                     {
-                        storedValueTransactionType = (StoredValueTransactionType)transaction.StoredValueInfo.StoredValueTransactionType;
+                        storedValueTransactionType = transaction.StoredValueInfo.StoredValueTransactionType;
                     }
 
                     // New terms are checked before the gift-card case, so a gift card with pending
@@ -930,7 +930,7 @@ namespace Service.CreditHandler
                 {
                     Token = transactionData.GetStoredValueVeCashCardNumber(isUSATCard),
                     Password = transactionData.StoredValueInfo.PinNumber,
-                    CurrentBalance = (double)(double)transactionData.StoredValueInfo.Balance,
+                    CurrentBalance = (double)transactionData.StoredValueInfo.Balance,
                     ValidationText = transactionData.StoredValueInfo.CardID,
                     FirstName = transactionData.StoredValueInfo.FirstName,
                     LastName = transactionData.StoredValueInfo.LastName,

@@ -293,7 +293,7 @@ namespace Service.CreditHandler
                         else
                         {
                             // Mark transaction as success because the transaction is zero amount
-                            transaction.TransactionId = ((long)new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds()).ToString();
+                            transaction.TransactionId = new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds().ToString();
                             transaction.TransactionResult = $"SUCCESS - Zero amount transaction {transaction.TransactionId}";
                             transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
                             // A zero-total sale is still saved as a sale unless it is a reload.
@@ -337,7 +337,7 @@ namespace Service.CreditHandler
                     else
                     {
                         // Mark transaction as success because the transaction is zero amount
-                        transaction.TransactionId = ((long)new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds()).ToString();
+                        transaction.TransactionId = new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds().ToString();
                         transaction.TransactionResult = $"SUCCESS - Zero amount transaction {transaction.TransactionId}";
                         transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
                         if (transaction.ReloadAmount == 0)
