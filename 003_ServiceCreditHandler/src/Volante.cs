@@ -210,21 +210,21 @@ namespace Service.CreditHandler
                 {
                     transaction.TransactionResult += contentResultString;
 
-                    var jsonObject = VolanteExtension.FromXml(contentResultString);
+                    var volanteResponse = VolanteExtension.FromXml(contentResultString);
 
-                    if (jsonObject != null)
+                    if (volanteResponse != null)
                     {
                         // A response counts as success only when the error code is "0", even with
                         // an HTTP 2xx status.
-                        if (jsonObject != null && jsonObject.error.code == "0")
+                        if (volanteResponse != null && volanteResponse.error.code == "0")
                         {
-                            result = volanteSessionId = jsonObject.data.session.id;
+                            result = volanteSessionId = volanteResponse.data.session.id;
 
                             logger.Info("Volante getSessionId - SUCCESS Session " + volanteSessionId);
                         }
                         else
                         {
-                            transaction.TransactionResult += $"{jsonObject.error}";
+                            transaction.TransactionResult += $"{volanteResponse.error}";
                             logger.Error("Volante getSessionId - Unable to parse sessionId");
                         }
                     }
@@ -306,19 +306,19 @@ namespace Service.CreditHandler
                     {
                         transaction.TransactionResult += contentResultString;
 
-                        var jsonObject = VolanteExtension.FromXml(contentResultString);
+                        var volanteResponse = VolanteExtension.FromXml(contentResultString);
 
-                        if (jsonObject != null)
+                        if (volanteResponse != null)
                         {
-                            if (jsonObject != null && jsonObject.error.code == "0")
+                            if (volanteResponse != null && volanteResponse.error.code == "0")
                             {
-                                result = volanteCustomerId = jsonObject.data.customerId.value;
+                                result = volanteCustomerId = volanteResponse.data.customerId.value;
                                 logger.Info("Volante getCustomerSummary - SUCCESS Session " + volanteSessionId + ", Customer " + volanteCustomerId);
                             }
                             else
                             {
                                 transaction.Status = CreditHandlerTransactionStatus.FAILURE;
-                                transaction.TransactionResult += $"{jsonObject.error}";
+                                transaction.TransactionResult += $"{volanteResponse.error}";
                                 logger.Error("Volante getCustomerSummary - Unable to parse customerId");
                             }
                         }
@@ -408,19 +408,19 @@ namespace Service.CreditHandler
                     {
                         transaction.TransactionResult += contentResultString;
 
-                        var jsonObject = VolanteExtension.FromXml(contentResultString);
+                        var volanteResponse = VolanteExtension.FromXml(contentResultString);
 
-                        if (jsonObject != null)
+                        if (volanteResponse != null)
                         {
-                            if (jsonObject != null && jsonObject.error.code == "0")
+                            if (volanteResponse != null && volanteResponse.error.code == "0")
                             {
-                                result = volanteTableTransactionId = jsonObject.data.tableTransaction.id;
+                                result = volanteTableTransactionId = volanteResponse.data.tableTransaction.id;
                                 logger.Info("Volante CreateTableTransaction - SUCCESS Session " + volanteSessionId + ", Customer " + volanteCustomerId + ", tableTransactionId " + volanteTableTransactionId);
                             }
                             else
                             {
                                 transaction.Status = CreditHandlerTransactionStatus.FAILURE;
-                                transaction.TransactionResult += $"{jsonObject.error}";
+                                transaction.TransactionResult += $"{volanteResponse.error}";
                                 logger.Error("Volante CreateTableTransaction - Unable to parse tableTransactionId");
                             }
                         }
@@ -517,11 +517,11 @@ namespace Service.CreditHandler
                     {
                         transaction.TransactionResult += contentResultString;
 
-                        var jsonObject = VolanteExtension.FromXml(contentResultString);
+                        var volanteResponse = VolanteExtension.FromXml(contentResultString);
 
-                        if (jsonObject != null)
+                        if (volanteResponse != null)
                         {
-                            if (jsonObject != null && jsonObject.error.code == "0")
+                            if (volanteResponse != null && volanteResponse.error.code == "0")
                             {
                                 result = true;
                                 logger.Info("Volante AddItemToTrans - SUCCESS Session " + volanteSessionId + ", Customer " + volanteCustomerId + ", tableTransactionId " + volanteTableTransactionId);
@@ -529,7 +529,7 @@ namespace Service.CreditHandler
                             else
                             {
                                 transaction.Status = CreditHandlerTransactionStatus.FAILURE;
-                                transaction.TransactionResult += $"{jsonObject.error}";
+                                transaction.TransactionResult += $"{volanteResponse.error}";
                                 logger.Error("Volante AddItemToTrans - Unable to parse response");
                             }
                         }
@@ -618,11 +618,11 @@ namespace Service.CreditHandler
                     {
                         transaction.TransactionResult += contentResultString;
 
-                        var jsonObject = VolanteExtension.FromXml(contentResultString);
+                        var volanteResponse = VolanteExtension.FromXml(contentResultString);
 
-                        if (jsonObject != null)
+                        if (volanteResponse != null)
                         {
-                            if (jsonObject != null && jsonObject.error.code == "0")
+                            if (volanteResponse != null && volanteResponse.error.code == "0")
                             {
                                 result = true;
                                 logger.Info("Volante SetCustomerId - SUCCESS Session " + volanteSessionId + ", Customer " + volanteCustomerId + ", tableTransactionId " + volanteTableTransactionId);
@@ -630,7 +630,7 @@ namespace Service.CreditHandler
                             else
                             {
                                 transaction.Status = CreditHandlerTransactionStatus.FAILURE;
-                                transaction.TransactionResult += $"{jsonObject.error}";
+                                transaction.TransactionResult += $"{volanteResponse.error}";
                                 logger.Error("Volante SetCustomerId - Unable to parse response");
                             }
                         }
@@ -739,15 +739,15 @@ namespace Service.CreditHandler
                     {
                         transaction.TransactionResult += contentResultString;
 
-                        var jsonObject = VolanteExtension.FromXml(contentResultString);
+                        var volanteResponse = VolanteExtension.FromXml(contentResultString);
 
-                        if (jsonObject != null)
+                        if (volanteResponse != null)
                         {
-                            if (jsonObject != null && jsonObject.error.code == "0")
+                            if (volanteResponse != null && volanteResponse.error.code == "0")
                             {
                                 // Only this path sets SUCCESS and saves the sale; every failure
                                 // path leaves the status as FAILURE or unchanged.
-                                transaction.TransactionId = jsonObject.data.accountPayment.transId.value;
+                                transaction.TransactionId = volanteResponse.data.accountPayment.transId.value;
                                 transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
                                 creditHandlerService.SaveSalesToDB(transaction);
                                 logger.Info("Volante ProcessAccountPayment - SUCCESS Session " + volanteSessionId + ", Customer " + volanteCustomerId + ", tableTransactionId " + volanteTableTransactionId);
@@ -755,7 +755,7 @@ namespace Service.CreditHandler
                             else
                             {
                                 transaction.Status = CreditHandlerTransactionStatus.FAILURE;
-                                transaction.TransactionResult += $"{jsonObject.error}";
+                                transaction.TransactionResult += $"{volanteResponse.error}";
                                 logger.Error("Volante ProcessAccountPayment - Unable to parse response");
                             }
                         }
