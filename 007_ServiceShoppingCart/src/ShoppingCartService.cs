@@ -523,8 +523,7 @@ namespace Service.ShoppingCart
                                                 // is capped to 2.00.
                                                 decimal adjustedPrice = ((productprice) * ((promotion.Adjustment ?? 0) / 100));
                                                 Trace.WriteLine("Is Adjustment " + adjustedPrice.ToString("c") + " >  Product " + productprice.ToString("c") + "?");
-                                                promoItem.Discount = adjustedPrice > productprice ? productprice : adjustedPrice;
-                                                promoItem.Discount = Math.Round(promoItem.Discount, 2);
+                                                promoItem.Discount = Math.Round(adjustedPrice > productprice ? productprice : adjustedPrice, 2);
                                                 Trace.WriteLine("Final Adjustment Price: " + adjustedPrice.ToString("c"));
                                             }
                                             else
@@ -779,10 +778,10 @@ namespace Service.ShoppingCart
                                     {
                                         // Only this promotion's existing line with the same
                                         // product code is counted here.
-                                        bool existingproductCode = ShoppingCartPromotions.Where(x => x.Promotion.Id == promotion.Id && x.Product.Code == promoItem.Code).Any();
-                                        if (existingproductCode)
+                                        ShoppingCartItem existingLine = ShoppingCartPromotions.FirstOrDefault(x => x.Promotion.Id == promotion.Id && x.Product.Code == promoItem.Code);
+                                        if (existingLine != null)
                                         {
-                                            ShoppingCartPromotions.Where(x => x.Promotion.Id == promotion.Id && x.Product.Code == promoItem.Code).First().Quantity++;
+                                            existingLine.Quantity++;
                                         }
                                         else
                                         {
