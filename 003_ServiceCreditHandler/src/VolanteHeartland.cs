@@ -301,8 +301,7 @@ namespace Service.CreditHandler
                 clientRequest.Content = new StringContent(content, Encoding.UTF8, "application/json");
                 // Request and response bodies are added to the transaction, so its stored text
                 // grows with each step in the chain. The stored login body has the password masked.
-                volanteRequest.parameters.password.value = "********";
-                transaction.TransactionRequest += volanteRequest.ToXml();
+                transaction.TransactionRequest += string.IsNullOrEmpty(volantePassword) ? content : content.Replace(volantePassword, "********");
 
                 var response = client.SendAsync(clientRequest);
                 response.Wait();
