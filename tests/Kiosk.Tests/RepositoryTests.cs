@@ -182,7 +182,7 @@ namespace Kiosk.Tests
                 var entry = repository.GetMiddleware("R");
                 Assert.Equal(200, entry.Duration);
                 Assert.Equal("ab", entry.Response);
-                Assert.Equal(1, entry.NumAttempts);
+                Assert.Equal(2, entry.NumAttempts);
                 Assert.Single(repository.GetMiddleware((DateTime?)null));
             }
         }

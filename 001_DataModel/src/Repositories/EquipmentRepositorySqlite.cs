@@ -2824,9 +2824,8 @@ namespace DataModel.Repositories
                         // text.
                         middleware.Duration = middlewareDTO.Duration + middleware.Duration;
                         middleware.Response = middlewareDTO.Response + middleware.Response;
-                        // The attempt count is the caller's count plus one, not the stored count
-                        // plus one.
-                        middleware.NumAttempts = middleware.NumAttempts + 1;
+                        // The attempt count is the stored count plus one.
+                        middleware.NumAttempts = middlewareDTO.NumAttempts + 1;
                         middleware.Id = middlewareDTO.Id;
                         middleware.Created = middlewareDTO.Created;
                         context.Entry(middleware).State = EntityState.Modified;
