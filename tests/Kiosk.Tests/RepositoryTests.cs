@@ -204,5 +204,22 @@ namespace Kiosk.Tests
                 Assert.Equal(new byte[] { 9 }, ad.DataFile.Data);
             }
         }
+
+        [Fact]
+        public void InventoryCountsOnlyTheSalesOfItsSlot()
+        {
+            using (var db = new TempDatabase())
+            {
+                var repository = db.Services.Repository;
+                var sale = NewSale("S1", "P1", "P2");
+                sale.SaleItems[0].ScannedBarcode = "A1";
+                sale.SaleItems[1].ScannedBarcode = "A12";
+                repository.UpsertSale(sale);
+
+                var status = repository.CheckInventory(new PlanogramSlot { SlotNum = 1, Par = 2, ProductCode = "P1", FillDate = DateTime.Now.AddDays(-1) });
+                Assert.Equal(1, status.ToFillValue);
+                Assert.False(status.OutOfStock);
+            }
+        }
     }
 }

@@ -2983,11 +2983,11 @@ namespace DataModel.Repositories
                                 {
                                     if (saleItem.ScannedBarcode != null)
                                     {
-                                        // A sale item counts toward this slot when its scanned
-                                        // barcode contains the slot number as text. For slot 12,
-                                        // an item scanned as "A12" with quantity 2 adds 2 to the
-                                        // fill value.
-                                        if (saleItem.ScannedBarcode.Contains(pogItem.SlotNum.ToString()))
+                                        // A sale item counts toward this slot when the number in
+                                        // its scanned barcode is the slot number. For slot 12, an
+                                        // item scanned as "A12" with quantity 2 adds 2 to the fill
+                                        // value; "A1" and "A112" do not count.
+                                        if (int.TryParse(new string(saleItem.ScannedBarcode.Where(char.IsDigit).ToArray()), out int slotNum) && slotNum == pogItem.SlotNum)
                                             status.ToFillValue += saleItem.Quantity;
                                     }
                                 }
