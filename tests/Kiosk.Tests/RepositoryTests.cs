@@ -126,6 +126,18 @@ namespace Kiosk.Tests
         }
 
         [Fact]
+        public void AFingerprintSentAgainWithoutItsKeyKeepsTheKey()
+        {
+            using (var db = new TempDatabase())
+            {
+                var repository = db.Services.Repository;
+                repository.UpsertFingerprint(new Token { Value = "v", Key = "k", KeyType = "FingerPrint" });
+                repository.UpsertFingerprint(new Token { Value = "v", KeyType = "FingerPrint" });
+                Assert.Equal("k", repository.GetAccountFingerprint(new Token { Value = "v", KeyType = "FingerPrint" }).Key);
+            }
+        }
+
+        [Fact]
         public void ClearContentEmptiesTheCatalogueAndKeepsTheSales()
         {
             using (var db = new TempDatabase())

@@ -623,9 +623,10 @@ namespace DataModel.Repositories
                     else
                     {
                         // Attaching the match lets this context record the Key and LastAccessed
-                        // changes on it.
+                        // changes on it. An incoming token without a Key keeps the stored one.
                         context.Tokens.Attach(fp);
-                        fp.Key = fingerprint.Key;
+                        if (!string.IsNullOrEmpty(fingerprint.Key))
+                            fp.Key = fingerprint.Key;
                         fp.LastAccessed = DateTime.Now;
                     }
                     context.SaveChangesAsync();
