@@ -1822,7 +1822,7 @@ namespace DataModel.Repositories
                         if (x.ProcessedDate == null)
                             x.ProcessedDate = DateTime.Now;
                     });
-                    db.SaveChangesAsync();
+                    db.SaveChanges();
                 }
             }
             catch (Exception ex)
