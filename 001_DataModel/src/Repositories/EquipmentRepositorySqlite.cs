@@ -275,7 +275,7 @@ namespace DataModel.Repositories
                         {
                             context.Bills.Add(bill);
 
-                            context.SaveChangesAsync();
+                            context.SaveChanges();
                         }
                         else
                         {
