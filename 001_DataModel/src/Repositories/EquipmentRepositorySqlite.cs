@@ -193,7 +193,7 @@ namespace DataModel.Repositories
                             dbBalance.LastUpdated = DateTime.Now;
                         }
                     }
-                    context.SaveChangesAsync();
+                    context.SaveChanges();
                 }
             }
             catch (Exception ex)
