@@ -1344,8 +1344,8 @@ namespace DataModel.Repositories
                 using (var context = new EfDbContext(connectionString))
                 {
                     // Every product's temperature lock is cleared, whatever its area.
-                    context.Products.Where(x => x.TempLock).ForEachAsync(x => { x.TempLock = false; });
-                    context.SaveChangesAsync();
+                    context.Products.Where(x => x.TempLock).ToList().ForEach(x => { x.TempLock = false; });
+                    context.SaveChanges();
                 }
             }
             catch (Exception ex)
