@@ -214,6 +214,11 @@ namespace Kiosk.Tests
                 Assert.Equal(42, ad.Id);
                 Assert.Equal("Ad 2", ad.Title);
                 Assert.Equal(new byte[] { 9 }, ad.DataFile.Data);
+
+                // Removing an advertisement that is not stored fails to the caller.
+                Assert.Throws<System.Data.Entity.Infrastructure.DbUpdateConcurrencyException>(() => repository.RemoveAdvertisements(new List<Advertisement> { new Advertisement { Id = 7 } }));
+                repository.RemoveAdvertisements(new List<Advertisement> { ad });
+                Assert.Empty(repository.GetAdvertisements());
             }
         }
 

@@ -64,7 +64,7 @@ namespace DataModel.Repositories
         }
 
         /// <summary>
-        /// Removes the advertisements from the Advertisements Table. If an advertisements does not exist it will be ignored
+        /// Removes the advertisements from the Advertisements Table. If an advertisements does not exist the save fails and the caller gets the exception
         /// </summary>
         /// <param name="advertisements">List of <see cref="Advertisement"/></param>
         /// <exception cref="ArgumentNullException">Thrown when advertisements is null</exception>
@@ -84,7 +84,7 @@ namespace DataModel.Repositories
                 }
 
                 context.Advertisements.RemoveRange(advertisements);
-                context.SaveChangesAsync();
+                context.SaveChanges();
             }
         }
 
