@@ -366,7 +366,7 @@ namespace DataModel.Repositories
                         }
                     });
 
-                    context.SaveChangesAsync();
+                    context.SaveChanges();
                 }
             }
             catch (Exception ex)
