@@ -487,11 +487,12 @@ namespace Service.ShoppingCart
                                             promoItem = this.GetCartPromoProduct(productCode);
                                             decimal productprice = promoItem.Price + promoItem.Deposit + promoItem.Fee - promoItem.Discount;
                                             Trace.WriteLine("Product Total Price " + productprice.ToString("c"));
-                                            // adjustedPrice is only traced. The discount below is
-                                            // always the full unit price.
+                                            // adjustedPrice is the price the second unit comes at,
+                                            // that share of the unit price: 0 makes it free, and a
+                                            // price above the unit price takes nothing off.
                                             decimal adjustedPrice = ((productprice) * ((promotion.Adjustment ?? 0) / 100));
                                             Trace.WriteLine("Is Adjustment " + adjustedPrice.ToString("c") + " >  Product " + productprice.ToString("c") + "?");
-                                            promoItem.Discount = productprice;
+                                            promoItem.Discount = adjustedPrice > productprice ? 0 : Math.Round(productprice - adjustedPrice, 2);
                                             Trace.WriteLine("Final Adjustment Price: " + adjustedPrice.ToString("c"));
                                             if (shoppingCartItems[productCode] == 2)
                                             {

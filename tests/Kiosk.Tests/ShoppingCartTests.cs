@@ -225,6 +225,8 @@ namespace Kiosk.Tests
         [InlineData(PromotionTypes.FreeProduct, "Amount", 0, null, "C", "CC", 0.00)]
         // One water free for each two.
         [InlineData(PromotionTypes.BOGO, "Amount", 0, null, "C", "CCC", 2.00)]
+        // The second water at half its price.
+        [InlineData(PromotionTypes.BOGO, "Percentage", 50, null, "C", "CC", 1.50)]
         // Ice cream: half the price off one for each two.
         [InlineData(PromotionTypes.BuyOneGetOneDiscounted, "Percentage", 50, null, "B", "BB", 4.50)]
         // An eighth off: 0.375, rounded to cents.
