@@ -391,10 +391,12 @@ namespace Service.ShoppingCart
                 DateTime startTime = DateTime.Today;
                 // StartTime and EndTime are read as times of day on today's date. If parsing
                 // fails, TryParse leaves DateTime.MinValue, so an unparsable start counts as
-                // already begun, while an unparsable end makes the promotion inactive.
+                // already begun, while an unparsable end makes the promotion inactive. With no
+                // EndTime set, the promotion runs to the end of the day.
                 DateTime.TryParse(startTime.ToString("yyyy-MM-dd") + " " + promotion.StartTime, out startTime);
                 DateTime endTime = DateTime.Today.AddDays(1).AddSeconds(-1);
-                DateTime.TryParse(startTime.ToString("yyyy-MM-dd") + " " + promotion.EndTime, out endTime);
+                if (!string.IsNullOrEmpty(promotion.EndTime))
+                    DateTime.TryParse(startTime.ToString("yyyy-MM-dd") + " " + promotion.EndTime, out endTime);
                 // Days is matched by substring against the lowercase English day name. For
                 // example, "monday,friday" matches on Friday.
                 string promoDay = promotion.Days.ToLower();

@@ -249,6 +249,21 @@ namespace Kiosk.Tests
         }
 
         [Fact]
+        public void PromotionWithoutEndTimeRunsAllDay()
+        {
+            using (var db = new TempDatabase())
+            {
+                // 0.25 off water, with no end time.
+                var water = Promo(505, PromotionTypes.SingleItemDiscount, "Amount", 0.25M, null, "C");
+                water.EndTime = null;
+                var cart = StartCart(db, water);
+                Add(db, cart, "C");
+
+                Assert.Equal(0.75M, cart.GetShoppingCartTotal().Total);
+            }
+        }
+
+        [Fact]
         public void CategoryDiscountAddsToItsOwnLineOnly()
         {
             using (var db = new TempDatabase())
