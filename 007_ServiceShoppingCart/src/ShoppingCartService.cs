@@ -398,8 +398,8 @@ namespace Service.ShoppingCart
                 if (!string.IsNullOrEmpty(promotion.EndTime))
                     DateTime.TryParse(startTime.ToString("yyyy-MM-dd") + " " + promotion.EndTime, out endTime);
                 // Days is matched by substring against the lowercase English day name. For
-                // example, "monday,friday" matches on Friday.
-                string promoDay = promotion.Days.ToLower();
+                // example, "monday,friday" matches on Friday. With no Days set, every day matches.
+                string promoDay = (promotion.Days ?? day).ToLower();
                 if (promoStartDate > now || promoEndDate < now || !(promoDay.Contains(day)) || (startTime > now || endTime < now))
                 {
                     active = false;

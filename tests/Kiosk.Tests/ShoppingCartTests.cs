@@ -249,17 +249,21 @@ namespace Kiosk.Tests
         }
 
         [Fact]
-        public void PromotionWithoutEndTimeRunsAllDay()
+        public void PromotionWithoutEndTimeOrDaysKeepsToItsOtherLimits()
         {
             using (var db = new TempDatabase())
             {
-                // 0.25 off water, with no end time.
+                // 0.25 off water, with no end time; 0.50 off ice cream, with no days, which
+                // ended yesterday.
                 var water = Promo(505, PromotionTypes.SingleItemDiscount, "Amount", 0.25M, null, "C");
                 water.EndTime = null;
-                var cart = StartCart(db, water);
-                Add(db, cart, "C");
+                var iceCream = Promo(506, PromotionTypes.SingleItemDiscount, "Amount", 0.50M, null, "B");
+                iceCream.Days = null;
+                iceCream.EndDate = DateTime.Today.AddDays(-1);
+                var cart = StartCart(db, water, iceCream);
+                Add(db, cart, "CB");
 
-                Assert.Equal(0.75M, cart.GetShoppingCartTotal().Total);
+                Assert.Equal(3.75M, cart.GetShoppingCartTotal().Total);
             }
         }
 
