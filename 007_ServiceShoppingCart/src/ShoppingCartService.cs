@@ -391,13 +391,15 @@ namespace Service.ShoppingCart
                 DateTime startTime = DateTime.Today;
                 // StartTime and EndTime are read as times of day on today's date. If parsing
                 // fails, TryParse leaves DateTime.MinValue, so an unparsable start counts as
-                // already begun, while an unparsable end makes the promotion inactive.
+                // already begun, while an unparsable end makes the promotion inactive. With no
+                // EndTime set, the promotion runs to the end of the day.
                 DateTime.TryParse(startTime.ToString("yyyy-MM-dd") + " " + promotion.StartTime, out startTime);
                 DateTime endTime = DateTime.Today.AddDays(1).AddSeconds(-1);
-                DateTime.TryParse(startTime.ToString("yyyy-MM-dd") + " " + promotion.EndTime, out endTime);
+                if (!string.IsNullOrEmpty(promotion.EndTime))
+                    DateTime.TryParse(startTime.ToString("yyyy-MM-dd") + " " + promotion.EndTime, out endTime);
                 // Days is matched by substring against the lowercase English day name. For
-                // example, "monday,friday" matches on Friday.
-                string promoDay = promotion.Days.ToLower();
+                // example, "monday,friday" matches on Friday. With no Days set, every day matches.
+                string promoDay = (promotion.Days ?? day).ToLower();
                 if (promoStartDate > now || promoEndDate < now || !(promoDay.Contains(day)) || (startTime > now || endTime < now))
                 {
                     active = false;
@@ -487,11 +489,12 @@ namespace Service.ShoppingCart
                                             promoItem = this.GetCartPromoProduct(productCode);
                                             decimal productprice = promoItem.Price + promoItem.Deposit + promoItem.Fee - promoItem.Discount;
                                             Trace.WriteLine("Product Total Price " + productprice.ToString("c"));
-                                            // adjustedPrice is only traced. The discount below is
-                                            // always the full unit price.
+                                            // adjustedPrice is the price the second unit comes at,
+                                            // that share of the unit price: 0 makes it free, and a
+                                            // price above the unit price takes nothing off.
                                             decimal adjustedPrice = ((productprice) * ((promotion.Adjustment ?? 0) / 100));
                                             Trace.WriteLine("Is Adjustment " + adjustedPrice.ToString("c") + " >  Product " + productprice.ToString("c") + "?");
-                                            promoItem.Discount = productprice;
+                                            promoItem.Discount = adjustedPrice > productprice ? 0 : Math.Round(productprice - adjustedPrice, 2);
                                             Trace.WriteLine("Final Adjustment Price: " + adjustedPrice.ToString("c"));
                                             if (shoppingCartItems[productCode] == 2)
                                             {

@@ -225,6 +225,8 @@ namespace Kiosk.Tests
         [InlineData(PromotionTypes.FreeProduct, "Amount", 0, null, "C", "CC", 0.00)]
         // One water free for each two.
         [InlineData(PromotionTypes.BOGO, "Amount", 0, null, "C", "CCC", 2.00)]
+        // The second water at half its price.
+        [InlineData(PromotionTypes.BOGO, "Percentage", 50, null, "C", "CC", 1.50)]
         // Ice cream: half the price off one for each two.
         [InlineData(PromotionTypes.BuyOneGetOneDiscounted, "Percentage", 50, null, "B", "BB", 4.50)]
         // An eighth off: 0.375, rounded to cents.
@@ -243,6 +245,25 @@ namespace Kiosk.Tests
                 Add(db, cart, units);
 
                 Assert.Equal((decimal)total, cart.GetShoppingCartTotal().Total);
+            }
+        }
+
+        [Fact]
+        public void PromotionWithoutEndTimeOrDaysKeepsToItsOtherLimits()
+        {
+            using (var db = new TempDatabase())
+            {
+                // 0.25 off water, with no end time; 0.50 off ice cream, with no days, which
+                // ended yesterday.
+                var water = Promo(505, PromotionTypes.SingleItemDiscount, "Amount", 0.25M, null, "C");
+                water.EndTime = null;
+                var iceCream = Promo(506, PromotionTypes.SingleItemDiscount, "Amount", 0.50M, null, "B");
+                iceCream.Days = null;
+                iceCream.EndDate = DateTime.Today.AddDays(-1);
+                var cart = StartCart(db, water, iceCream);
+                Add(db, cart, "CB");
+
+                Assert.Equal(3.75M, cart.GetShoppingCartTotal().Total);
             }
         }
 
