@@ -502,9 +502,9 @@ namespace Service.CreditHandler
 
             catch (Exception ex)
             {
-                // Exceptions are only logged here. The transaction keeps whatever status it had
-                // when the exception was thrown and is not saved again.
                 logger.Error(ex, "StoredValueLoad Error - An unhandled exception has occurred while trying to reload a stored value card");
+                transaction.Status = CreditHandlerTransactionStatus.FAILURE;
+                creditHandlerService.SaveToDB(transaction);
             }
         }
 

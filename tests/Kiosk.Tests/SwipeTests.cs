@@ -254,6 +254,18 @@ namespace Kiosk.Tests
             });
         }
 
+        [Fact]
+        public void AReloadThatCannotBeSentFailsAndIsSavedAsFailed()
+        {
+            WithTerminal(kiosk =>
+            {
+                // A cash reload whose account was never looked up: its load cannot be built.
+                var reload = new TransactionData { TransactionType = TransactionType.RELOAD, TransactionMethod = TransactionMethod.CASH, ReloadAmount = 5.00m };
+                kiosk.Service.SubmitTransaction(reload);
+                Assert.Equal("FAILURE", Outcome(kiosk, reload).Status);
+            });
+        }
+
         #endregion Sales
 
         #region Slips
