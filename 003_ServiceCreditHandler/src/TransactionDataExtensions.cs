@@ -326,14 +326,14 @@ namespace Service.CreditHandler
                             //need to create a CardData object to contain the svcinfocheck track2 data
                             transaction.CardSwipes = new List<CardData>();
                         }
-                        // Afterwards the list holds exactly one entry: the first stored-value
-                        // swipe of copyFrom, or null when it has none. A null copyFrom.CardSwipes
+                        // Afterwards the list holds only the first stored-value swipe of
+                        // copyFrom, or nothing when it has none. A null copyFrom.CardSwipes
                         // throws.
                         if (transaction.CardSwipes.Any())
                         {
                             transaction.CardSwipes.Clear();
                         }
-                        transaction.CardSwipes.Add(copyFrom.CardSwipes.Where(x => x.CardType == CardType.STORED_VALUE).FirstOrDefault());
+                        transaction.CardSwipes.AddRange(copyFrom.CardSwipes.Where(x => x.CardType == CardType.STORED_VALUE).Take(1));
                         break;
                     case DataModel.TransactionMethod.BARCODE:
                         transaction.Barcode = copyFrom.Barcode;

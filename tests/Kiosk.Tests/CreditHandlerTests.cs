@@ -634,6 +634,15 @@ namespace Kiosk.Tests
             }
         }
 
+        [Fact]
+        public void CopyingACardPaymentWithoutAStoredValueSwipeAddsNoEmptySwipe()
+        {
+            var copy = new TransactionData();
+            copy.CopyStoredValue(Card(TransactionType.SALE, 1.00m));
+            Assert.Empty(copy.CardSwipes);
+            Assert.Equal(string.Empty, copy.GetStoredValueCardNumber());
+        }
+
         #endregion Storage
     }
 }
