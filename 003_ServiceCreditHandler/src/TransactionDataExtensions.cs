@@ -60,9 +60,8 @@ namespace Service.CreditHandler
 
         public static Service.CreditHandler.TransactionData LoadFromData(this DataModel.Transaction transaction)
         {
-            // Stays null only if building the object itself fails, such as when the row is null. A
-            // failure after that returns a partly filled object whose Sale, StoredValueInfo or
-            // enum fields may be unset.
+            // Null when any part of the row cannot be read (a null row, or null or malformed sale,
+            // card or stored-value data), so no partly filled object is returned.
             Service.CreditHandler.TransactionData toReturn = null;
 
             try
@@ -136,6 +135,7 @@ namespace Service.CreditHandler
             catch (Exception ex)
             {
                 logger.Error(ex, "An unhandled exception has occurred while Loading Transaction from DB");
+                toReturn = null;
             }
 
             return toReturn;

@@ -527,7 +527,7 @@ namespace Kiosk.Tests
             {
                 var date = DateTime.Now.AddDays(-2).AddTicks(-(DateTime.Now.Ticks % TimeSpan.TicksPerSecond));
                 var lastAttempt = date.AddHours(1);
-                TransactionData pending = null, stale = null, oldSale = null, sale = null, funding = null;
+                TransactionData pending = null, stale = null, oldSale = null, sale = null, funding = null, unreadable = null;
                 Run(db.Services, creditHandlerClientTypes.TradeShow, s =>
                 {
                     funding = Card(TransactionType.SALE, 5.00m);
@@ -558,6 +558,13 @@ namespace Kiosk.Tests
                     s.LoyaltyHandler.SendReload(loyalty, null);
                     Assert.Equal(new[] { pending.Id, stale.Id }, s.Repository.GetOfflineReloads().Select(x => x.Id));
                     Assert.Equal("SUCCESS", s.Repository.GetTransaction(loyalty.Id).Status);
+
+                    // A reload row whose stored-value data cannot be read.
+                    unreadable = StoredValue("SV-X", reload: 5.00m);
+                    unreadable.Id = s.CreditHandler.SaveToDB(unreadable);
+                    var broken = s.Repository.GetTransaction(unreadable.Id);
+                    broken.StoredValueInfo = null;
+                    s.Repository.UpsertTransaction(broken);
                 }, c => c.SetValue(SettingNames.LOYALTYHANDLER_CLIENT, loyaltyClientTypes.TradeShow));
 
                 // The program starts again on the same file.
@@ -578,6 +585,8 @@ namespace Kiosk.Tests
                     Assert.Equal("FAILURE", Outcome(s, oldSale));
                     // With offline sales off, a pending sale is not replayed.
                     Assert.Equal("SUBMITTED", s.Repository.GetTransaction(sale.Id).Status);
+                    // The unreadable row is left as it is, not replayed half read as another type.
+                    Assert.Equal("RELOAD", s.Repository.GetTransaction(unreadable.Id).TransactionType);
                 }, c => c.SetValue(SettingNames.CREDITHANDLER_MAXLIFETIME, 30));
             }
         }
