@@ -785,6 +785,11 @@ namespace Service.CreditHandler
             catch (Exception ex)
             {
                 logger.Error(CommonValues.UNHANDLED_EXCEPTION_MSG, ex);
+                if (transaction.Status != CreditHandlerTransactionStatus.SUCCESS)
+                {
+                    transaction.Status = CreditHandlerTransactionStatus.FAILURE;
+                }
+                creditHandlerService.SaveToDB(transaction);
             }
         }
 
