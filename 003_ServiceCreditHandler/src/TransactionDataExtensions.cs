@@ -60,9 +60,8 @@ namespace Service.CreditHandler
 
         public static Service.CreditHandler.TransactionData LoadFromData(this DataModel.Transaction transaction)
         {
-            // Stays null only if building the object itself fails, such as when the row is null. A
-            // failure after that returns a partly filled object whose Sale, StoredValueInfo or
-            // enum fields may be unset.
+            // Null when any part of the row cannot be read (a null row, or null or malformed sale,
+            // card or stored-value data), so no partly filled object is returned.
             Service.CreditHandler.TransactionData toReturn = null;
 
             try
@@ -136,6 +135,7 @@ namespace Service.CreditHandler
             catch (Exception ex)
             {
                 logger.Error(ex, "An unhandled exception has occurred while Loading Transaction from DB");
+                toReturn = null;
             }
 
             return toReturn;
@@ -326,14 +326,14 @@ namespace Service.CreditHandler
                             //need to create a CardData object to contain the svcinfocheck track2 data
                             transaction.CardSwipes = new List<CardData>();
                         }
-                        // Afterwards the list holds exactly one entry: the first stored-value
-                        // swipe of copyFrom, or null when it has none. A null copyFrom.CardSwipes
+                        // Afterwards the list holds only the first stored-value swipe of
+                        // copyFrom, or nothing when it has none. A null copyFrom.CardSwipes
                         // throws.
                         if (transaction.CardSwipes.Any())
                         {
                             transaction.CardSwipes.Clear();
                         }
-                        transaction.CardSwipes.Add(copyFrom.CardSwipes.Where(x => x.CardType == CardType.STORED_VALUE).FirstOrDefault());
+                        transaction.CardSwipes.AddRange(copyFrom.CardSwipes.Where(x => x.CardType == CardType.STORED_VALUE).Take(1));
                         break;
                     case DataModel.TransactionMethod.BARCODE:
                         transaction.Barcode = copyFrom.Barcode;
