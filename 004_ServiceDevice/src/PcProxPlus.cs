@@ -72,8 +72,9 @@ namespace Service.Device
         public override void Start()
         {
             logger.Info("RfidReader PcProxPlus - Starting PcProxPlus");
-            // Drops any earlier connection first, so repeated Start calls begin with a fresh
-            // connection.
+            // Drops any earlier worker and connection first, so repeated Start calls begin with a
+            // fresh connection.
+            cts?.Cancel();
             USBDisconnect();
 
             // The poll runs only when usbConnect returns 1. Otherwise no worker runs, yet Status
@@ -83,7 +84,8 @@ namespace Service.Device
                 cts = new CancellationTokenSource();
                 scheduler = TaskScheduler.Default;
                 // LongRunning gives the loop its own thread because it polls without any delay.
-                Task.Factory.StartNew(() => { Worker(); }, cts.Token, TaskCreationOptions.LongRunning, scheduler);
+                CancellationToken token = cts.Token;
+                Task.Factory.StartNew(() => { Worker(token); }, token, TaskCreationOptions.LongRunning, scheduler);
             }
             else
             {
@@ -94,13 +96,13 @@ namespace Service.Device
         /// <summary>
         /// USB Background worker
         /// </summary>
-        private void Worker()
+        private void Worker(CancellationToken token)
         {
             // A single beep signals that polling has started.
             BeepNow(1, 1);
 
             // Cancellation is checked only between polls.
-            while (!cts.IsCancellationRequested)
+            while (!token.IsCancellationRequested)
             {
                 try
                 {

@@ -112,9 +112,17 @@ namespace Kiosk.Tests
                 string badgeFile = TempFile("badge");
                 var badges = new BlockingCollection<string>();
                 var reader = StartBadgeReader(db.Services.Configuration, 26, badgeFile, badges);
+                // A second start, as a retry makes it, leaves one reader polling: while the
+                // program handles a badge, no other badge is read.
+                reader.Start();
+                var handled = new ManualResetEventSlim();
+                reader.BadgeScanned += (s, b) => handled.Wait();
 
                 File.WriteAllText(badgeFile, "12345");
                 Assert.True(badges.TryTake(out string badge, 5000));
+                File.WriteAllText(badgeFile, "54321");
+                Assert.False(badges.TryTake(out _, 500));
+                handled.Set();
                 reader.Stop();
                 File.Delete(badgeFile);
                 Assert.Equal("12345", badge);
