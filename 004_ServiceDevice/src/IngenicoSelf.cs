@@ -319,7 +319,21 @@ namespace Service.Device
                                     cardData.Track2 = encTrackParts[3].Substring(16);
                                 }
 
-                                CardRead?.Invoke(this, cardData);
+                                // The masked track 2 gives the brand and the service code, which
+                                // meet the same use-chip and fallback checks as a clear swipe.
+                                cardData.Brand = cardBrandLookup.Where(x => cardData.Track2Masked.StartsWith(x.Key)).Select(x => x.Value).FirstOrDefault() ?? "UNKNOWN";
+                                var sepIdx = cardData.Track2Masked.IndexOf("=");
+                                var chipCard = sepIdx > -1 && cardData.Track2Masked.Length >= sepIdx + 8 && chipServiceCodes.Contains(cardData.Track2Masked.Substring(sepIdx + 5, 3));
+                                if (chipCard && FallBack == FallBackStatus.NONE && !MsrFallbackEnabled)
+                                {
+                                    CardReadError?.Invoke(this, CardReadErrorTypes.MSR_USE_CHIP);
+                                    ingenicoLogger.Error("CardReadError - MSR use CHIP for transaction");
+                                }
+                                else
+                                {
+                                    cardData.Fallback = chipCard ? FallBack : FallBackStatus.NONE;
+                                    CardRead?.Invoke(this, cardData);
+                                }
                             }
                             else
                             {

@@ -112,6 +112,16 @@ namespace Kiosk.Tests
             Assert.Equal(card.Track2Masked, card.Track2);
             Assert.Equal("KTB-0001", card.KeyTransmissionBlock);
             Assert.Equal("MASTERCARD", card.Brand);
+
+            // With an encrypted block the masked track still gives the brand, and a chip card is
+            // refused so that it is inserted.
+            card = Present(reader, new { entry = "M", track2 = "411111******1111=2512101*********", cipher = "FFFF9876543210E00001:2:1:FEDCBA9876543210" });
+            Assert.Equal("VISA", card.Brand);
+            var refused = new TaskCompletionSource<CardReadErrorTypes>();
+            reader.CardReadError += (s, error) => refused.TrySetResult(error);
+            File.AppendAllText(port, JsonSerializer.Serialize(new { entry = "M", track2 = "411111******1111=2512201*********", cipher = "FFFF9876543210E00001:2:1:FEDCBA9876543210" }) + "\n");
+            Assert.True(refused.Task.Wait(5000), "no CardReadError");
+            Assert.Equal(CardReadErrorTypes.MSR_USE_CHIP, refused.Task.Result);
         }
 
         [Fact]
