@@ -728,7 +728,7 @@ namespace Service.Middleware
 
 								// An image is fetched when the server copy is newer or when no
 								// data is held locally; each fetch stores the data under a new
-								// file ID.
+								// file ID and takes the server copy's time.
 								if (productImagesDTO.LastUpdated > productImage.LastUpdated || productImage.DataFile == null)
 								{
 									//get datafile for updated product image
@@ -736,6 +736,7 @@ namespace Service.Middleware
 									if (productDataFile != null)
 									{
 										productImage.DataFileId = Guid.NewGuid().ToString();
+										productImage.LastUpdated = productImagesDTO.LastUpdated;
 										repository.UpsertDataFile(new DataModel.DataFile { Data = productDataFile.Data, Id = productImage.DataFileId });
 									}
 									else

@@ -238,6 +238,17 @@ namespace Kiosk.Tests
                 Assert.Equal("P3001", slots.Single(x => x.SlotNum == 6).ProductCode);
                 Assert.Equal(10, slots.Single(x => x.SlotNum == 6).Par);
                 Assert.Equal(2, s.Repository.GetProductImages().Count(x => x.DataFile != null));
+
+                // A newer image on the server is fetched once, not again on every pass.
+                string before = s.Repository.GetProductImage("P2001", "Thumbnail").DataFileId;
+                var images = b.Get("/stub/catalogue")["ProductImages"];
+                images[0]["LastUpdated"] = "2025-01-01T00:00:00";
+                http.PutAsync(b.Url + "/stub/catalogue/ProductImages", new StringContent(images.ToJsonString())).Result.EnsureSuccessStatusCode();
+                s.Middleware.UpdateProductImages();
+                string fetched = s.Repository.GetProductImage("P2001", "Thumbnail").DataFileId;
+                Assert.NotEqual(before, fetched);
+                s.Middleware.UpdateProductImages();
+                Assert.Equal(fetched, s.Repository.GetProductImage("P2001", "Thumbnail").DataFileId);
             });
         }
 
