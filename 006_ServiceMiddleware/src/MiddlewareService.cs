@@ -1510,7 +1510,7 @@ namespace Service.Middleware
 								// The query's lower bound is inclusive, so a record stamped
 								// exactly at lastChecked was already reported by the previous pass
 								// and is skipped here.
-								if (recordTime <= lastChecked)
+								if (recordTime <= lastChecked.ToUniversalTime())
 								{
 									continue;
 								}
