@@ -337,9 +337,8 @@ namespace Service.CreditHandler
                     if (dependentTransaction == null)
                     {
                         Transaction transactionData = repository.GetReloadTransaction(reload.ReloadTransactionId);
-                        if (transactionData != null)
+                        if (transactionData != null && (dependentTransaction = TransactionDataExtensions.LoadFromData(transactionData)) != null)
                         {
-                            dependentTransaction = TransactionDataExtensions.LoadFromData(transactionData);
                             reload.ReloadTransaction = dependentTransaction;
                         }
                         else

@@ -527,7 +527,7 @@ namespace Kiosk.Tests
             {
                 var date = DateTime.Now.AddDays(-2).AddTicks(-(DateTime.Now.Ticks % TimeSpan.TicksPerSecond));
                 var lastAttempt = date.AddHours(1);
-                TransactionData pending = null, stale = null, oldSale = null, sale = null, funding = null, unreadable = null;
+                TransactionData pending = null, stale = null, oldSale = null, sale = null, funding = null, unreadable = null, unfunded = null;
                 Run(db.Services, creditHandlerClientTypes.TradeShow, s =>
                 {
                     funding = Card(TransactionType.SALE, 5.00m);
@@ -565,6 +565,17 @@ namespace Kiosk.Tests
                     var broken = s.Repository.GetTransaction(unreadable.Id);
                     broken.StoredValueInfo = null;
                     s.Repository.UpsertTransaction(broken);
+
+                    // A card reload whose funding sale cannot be read.
+                    var card = Card(TransactionType.SALE, 5.00m);
+                    card.CardSwipes.ForEach(s.CreditHandler.GetCardDataType);
+                    card.Status = CreditHandlerTransactionStatus.SUCCESS;
+                    var unreadableFunding = s.Repository.GetTransaction(s.CreditHandler.SaveToDB(card));
+                    unreadableFunding.SaleData = null;
+                    s.Repository.UpsertTransaction(unreadableFunding);
+                    unfunded = StoredValue("SV-Y", reload: 5.00m);
+                    unfunded.ReloadTransactionId = unreadableFunding.Id;
+                    unfunded.Id = s.CreditHandler.SaveToDB(unfunded);
                 }, c => c.SetValue(SettingNames.LOYALTYHANDLER_CLIENT, loyaltyClientTypes.TradeShow));
 
                 // The program starts again on the same file.
@@ -587,6 +598,7 @@ namespace Kiosk.Tests
                     Assert.Equal("SUBMITTED", s.Repository.GetTransaction(sale.Id).Status);
                     // The unreadable row is left as it is, not replayed half read as another type.
                     Assert.Equal("RELOAD", s.Repository.GetTransaction(unreadable.Id).TransactionType);
+                    Assert.Equal("FAILURE", Outcome(s, unfunded));
                 }, c => c.SetValue(SettingNames.CREDITHANDLER_MAXLIFETIME, 30));
             }
         }
