@@ -699,6 +699,8 @@ namespace Service.CreditHandler
             catch (Exception e)
             {
                 logger.Error(e, "StoredValueLoad Error - An unhandled exception has occurred while trying to reload a stored value card");
+                transaction.Status = CreditHandlerTransactionStatus.FAILURE;
+                creditHandlerService.SaveToDB(transaction);
             }
 
         }
@@ -762,7 +764,7 @@ namespace Service.CreditHandler
                 {
 
                     // A decline body is parsed from its first "{". A body without JSON throws into
-                    // the catch, and the status is then not saved.
+                    // the catch, which fails the reload as well.
                     DeclinedResponseDto purchaseResponseDto = JsonConvert.DeserializeObject<DeclinedResponseDto>(readTask.Result.Substring(readTask.Result.IndexOf("{")));
 
                     logger.Error($"VeCashCard Reload Failure: ({(int)results.Result.StatusCode} {results.Result.ReasonPhrase})" +
@@ -774,6 +776,8 @@ namespace Service.CreditHandler
             catch (Exception e)
             {
                 logger.Error(e, "An unhandled exception has occurred");
+                transaction.Status = CreditHandlerTransactionStatus.FAILURE;
+                creditHandlerService.SaveToDB(transaction);
             }
         }
 

@@ -263,7 +263,12 @@ namespace Kiosk.Tests
                 var reload = new TransactionData { TransactionType = TransactionType.RELOAD, TransactionMethod = TransactionMethod.CASH, ReloadAmount = 5.00m };
                 kiosk.Service.SubmitTransaction(reload);
                 Assert.Equal("FAILURE", Outcome(kiosk, reload).Status);
-            });
+
+                // A cash reload that the cash-card service cannot be reached for.
+                var unsent = new TransactionData { TransactionType = TransactionType.RELOAD, TransactionMethod = TransactionMethod.CASH, ReloadAmount = 5.00m, StoredValueInfo = new AccountInfo { Barcode = "CC0000000001" } };
+                kiosk.Service.SubmitTransaction(unsent);
+                Assert.Equal("FAILURE", Outcome(kiosk, unsent).Status);
+            }, config => config.SetValue(SettingNames.CREDITHANDLER_CASHCARD_URI, "http://127.0.0.1:1/"));
         }
 
         #endregion Sales
