@@ -337,7 +337,8 @@ namespace Service.CreditHandler
                     if (dependentTransaction == null)
                     {
                         Transaction transactionData = repository.GetReloadTransaction(reload.ReloadTransactionId);
-                        if (transactionData != null && (dependentTransaction = TransactionDataExtensions.LoadFromData(transactionData)) != null)
+                        dependentTransaction = transactionData?.LoadFromData();
+                        if (dependentTransaction != null)
                         {
                             reload.ReloadTransaction = dependentTransaction;
                         }
